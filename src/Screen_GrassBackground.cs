@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Adds nothing to ScreenBase, so it only gives the grass background its own screen type.
+/// </summary>
+public class Screen_GrassBackground : ScreenBase
+{
+}

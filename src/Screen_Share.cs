@@ -1,0 +1,9 @@
+using UnityEngine;
+
+/// <summary>
+/// Screen with no behaviour of its own beyond ScreenBase.
+/// </summary>
+public class Screen_Share : ScreenBase
+{
+	
+}

@@ -1,0 +1,8 @@
+using UnityEngine;
+
+/// <summary>
+/// Placeholder behaviour with no members.
+/// </summary>
+public class StreamingVideo : MonoBehaviour {
+	
+}
