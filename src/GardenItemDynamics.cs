@@ -6,7 +6,7 @@ using UniExtensions;
 using MirevexPhysics;
 using MirevexEngine.ManagedUpdate;
 
-using DebugDraw;
+using static DebugDraw;
 
 // Very similar to FairyDynamics - could factor out common code to a base class.
 public class GardenItemDynamics : MonoBehaviour, Collider2d.IOwner

@@ -329,7 +329,7 @@ public class Hedge : MonoBehaviour, GardenCollider.IOwner
 		meshScaled.tangents = centerMeshRef.tangents;
 		// Mesh.uv returns a copy, so scaling it here leaves centerMeshRef unchanged.
 		Vector2[] newUVs = centerMeshRef.uv;
-		for ( var i = 0, l = newUVs.Length; i < l; i++ )
+		for ( int i = 0, l = newUVs.Length; i < l; i++ )
 			newUVs[i].x *= hedgeLength;
 		meshScaled.uv = newUVs;
 		

@@ -1,6 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using ConfigData;
+using static ConfigData;
 
 using JsonData = LitJson.JsonData;
 
@@ -449,97 +449,97 @@ public abstract class MissionGoal : ScriptableObject , ITarget {
         bool result = false;
         switch(path._pFullPath) {
         case "goalId":
-            ConfigData.ConfigData.ReadInt(valueData, value => _uid = value, msg => Debug.LogWarning("Failed to read goal id: " + msg));
+            ConfigData.ReadInt(valueData, value => _uid = value, msg => Debug.LogWarning("Failed to read goal id: " + msg));
             result = true;
             break;
         case "requiredForWin":
-            ConfigData.ConfigData.ReadBool(valueData, value => _isRequiredForWin = value, msg => Debug.LogWarning("Failed to read goal 'required for win' setting: " + msg));
+            ConfigData.ReadBool(valueData, value => _isRequiredForWin = value, msg => Debug.LogWarning("Failed to read goal 'required for win' setting: " + msg));
             result = true;
             break;
         case "requiredForEndAsap":
-            ConfigData.ConfigData.ReadBool(valueData, value => _isRequiredForEndAsap = value, msg => Debug.LogWarning("Failed to read goal 'required for end ASAP' setting: " + msg));
+            ConfigData.ReadBool(valueData, value => _isRequiredForEndAsap = value, msg => Debug.LogWarning("Failed to read goal 'required for end ASAP' setting: " + msg));
             result = true;
             break;
         case "showBrief":
-            ConfigData.ConfigData.ReadBool(valueData, value => _isShowBrief = value, msg => Debug.LogWarning("Failed to read goal 'show brief' setting: " + msg));
+            ConfigData.ReadBool(valueData, value => _isShowBrief = value, msg => Debug.LogWarning("Failed to read goal 'show brief' setting: " + msg));
             result = true;
             break;
         // Both keys set the same warning flag. Reading back uses only "showWarning", so data
         // written back converts the older spelling.
         case "showMessage":
         case "showWarning":
-            ConfigData.ConfigData.ReadBool(valueData, value => _isShowMessage = value, msg => Debug.LogWarning("Failed to read goal 'show warning' setting: " + msg));
+            ConfigData.ReadBool(valueData, value => _isShowMessage = value, msg => Debug.LogWarning("Failed to read goal 'show warning' setting: " + msg));
             result = true;
             break;
         case "showSupport":
-            ConfigData.ConfigData.ReadBool(valueData, value => _isShowSupport = value, msg => Debug.LogWarning("Failed to read goal 'show support' setting: " + msg));
+            ConfigData.ReadBool(valueData, value => _isShowSupport = value, msg => Debug.LogWarning("Failed to read goal 'show support' setting: " + msg));
             result = true;
             break;
         case "showResult":
-            ConfigData.ConfigData.ReadBool(valueData, value => _isShowResult = value, msg => Debug.LogWarning("Failed to read goal 'show result' setting: " + msg));
+            ConfigData.ReadBool(valueData, value => _isShowResult = value, msg => Debug.LogWarning("Failed to read goal 'show result' setting: " + msg));
             result = true;
             break;
         case "brief":
-            ConfigData.ConfigData.ReadString(valueData, value => _customBrief = value, msg => Debug.LogWarning("Failed to read goal brief: " + msg));
+            ConfigData.ReadString(valueData, value => _customBrief = value, msg => Debug.LogWarning("Failed to read goal brief: " + msg));
             result = true;
             break;
         // "prompt" is an alias of "warningMessage" on read. Only "warningMessage" is produced on
         // write.
         case "prompt":
         case "warningMessage":
-            ConfigData.ConfigData.ReadString(valueData, value => _customMessageWarning = value, msg => Debug.LogWarning("Failed to read goal warning message: " + msg));
+            ConfigData.ReadString(valueData, value => _customMessageWarning = value, msg => Debug.LogWarning("Failed to read goal warning message: " + msg));
             result = true;
             break;
         case "supportMessage":
-            ConfigData.ConfigData.ReadString(valueData, value => _customMessageSupport = value, msg => Debug.LogWarning("Failed to read goal support message: " + msg));
+            ConfigData.ReadString(valueData, value => _customMessageSupport = value, msg => Debug.LogWarning("Failed to read goal support message: " + msg));
             result = true;
             break;
         case "successMessage":
-            ConfigData.ConfigData.ReadString(valueData, value => _customResultSuccess = value, msg => Debug.LogWarning("Failed to read goal success message: " + msg));
+            ConfigData.ReadString(valueData, value => _customResultSuccess = value, msg => Debug.LogWarning("Failed to read goal success message: " + msg));
             result = true;
             break;
         case "failMessage":
-            ConfigData.ConfigData.ReadString(valueData, value => _customResultFail = value, msg => Debug.LogWarning("Failed to read goal fail message: " + msg));
+            ConfigData.ReadString(valueData, value => _customResultFail = value, msg => Debug.LogWarning("Failed to read goal fail message: " + msg));
             result = true;
             break;
         case "shareMessage":
-            ConfigData.ConfigData.ReadString(valueData, value => _customShareMessage = value, msg => Debug.LogWarning("Failed to read goal share message: " + msg));
+            ConfigData.ReadString(valueData, value => _customShareMessage = value, msg => Debug.LogWarning("Failed to read goal share message: " + msg));
             result = true;
             break;
         case "startTime":
-            ConfigData.ConfigData.ReadFloat(valueData, value => _startTime = value, msg => Debug.LogWarning("Failed to read goal start time: " + msg));
+            ConfigData.ReadFloat(valueData, value => _startTime = value, msg => Debug.LogWarning("Failed to read goal start time: " + msg));
             result = true;
             break;
         case "timeLimit":
-            ConfigData.ConfigData.ReadFloat(valueData, value => _timeLimit = value, msg => Debug.LogWarning("Failed to read goal time limit: " + msg));
+            ConfigData.ReadFloat(valueData, value => _timeLimit = value, msg => Debug.LogWarning("Failed to read goal time limit: " + msg));
             result = true;
             break;
         case "triggerItem":
-            ConfigData.ConfigData.ReadString(valueData, value => _triggerItemId = value, msg => Debug.LogWarning("Failed to read goal trigger item: " + msg));
+            ConfigData.ReadString(valueData, value => _triggerItemId = value, msg => Debug.LogWarning("Failed to read goal trigger item: " + msg));
             result = true;
             break;
         case "xpWorth":
-            ConfigData.ConfigData.ReadInt(valueData, value => _xpWorth = value, msg => Debug.LogWarning("Failed to read goal XP worth: " + msg));
+            ConfigData.ReadInt(valueData, value => _xpWorth = value, msg => Debug.LogWarning("Failed to read goal XP worth: " + msg));
             result = true;
             break;
         case "pointsWorth":
-            ConfigData.ConfigData.ReadInt(valueData, value => _pointsWorth = value, msg => Debug.LogWarning("Failed to read goal points worth: " + msg));
+            ConfigData.ReadInt(valueData, value => _pointsWorth = value, msg => Debug.LogWarning("Failed to read goal points worth: " + msg));
             result = true;
             break;
         case "guiIcon":
-            ConfigData.ConfigData.ReadString(valueData, value => _guiIconId = value, msg => Debug.LogWarning("Failed to read gui icon id: " + msg));
+            ConfigData.ReadString(valueData, value => _guiIconId = value, msg => Debug.LogWarning("Failed to read gui icon id: " + msg));
             result = true;
             break;
         case "guiColour":
-            ConfigData.ConfigData.ReadString(valueData, value => _guiColour = Utils.HexToColor(value), msg => Debug.LogWarning("Failed to read gui colour: " + msg));
+            ConfigData.ReadString(valueData, value => _guiColour = Utils.HexToColor(value), msg => Debug.LogWarning("Failed to read gui colour: " + msg));
             result = true;
             break;
         case "supportDelay":
-            ConfigData.ConfigData.ReadFloat(valueData, value => _supportDelay = value, msg => Debug.LogWarning("Failed to read game support delay: " + msg));
+            ConfigData.ReadFloat(valueData, value => _supportDelay = value, msg => Debug.LogWarning("Failed to read game support delay: " + msg));
             result = true;
             break;
         case "supportPeriod":
-            ConfigData.ConfigData.ReadFloat(valueData, value => _supportPeriod = value, msg => Debug.LogWarning("Failed to read game support period: " + msg));
+            ConfigData.ReadFloat(valueData, value => _supportPeriod = value, msg => Debug.LogWarning("Failed to read game support period: " + msg));
             result = true;
             break;
         default:
@@ -558,13 +558,13 @@ public abstract class MissionGoal : ScriptableObject , ITarget {
                         if(_dependencies != null && depIndex >= 0 && depIndex < _dependencies.Count && _dependencies[depIndex] != null) {
                             switch(path._pElements[2]) {
                             case "goalId":
-                                ConfigData.ConfigData.ReadInt(valueData, value => _dependencies[depIndex]._goalId = value, msg => Debug.LogWarning("Failed to read goal dependency goal id: " + msg));
+                                ConfigData.ReadInt(valueData, value => _dependencies[depIndex]._goalId = value, msg => Debug.LogWarning("Failed to read goal dependency goal id: " + msg));
                                 result = true;
                                 break;
                             case "type":
                                 // An unknown type string leaves the dependency as FINISH_TO_START.
                                 // The parse result is not checked, so no warning is logged.
-                                ConfigData.ConfigData.ReadString(valueData, value => ParseDependencyType(value, out _dependencies[depIndex]._type), msg => Debug.LogWarning("Failed to read goal dependency type: " + msg));
+                                ConfigData.ReadString(valueData, value => ParseDependencyType(value, out _dependencies[depIndex]._type), msg => Debug.LogWarning("Failed to read goal dependency type: " + msg));
                                 result = true;
                                 break;
                             }

@@ -1,5 +1,5 @@
 using UnityEngine;
-using ConfigData;
+using static ConfigData;
 using GameDefines;
 
 

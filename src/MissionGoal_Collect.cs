@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using ConfigData;
+using static ConfigData;
 using UnityEngine;
 using GameDefines;
 

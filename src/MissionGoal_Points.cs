@@ -1,6 +1,6 @@
 using UnityEngine;
 using EnumUtils;
-using ConfigData;
+using static ConfigData;
 using LitJson;
 
 /// <summary>

@@ -10,7 +10,7 @@ public class Screen_Splash2 : ScreenBase
 	{
 		base.Update ();
 		
-		if( _pCurrentTweenType == TweenDefines.ETweenType.OPENED ) 
+		if( _pCurrentTweenType == ScreenTweenType.None ) 
 		{
 			Navigate( "Continue", false );
 		}

@@ -314,7 +314,7 @@ public class Screen_Title : ProjectScreenBase
 		
 		// While a daily reward is collectable the screen moves to it as soon as it is fully open.
 		if (DailyRewardFacade.Instance.canCollectReward ()) {
-			if (_pCurrentTweenType == TweenDefines.ETweenType.OPENED)
+			if (_pCurrentTweenType == ScreenTweenType.None)
 			{
 				Navigate ("DailyReward", false);
 			}

@@ -1,0 +1,31 @@
+using UnityEngine;
+
+/// <summary>
+/// Scene singleton that makes garden furniture items (objects with a MowerTailItem) for the tail.
+/// </summary>
+public class FurnitureManager : MonoBehaviour
+{
+	private static FurnitureManager _instance;
+
+	public static FurnitureManager Instance { get { return _instance; } }
+	public static bool Exists { get { return _instance != null; } }
+
+	void Awake()
+	{
+		if (_instance == null) _instance = this;
+		else Debug.LogWarning("[FurnitureManager] Singleton instance already exists", gameObject);
+	}
+
+	void OnDestroy()
+	{
+		if (_instance == this) _instance = null;
+	}
+
+	/// <summary>
+	/// Creates a random furniture item at the given pose.
+	/// </summary>
+	public GameObject CreateRandomItem(Vector3 position, Quaternion rotation)
+	{
+		throw new System.NotImplementedException();
+	}
+}

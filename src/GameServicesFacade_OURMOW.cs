@@ -1,0 +1,34 @@
+using System;
+using UnityEngine;
+
+/// <summary>
+/// The game's use of Game Center / Google Play Games: per-mission scores and leaderboards.
+/// </summary>
+public class GameServicesFacade_OURMOW : MonoBehaviour
+{
+	private static GameServicesFacade_OURMOW _instance = null;
+	public static GameServicesFacade_OURMOW Instance { get { return _instance; } }
+
+	private void Awake()
+	{
+		_instance = this;
+	}
+
+	private void OnDestroy()
+	{
+		if (_instance == this)
+		{
+			_instance = null;
+		}
+	}
+
+	public void saveLevel(int missionIndex, int score, bool won, bool proMedal)
+	{
+		throw new NotImplementedException();
+	}
+
+	public void showLeaderboardUI(int missionIndex)
+	{
+		throw new NotImplementedException();
+	}
+}

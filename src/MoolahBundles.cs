@@ -1,0 +1,16 @@
+using System;
+
+/// <summary>
+/// Quick purchase of the moolah bundle that covers a shortfall.
+/// </summary>
+public static class MoolahBundles
+{
+	/// <summary>
+	/// Offers the smallest bundle that covers moolahNeeded, following flowLink to the shop. Every
+	/// caller passes false for both flags.
+	/// </summary>
+	public static void CheckQuickPurchase(int moolahNeeded, bool optionA, bool optionB, string flowLink)
+	{
+		throw new NotImplementedException();
+	}
+}

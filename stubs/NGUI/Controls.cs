@@ -1,0 +1,47 @@
+// Stand-in for the NGUI UI toolkit: UIButton, UIPopupList, UIInput, UIDragObject (the input controls; the host calls their handlers).
+using System.Collections.Generic;
+using UnityEngine;
+
+/// <summary>Button; its normal sprite and default colour go to the sprite and widget on its own object, as NGUI's tween target.</summary>
+public class UIButton : MonoBehaviour
+{
+	string _normalSprite;
+	Color? _defaultColor;
+	bool _inputOn = true;
+
+	/// <summary>False when disabled or when its input (NGUI: the collider) is off.</summary>
+	public bool isEnabled { get { return enabled && _inputOn; } set { _inputOn = value; } }
+
+	public string normalSprite
+	{
+		get { if (_normalSprite == null) { UISprite s = GetComponent<UISprite>(); if (s != null) _normalSprite = s.spriteName; } return _normalSprite; }
+		set { _normalSprite = value; UISprite s = GetComponent<UISprite>(); if (s != null && !string.IsNullOrEmpty(value)) s.spriteName = value; }
+	}
+
+	public Color defaultColor
+	{
+		get { if (_defaultColor == null) { UIWidget w = GetComponent<UIWidget>(); _defaultColor = w != null ? w.color : Color.white; } return _defaultColor.Value; }
+		set { _defaultColor = value; UIWidget w = GetComponent<UIWidget>(); if (w != null && _inputOn) w.color = value; }
+	}
+}
+
+/// <summary>Drop-down list of strings.</summary>
+public class UIPopupList : MonoBehaviour
+{
+	public List<string> items = new List<string>();
+	public string value;
+}
+
+/// <summary>Text input field.</summary>
+public class UIInput : MonoBehaviour
+{
+	string _value = "";
+	public string value { get { return _value; } set { _value = value ?? ""; } }
+}
+
+/// <summary>Object dragged by touch; nothing drags in the stand-in.</summary>
+public class UIDragObject : MonoBehaviour
+{
+	/// <summary>Stops the drag's momentum; with no dragging there is no momentum to stop.</summary>
+	public void CancelMovement() { }
+}

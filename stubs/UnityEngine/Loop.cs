@@ -1,0 +1,339 @@
+// Stand-in for Unity's engine: MonoBehaviour, the player loop (EngineLoop), coroutines, Invoke and Time.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+
+namespace UnityEngine
+{
+	public class MonoBehaviour : Behaviour
+	{
+		internal bool _awoken, _started, _onEnableCalled;
+		public bool useGUILayout { get; set; } = true;
+
+		internal void OnBecameActive()
+		{
+			if (!_awoken) { _awoken = true; EngineLoop.Call(this, "Awake"); }
+			if (_enabled && !_onEnableCalled && !_destroyed && _go.activeInHierarchy) { _onEnableCalled = true; EngineLoop.Call(this, "OnEnable"); }
+		}
+		internal void OnBecameInactive()
+		{
+			EngineLoop.StopCoroutines(this, null);
+			if (_onEnableCalled) { _onEnableCalled = false; EngineLoop.Call(this, "OnDisable"); }
+		}
+		internal override void OnEnabledChanged()
+		{
+			if (_go == null || _go._isAsset || !_go.activeInHierarchy) return;
+			if (_enabled) OnBecameActive();
+			else if (_onEnableCalled) { _onEnableCalled = false; EngineLoop.Call(this, "OnDisable"); }
+		}
+
+		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine, null); }
+		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
+		public Coroutine StartCoroutine(string methodName, object value)
+		{
+			var m = EngineLoop.FindMethod(GetType(), methodName, value == null ? 0 : 1);
+			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
+			return EngineLoop.StartCoroutine(this, (IEnumerator)m.Invoke(this, value == null ? null : new[] { value }), methodName);
+		}
+		public void StopCoroutine(Coroutine routine) { if (routine != null) routine._stopped = true; }
+		public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c._routine == routine); }
+		public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, c => c._method == methodName); }
+		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
+
+		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
+		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
+		public void CancelInvoke() { EngineLoop._invokes.RemoveAll(i => i.target == this); }
+		public void CancelInvoke(string methodName) { EngineLoop._invokes.RemoveAll(i => i.target == this && i.method == methodName); }
+		public bool IsInvoking() { return EngineLoop._invokes.Any(i => i.target == this); }
+		public bool IsInvoking(string methodName) { return EngineLoop._invokes.Any(i => i.target == this && i.method == methodName); }
+		public static void print(object message) { Debug.Log(message); }
+	}
+
+	public class YieldInstruction { }
+	public sealed class WaitForEndOfFrame : YieldInstruction { }
+	public sealed class WaitForFixedUpdate : YieldInstruction { }
+	public sealed class WaitForSeconds : YieldInstruction { internal float _seconds; public WaitForSeconds(float seconds) { _seconds = seconds; } }
+	public class WaitForSecondsRealtime : CustomYieldInstruction
+	{
+		float _until; public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
+		public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
+	}
+	public abstract class CustomYieldInstruction : IEnumerator
+	{
+		public abstract bool keepWaiting { get; }
+		public object Current { get { return null; } }
+		public bool MoveNext() { return keepWaiting; }
+		public virtual void Reset() { }
+	}
+	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> _p; public WaitUntil(Func<bool> p) { _p = p; } public override bool keepWaiting { get { return !_p(); } } }
+	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> _p; public WaitWhile(Func<bool> p) { _p = p; } public override bool keepWaiting { get { return _p(); } } }
+	public class AsyncOperation : YieldInstruction { public bool isDone { get; internal set; } = true; public float progress { get { return isDone ? 1f : 0f; } } public bool allowSceneActivation { get; set; } = true; public int priority { get; set; } }
+
+	public sealed class Coroutine : YieldInstruction
+	{
+		internal MonoBehaviour _owner; internal IEnumerator _routine; internal string _method;
+		internal bool _stopped, _done; internal object _wait; internal float _resumeAt; internal int _frame;
+		internal bool Finished { get { return _done || _stopped; } }
+	}
+
+	public static class Time
+	{
+		internal static bool _inFixed;
+		internal static float _deltaTime, _time, _fixedTime, _unscaledDeltaTime, _realtime, _unscaledTime, _smoothDeltaTime;
+		public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
+		public static float time { get { return _inFixed ? _fixedTime : _time; } }
+		public static float fixedTime { get { return _fixedTime; } }
+		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float maximumDeltaTime { get; set; } = 1f / 3f;
+		public static float timeScale { get; set; } = 1f;
+		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
+		public static float unscaledTime { get { return _unscaledTime; } }
+		public static float smoothDeltaTime { get { return _smoothDeltaTime; } }
+		/// <summary>Unscaled time since the start; advanced by the frames the host runs (so runs are repeatable).</summary>
+		public static float realtimeSinceStartup { get { return _realtime; } }
+		public static float timeSinceLevelLoad { get { return _time - EngineLoop._levelLoadTime; } }
+		public static int frameCount { get; internal set; }
+		public static int captureFramerate { get; set; }
+	}
+
+	/// <summary>The stand-in's driver, not Unity API: the host runs frames through it (Unity's player loop).</summary>
+	public static class EngineLoop
+	{
+		static readonly List<GameObject> _all = new List<GameObject>();
+		static readonly List<MonoBehaviour> _behaviours = new List<MonoBehaviour>();
+		internal static readonly List<ScriptableObject> _scriptables = new List<ScriptableObject>();
+		static readonly List<Coroutine> _coroutines = new List<Coroutine>();
+		static readonly List<KeyValuePair<Object, float>> _pendingDestroy = new List<KeyValuePair<Object, float>>();
+		internal class InvokeEntry { public MonoBehaviour target; public string method; public float at, rate; }
+		internal static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
+		static float _fixedAccum;
+		internal static float _levelLoadTime;
+
+		/// <summary>Live (not destroyed, not prefab asset) GameObjects, active or not.</summary>
+		public static IEnumerable<GameObject> AllGameObjects { get { return _all.Where(g => !g._destroyed).ToArray(); } }
+
+		internal static void Register(GameObject go) { if (!go._isAsset) _all.Add(go); }
+		internal static void RegisterBehaviour(MonoBehaviour mb) { _behaviours.Add(mb); }
+		internal static void MarkAsset(GameObject go)
+		{
+			go._isAsset = true; _all.Remove(go);
+			foreach (var t in go.transform._children) MarkAsset(t.gameObject);
+		}
+
+		/// <summary>Runs one frame of dt seconds: Starts, FixedUpdates (0.02 s steps), Updates, coroutines, LateUpdates, end of frame, then destroys.</summary>
+		public static void RunFrame(float dt)
+		{
+			Input.NewFrame();
+			Time.frameCount++;
+			Time._unscaledDeltaTime = dt; Time._realtime += dt; Time._unscaledTime += dt;
+			Time._deltaTime = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
+			Time._smoothDeltaTime = Time.frameCount == 1 ? Time._deltaTime : Time._smoothDeltaTime * 0.8f + Time._deltaTime * 0.2f;
+			Time._time += Time._deltaTime;
+			RunStarts();
+			_fixedAccum += Time._deltaTime;
+			while (Time.fixedDeltaTime > 0 && _fixedAccum >= Time.fixedDeltaTime - 1e-6f)
+			{
+				_fixedAccum -= Time.fixedDeltaTime;
+				Time._fixedTime += Time.fixedDeltaTime;
+				Time._inFixed = true;
+				try { ForEachStarted("FixedUpdate"); RunCoroutines(2); }
+				finally { Time._inFixed = false; }
+			}
+			RunStarts();
+			ForEachStarted("Update");
+			RunInvokes();
+			RunCoroutines(0);
+			RunStarts();
+			ForEachStarted("LateUpdate");
+			RunCoroutines(1);
+			RunDestroys();
+		}
+
+		static void RunStarts()
+		{
+			for (int pass = 0; pass < 10; pass++)
+			{
+				var todo = _behaviours.Where(b => !b._started && b._awoken && !b._destroyed && b._enabled && !b._go._isAsset && b._go.activeInHierarchy).ToArray();
+				if (todo.Length == 0) return;
+				foreach (var b in todo) if (!b._started && !b._destroyed && b._enabled && b._go.activeInHierarchy) { b._started = true; Call(b, "Start"); }
+			}
+		}
+		static void ForEachStarted(string message)
+		{
+			_behaviours.RemoveAll(b => b._destroyed);
+			foreach (var b in _behaviours.ToArray())
+				if (b._started && !b._destroyed && b._enabled && !b._go._isAsset && b._go.activeInHierarchy) Call(b, message);
+		}
+
+		// --- messages, found by name on the script's type (private ones too) ---
+		static readonly Dictionary<(Type, string, int), MethodInfo> _methods = new Dictionary<(Type, string, int), MethodInfo>();
+		internal static MethodInfo FindMethod(Type type, string name, int args)
+		{
+			var key = (type, name, args);
+			lock (_methods)
+			{
+				if (_methods.TryGetValue(key, out var m)) return m;
+				for (var t = type; t != null && m == null && t != typeof(MonoBehaviour) && t != typeof(ScriptableObject); t = t.BaseType)
+					m = t.GetMethods(BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly)
+						.FirstOrDefault(x => x.Name == name && x.GetParameters().Length == args && !x.IsGenericMethodDefinition);
+				return _methods[key] = m;
+			}
+		}
+		/// <summary>Calls a message on a script by name; an exception inside is logged and the loop goes on. A message returning IEnumerator (Start) runs as a coroutine.</summary>
+		internal static void Call(Object target, string message)
+		{
+			var m = FindMethod(target.GetType(), message, 0);
+			if (m == null) return;
+			try
+			{
+				var r = m.Invoke(m.IsStatic ? null : target, null);
+				if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, message);
+			}
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
+		}
+		internal static bool CallWithArg(MonoBehaviour target, string message, object arg)
+		{
+			var m = arg != null ? FindMethod(target.GetType(), message, 1) : null;
+			object[] args = m != null ? new[] { arg } : null;
+			if (m == null) { m = FindMethod(target.GetType(), message, 0); }
+			if (m == null && arg == null) { m = FindMethod(target.GetType(), message, 1); if (m != null) args = new object[] { null }; }
+			if (m == null) return false;
+			try
+			{
+				var r = m.Invoke(m.IsStatic ? null : target, args);
+				if (r is IEnumerator e) StartCoroutine(target, e, message);
+			}
+			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
+			catch (ArgumentException e) { Debug.LogException(e, target); }
+			return true;
+		}
+
+		// --- coroutines ---
+		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		{
+			if (routine == null) return null;
+			if (owner._go == null || !owner._go.activeInHierarchy)
+			{
+				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
+				return null;
+			}
+			var c = new Coroutine { _owner = owner, _routine = routine, _method = method };
+			_coroutines.Add(c);
+			Step(c);
+			return c;
+		}
+		static void Step(Coroutine c)
+		{
+			bool more;
+			try { more = c._routine.MoveNext(); }
+			catch (Exception e) { Debug.LogException(e, c._owner); more = false; }
+			if (!more) { c._done = true; _coroutines.Remove(c); return; }
+			var w = c._routine.Current;
+			c._frame = Time.frameCount;
+			if (w is WaitForSeconds ws) c._resumeAt = Time.time + ws._seconds;
+			else if (w is IEnumerator inner && !(w is CustomYieldInstruction)) w = StartCoroutine(c._owner, inner, null);
+			c._wait = w;
+		}
+		// phase 0: after Update, 1: end of frame, 2: after a fixed step.
+		static void RunCoroutines(int phase)
+		{
+			foreach (var c in _coroutines.ToArray())
+			{
+				if (c.Finished || c._owner._destroyed || c._owner._go == null || !c._owner._go.activeInHierarchy) { c._stopped |= !c._done; _coroutines.Remove(c); continue; }
+				var w = c._wait; bool ready;
+				if (w is WaitForEndOfFrame) ready = phase == 1;
+				else if (w is WaitForFixedUpdate) ready = phase == 2;
+				else if (phase != 0) ready = false;
+				else if (w is WaitForSeconds) ready = Time.time >= c._resumeAt;
+				else if (w is Coroutine cw) ready = cw.Finished;
+				else if (w is CustomYieldInstruction cy) ready = !cy.keepWaiting;
+				else if (w is AsyncOperation ao) ready = ao.isDone;
+				else ready = Time.frameCount > c._frame;
+				if (ready) Step(c);
+			}
+		}
+		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+		{
+			foreach (var c in _coroutines.ToArray()) if (c._owner == (object)owner && (match == null || match(c))) { c._stopped = true; _coroutines.Remove(c); }
+		}
+
+		// --- Invoke ---
+		internal static void AddInvoke(MonoBehaviour target, string method, float time, float rate)
+		{
+			if (FindMethod(target.GetType(), method, 0) == null) { Debug.LogError("Trying to Invoke method: " + target.GetType().Name + "." + method + " couldn't be called."); return; }
+			_invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time, rate = rate });
+		}
+		static void RunInvokes()
+		{
+			foreach (var i in _invokes.OrderBy(x => x.at).ToArray())
+			{
+				if (i.target._destroyed) { _invokes.Remove(i); continue; }
+				if (i.at > Time.time || !_invokes.Contains(i)) continue;
+				if (i.rate > 0) i.at += i.rate; else _invokes.Remove(i);
+				if (i.target._go.activeInHierarchy || i.rate <= 0) Call(i.target, i.method);
+			}
+		}
+
+		// --- destruction (deferred to the end of the frame, as Unity does) ---
+		internal static void ScheduleDestroy(Object obj, float t) { _pendingDestroy.Add(new KeyValuePair<Object, float>(obj, Time.time + Math.Max(0f, t))); }
+		static void RunDestroys()
+		{
+			for (int pass = 0; pass < 10 && _pendingDestroy.Count > 0; pass++)
+			{
+				var due = _pendingDestroy.Where(p => p.Value <= Time.time + 1e-6f).ToArray();
+				if (due.Length == 0) break;
+				foreach (var p in due) { _pendingDestroy.Remove(p); DestroyNow(p.Key); }
+			}
+		}
+		internal static void DestroyNow(Object obj)
+		{
+			if (ReferenceEquals(obj, null) || obj._destroyed) return;
+			if (obj is GameObject go)
+			{
+				if (go.activeInHierarchy && !go._isAsset) go.Activate(false, true);
+				DestroyTree(go);
+				var p = go.transform._parent; if (p != null) p._children.Remove(go.transform);
+				go.transform._parent = null;
+			}
+			else if (obj is Transform) Debug.LogError("Can't destroy Transform component of '" + obj.name + "'. If you want to destroy the game object, please call 'Destroy' on the game object instead.");
+			else if (obj is Component c)
+			{
+				if (c is MonoBehaviour mb)
+				{
+					if (mb._onEnableCalled) { mb._onEnableCalled = false; Call(mb, "OnDisable"); }
+					StopCoroutines(mb, null); _invokes.RemoveAll(i => i.target == mb);
+					if (mb._awoken) Call(mb, "OnDestroy");
+				}
+				c._destroyed = true;
+				c._go?._components.Remove(c);
+			}
+			else
+			{
+				if (obj is ScriptableObject so) { Call(so, "OnDisable"); Call(so, "OnDestroy"); _scriptables.Remove(so); }
+				obj._destroyed = true;
+			}
+		}
+		static void DestroyTree(GameObject go)
+		{
+			foreach (var ch in go.transform._children.ToArray()) DestroyTree(ch.gameObject);
+			foreach (var c in go._components.ToArray())
+				if (c is MonoBehaviour mb)
+				{
+					StopCoroutines(mb, null); _invokes.RemoveAll(i => i.target == mb);
+					if (mb._awoken && !go._isAsset) Call(mb, "OnDestroy");
+				}
+			foreach (var c in go._components) c._destroyed = true;
+			go._destroyed = true;
+			_all.Remove(go);
+		}
+
+		/// <summary>Application.LoadLevel's part: destroys every root object not kept by DontDestroyOnLoad.</summary>
+		internal static void UnloadScene()
+		{
+			foreach (var go in _all.Where(g => g.transform._parent == null && !g._dontDestroyOnLoad && !g._destroyed).ToArray()) DestroyNow(go);
+			_levelLoadTime = Time._time;
+		}
+	}
+}

@@ -1,0 +1,163 @@
+// Stand-in for Unity's engine: Debug, Input, Resources, TextAsset, PlayerPrefs, Application, Screen, LayerMask.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+
+namespace UnityEngine
+{
+	public static class Debug
+	{
+		/// <summary>Receives every log line, already tagged ("[log] ...", "[log] warning: ...", "[log] error: ..."). The host may replace it.</summary>
+		public static Action<string> LogHandler = line => Console.Out.WriteLine(line);
+		public static bool isDebugBuild { get { return true; } }
+		static void Write(string kind, object message) { LogHandler?.Invoke("[log] " + kind + (message == null ? "Null" : message.ToString())); }
+		public static void Log(object message) { Write("", message); }
+		public static void Log(object message, Object context) { Write("", message); }
+		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
+		public static void LogWarning(object message) { Write("warning: ", message); }
+		public static void LogWarning(object message, Object context) { Write("warning: ", message); }
+		public static void LogWarningFormat(string format, params object[] args) { Write("warning: ", string.Format(format, args)); }
+		public static void LogError(object message) { Write("error: ", message); }
+		public static void LogError(object message, Object context) { Write("error: ", message); }
+		public static void LogErrorFormat(string format, params object[] args) { Write("error: ", string.Format(format, args)); }
+		public static void LogException(Exception exception) { Write("error: ", Trim(exception)); }
+		public static void LogException(Exception exception, Object context) { Write("error: ", Trim(exception)); }
+		static string Trim(Exception e) { return string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_")).Select(l => l.TrimEnd('\r'))); }
+		public static void DrawLine(Vector3 start, Vector3 end) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		public static void DrawRay(Vector3 start, Vector3 dir) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
+		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+		public static void Break() { }
+	}
+
+	/// <summary>Input that the host sets (axes and buttons); everything else is quiet.</summary>
+	public static class Input
+	{
+		static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
+		static readonly HashSet<string> _held = new HashSet<string>(), _prev = new HashSet<string>(), _down = new HashSet<string>(), _up = new HashSet<string>();
+		public static void SetAxis(string name, float value) { _axes[name] = Mathf.Clamp(value, -1f, 1f); }
+		public static void SetButton(string name, bool down) { if (down) _held.Add(name); else _held.Remove(name); }
+		internal static void NewFrame()
+		{
+			_down.Clear(); _up.Clear();
+			foreach (var b in _held) if (!_prev.Contains(b)) _down.Add(b);
+			foreach (var b in _prev) if (!_held.Contains(b)) _up.Add(b);
+			_prev.Clear(); _prev.UnionWith(_held);
+		}
+		public static float GetAxis(string axisName) { return _axes.TryGetValue(axisName, out var v) ? v : 0f; }
+		public static float GetAxisRaw(string axisName) { var v = GetAxis(axisName); return v > 0 ? 1f : v < 0 ? -1f : 0f; }
+		public static bool GetButton(string buttonName) { return _prev.Contains(buttonName); }
+		public static bool GetButtonDown(string buttonName) { return _down.Contains(buttonName); }
+		public static bool GetButtonUp(string buttonName) { return _up.Contains(buttonName); }
+	}
+
+	public class TextAsset : Object
+	{
+		readonly string _text; readonly byte[] _bytes;
+		public TextAsset() : this("") { }
+		public TextAsset(string text) { _text = text ?? ""; _bytes = System.Text.Encoding.UTF8.GetBytes(_text); }
+		internal TextAsset(string name, byte[] bytes) { this.name = name; _bytes = bytes; _text = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
+		public string text { get { return _text; } }
+		public byte[] bytes { get { return _bytes; } }
+		public override string ToString() { return _text; }
+	}
+
+	public static class Resources
+	{
+		static readonly Dictionary<string, Object> _assets = new Dictionary<string, Object>();
+		/// <summary>Host API: registers a prefab (or any asset) under a Resources path. A GameObject becomes a prefab asset: it leaves the scene
+		/// and runs no messages (build it inactive, register it, then SetActive(true) so that its copies are active).</summary>
+		public static void RegisterPrefab(string path, Object prefab)
+		{
+			if (prefab is GameObject go) EngineLoop.MarkAsset(go);
+			_assets[path] = prefab;
+		}
+		public static Object Load(string path) { return Load(path, typeof(Object)); }
+		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
+		public static Object Load(string path, Type systemTypeInstance)
+		{
+			if (_assets.TryGetValue(path, out var a) && a && systemTypeInstance.IsInstanceOfType(a)) return a;
+			if (!systemTypeInstance.IsAssignableFrom(typeof(TextAsset))) return null;
+			foreach (var ext in new[] { ".json", ".txt", ".bytes" })
+			{
+				var file = Path.Combine(AppContext.BaseDirectory, "Resources", path + ext);
+				if (!File.Exists(file)) continue;
+				var ta = new TextAsset(Path.GetFileName(path), File.ReadAllBytes(file));
+				_assets[path] = ta;
+				return ta;
+			}
+			return null;
+		}
+		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
+	}
+
+	public static class PlayerPrefs
+	{
+		static readonly Dictionary<string, object> _prefs = new Dictionary<string, object>();
+		public static void SetInt(string key, int value) { _prefs[key] = value; }
+		public static void SetFloat(string key, float value) { _prefs[key] = value; }
+		public static void SetString(string key, string value) { _prefs[key] = value; }
+		public static int GetInt(string key) { return GetInt(key, 0); }
+		public static int GetInt(string key, int defaultValue) { return _prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
+		public static float GetFloat(string key) { return GetFloat(key, 0f); }
+		public static float GetFloat(string key, float defaultValue) { return _prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
+		public static string GetString(string key) { return GetString(key, ""); }
+		public static string GetString(string key, string defaultValue) { return _prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
+		public static bool HasKey(string key) { return _prefs.ContainsKey(key); }
+		public static void DeleteKey(string key) { _prefs.Remove(key); }
+		public static void DeleteAll() { _prefs.Clear(); }
+		public static void Save() { }
+	}
+
+	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
+
+	public static class Application
+	{
+		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
+		public static bool isEditor { get { return false; } }
+		public static bool isPlaying { get { return true; } }
+		public static bool isMobilePlatform { get { return false; } }
+		public static int targetFrameRate { get; set; } = -1;
+		public static bool runInBackground { get; set; }
+		public static string persistentDataPath { get { return Path.Combine(Path.GetTempPath(), "unity-standin"); } }
+		public static string dataPath { get { return AppContext.BaseDirectory; } }
+		public static int loadedLevel { get; private set; }
+		public static string loadedLevelName { get; private set; } = "";
+		/// <summary>Host-visible record of the last OpenURL / ExternalEval calls (nothing is opened or run).</summary>
+		public static string lastOpenedURL, lastExternalEval;
+		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
+		public static void ExternalEval(string script) { lastExternalEval = script; }
+		public static void LoadLevel(int index) { EngineLoop.UnloadScene(); loadedLevel = index; loadedLevelName = ""; }
+		public static void LoadLevel(string name) { EngineLoop.UnloadScene(); loadedLevelName = name; }
+		public static void Quit() { }
+	}
+
+	public static class Screen
+	{
+		public static int width { get; set; } = 1280;
+		public static int height { get; set; } = 720;
+		public static float dpi { get { return 96f; } }
+	}
+
+	public struct LayerMask
+	{
+		static readonly List<string> _names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
+		int _mask;
+		public int value { get { return _mask; } set { _mask = value; } }
+		public static implicit operator int(LayerMask m) { return m._mask; }
+		public static implicit operator LayerMask(int i) { return new LayerMask { _mask = i }; }
+		/// <summary>Built-in layers are fixed; any other name gets the next free user layer (8..31) the first time it is asked for.</summary>
+		public static int NameToLayer(string layerName)
+		{
+			if (string.IsNullOrEmpty(layerName)) return -1;
+			int i = _names.IndexOf(layerName); if (i >= 0) return i;
+			if (_names.Count >= 32) return -1;
+			_names.Add(layerName); return _names.Count - 1;
+		}
+		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] : ""; }
+		public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
+	}
+}
