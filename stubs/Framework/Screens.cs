@@ -117,9 +117,6 @@ public class ScreenFacade : MonoBehaviour
 	private bool _screensInitialised;
 	private ScreenBase _showingNow;
 
-	/// <summary>Every live registered screen, in registration order.</summary>
-	public IList<ScreenBase> _pScreens { get { Prune(); return _screens.AsReadOnly(); } }
-
 	/// <summary>The screens being shown now, in registration order.</summary>
 	public List<ScreenBase> _pShowingScreens
 	{
@@ -180,7 +177,7 @@ public class ScreenFacade : MonoBehaviour
 	}
 
 	/// <summary>Runs OnInitialise on every registered screen that has not had it (the flow calls this once start-up is done).</summary>
-	public void InitialiseScreens()
+	internal void InitialiseScreens()
 	{
 		RegisterPending();
 		_screensInitialised = true;
@@ -193,7 +190,7 @@ public class ScreenFacade : MonoBehaviour
 	}
 
 	/// <summary>The screen of this type name (or, failing that, GameObject name), or null.</summary>
-	public ScreenBase FindScreen(string screenName)
+	internal ScreenBase FindScreen(string screenName)
 	{
 		Prune();
 		ScreenBase screen = _screens.Find(s => s.GetType().Name == screenName);

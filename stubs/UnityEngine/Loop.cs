@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: MonoBehaviour, the player loop (EngineLoop), coroutines, Invoke and Time.
+// Stand-in for Unity's engine: MonoBehaviour, the player loop (EngineLoop), coroutines and Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -10,7 +10,6 @@ namespace UnityEngine
 	public class MonoBehaviour : Behaviour
 	{
 		internal bool _awoken, _started, _onEnableCalled;
-		public bool useGUILayout { get; set; } = true;
 
 		internal void OnBecameActive()
 		{
@@ -30,46 +29,14 @@ namespace UnityEngine
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine, null); }
-		public Coroutine StartCoroutine(string methodName) { return StartCoroutine(methodName, null); }
-		public Coroutine StartCoroutine(string methodName, object value)
-		{
-			var m = EngineLoop.FindMethod(GetType(), methodName, value == null ? 0 : 1);
-			if (m == null) { Debug.LogError("Coroutine '" + methodName + "' couldn't be started!"); return null; }
-			return EngineLoop.StartCoroutine(this, (IEnumerator)m.Invoke(this, value == null ? null : new[] { value }), methodName);
-		}
 		public void StopCoroutine(Coroutine routine) { if (routine != null) routine._stopped = true; }
-		public void StopCoroutine(IEnumerator routine) { EngineLoop.StopCoroutines(this, c => c._routine == routine); }
-		public void StopCoroutine(string methodName) { EngineLoop.StopCoroutines(this, c => c._method == methodName); }
 		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
-
-		public void Invoke(string methodName, float time) { EngineLoop.AddInvoke(this, methodName, time, -1f); }
-		public void InvokeRepeating(string methodName, float time, float repeatRate) { EngineLoop.AddInvoke(this, methodName, time, repeatRate); }
-		public void CancelInvoke() { EngineLoop._invokes.RemoveAll(i => i.target == this); }
-		public void CancelInvoke(string methodName) { EngineLoop._invokes.RemoveAll(i => i.target == this && i.method == methodName); }
-		public bool IsInvoking() { return EngineLoop._invokes.Any(i => i.target == this); }
-		public bool IsInvoking(string methodName) { return EngineLoop._invokes.Any(i => i.target == this && i.method == methodName); }
-		public static void print(object message) { Debug.Log(message); }
 	}
 
 	public class YieldInstruction { }
 	public sealed class WaitForEndOfFrame : YieldInstruction { }
 	public sealed class WaitForFixedUpdate : YieldInstruction { }
 	public sealed class WaitForSeconds : YieldInstruction { internal float _seconds; public WaitForSeconds(float seconds) { _seconds = seconds; } }
-	public class WaitForSecondsRealtime : CustomYieldInstruction
-	{
-		float _until; public WaitForSecondsRealtime(float time) { _until = Time.realtimeSinceStartup + time; }
-		public override bool keepWaiting { get { return Time.realtimeSinceStartup < _until; } }
-	}
-	public abstract class CustomYieldInstruction : IEnumerator
-	{
-		public abstract bool keepWaiting { get; }
-		public object Current { get { return null; } }
-		public bool MoveNext() { return keepWaiting; }
-		public virtual void Reset() { }
-	}
-	public sealed class WaitUntil : CustomYieldInstruction { readonly Func<bool> _p; public WaitUntil(Func<bool> p) { _p = p; } public override bool keepWaiting { get { return !_p(); } } }
-	public sealed class WaitWhile : CustomYieldInstruction { readonly Func<bool> _p; public WaitWhile(Func<bool> p) { _p = p; } public override bool keepWaiting { get { return _p(); } } }
-	public class AsyncOperation : YieldInstruction { public bool isDone { get; internal set; } = true; public float progress { get { return isDone ? 1f : 0f; } } public bool allowSceneActivation { get; set; } = true; public int priority { get; set; } }
 
 	public sealed class Coroutine : YieldInstruction
 	{
@@ -81,21 +48,15 @@ namespace UnityEngine
 	public static class Time
 	{
 		internal static bool _inFixed;
-		internal static float _deltaTime, _time, _fixedTime, _unscaledDeltaTime, _realtime, _unscaledTime, _smoothDeltaTime;
+		internal static float _deltaTime, _time, _fixedTime, _unscaledDeltaTime, _realtime;
 		public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
 		public static float time { get { return _inFixed ? _fixedTime : _time; } }
-		public static float fixedTime { get { return _fixedTime; } }
 		public static float fixedDeltaTime { get; set; } = 0.02f;
-		public static float maximumDeltaTime { get; set; } = 1f / 3f;
 		public static float timeScale { get; set; } = 1f;
 		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
-		public static float unscaledTime { get { return _unscaledTime; } }
-		public static float smoothDeltaTime { get { return _smoothDeltaTime; } }
 		/// <summary>Unscaled time since the start; advanced by the frames the host runs (so runs are repeatable).</summary>
 		public static float realtimeSinceStartup { get { return _realtime; } }
-		public static float timeSinceLevelLoad { get { return _time - EngineLoop._levelLoadTime; } }
 		public static int frameCount { get; internal set; }
-		public static int captureFramerate { get; set; }
 	}
 
 	/// <summary>The stand-in's driver, not Unity API: the host runs frames through it (Unity's player loop).</summary>
@@ -106,10 +67,7 @@ namespace UnityEngine
 		internal static readonly List<ScriptableObject> _scriptables = new List<ScriptableObject>();
 		static readonly List<Coroutine> _coroutines = new List<Coroutine>();
 		static readonly List<KeyValuePair<Object, float>> _pendingDestroy = new List<KeyValuePair<Object, float>>();
-		internal class InvokeEntry { public MonoBehaviour target; public string method; public float at, rate; }
-		internal static readonly List<InvokeEntry> _invokes = new List<InvokeEntry>();
 		static float _fixedAccum;
-		internal static float _levelLoadTime;
 
 		/// <summary>Live (not destroyed, not prefab asset) GameObjects, active or not.</summary>
 		public static IEnumerable<GameObject> AllGameObjects { get { return _all.Where(g => !g._destroyed).ToArray(); } }
@@ -127,9 +85,8 @@ namespace UnityEngine
 		{
 			Input.NewFrame();
 			Time.frameCount++;
-			Time._unscaledDeltaTime = dt; Time._realtime += dt; Time._unscaledTime += dt;
-			Time._deltaTime = Math.Min(dt, Time.maximumDeltaTime) * Time.timeScale;
-			Time._smoothDeltaTime = Time.frameCount == 1 ? Time._deltaTime : Time._smoothDeltaTime * 0.8f + Time._deltaTime * 0.2f;
+			Time._unscaledDeltaTime = dt; Time._realtime += dt;
+			Time._deltaTime = Math.Min(dt, 1f / 3f) * Time.timeScale;
 			Time._time += Time._deltaTime;
 			RunStarts();
 			_fixedAccum += Time._deltaTime;
@@ -143,7 +100,6 @@ namespace UnityEngine
 			}
 			RunStarts();
 			ForEachStarted("Update");
-			RunInvokes();
 			RunCoroutines(0);
 			RunStarts();
 			ForEachStarted("LateUpdate");
@@ -193,22 +149,6 @@ namespace UnityEngine
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
 		}
-		internal static bool CallWithArg(MonoBehaviour target, string message, object arg)
-		{
-			var m = arg != null ? FindMethod(target.GetType(), message, 1) : null;
-			object[] args = m != null ? new[] { arg } : null;
-			if (m == null) { m = FindMethod(target.GetType(), message, 0); }
-			if (m == null && arg == null) { m = FindMethod(target.GetType(), message, 1); if (m != null) args = new object[] { null }; }
-			if (m == null) return false;
-			try
-			{
-				var r = m.Invoke(m.IsStatic ? null : target, args);
-				if (r is IEnumerator e) StartCoroutine(target, e, message);
-			}
-			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
-			catch (ArgumentException e) { Debug.LogException(e, target); }
-			return true;
-		}
 
 		// --- coroutines ---
 		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
@@ -233,7 +173,7 @@ namespace UnityEngine
 			var w = c._routine.Current;
 			c._frame = Time.frameCount;
 			if (w is WaitForSeconds ws) c._resumeAt = Time.time + ws._seconds;
-			else if (w is IEnumerator inner && !(w is CustomYieldInstruction)) w = StartCoroutine(c._owner, inner, null);
+			else if (w is IEnumerator inner) w = StartCoroutine(c._owner, inner, null);
 			c._wait = w;
 		}
 		// phase 0: after Update, 1: end of frame, 2: after a fixed step.
@@ -248,8 +188,6 @@ namespace UnityEngine
 				else if (phase != 0) ready = false;
 				else if (w is WaitForSeconds) ready = Time.time >= c._resumeAt;
 				else if (w is Coroutine cw) ready = cw.Finished;
-				else if (w is CustomYieldInstruction cy) ready = !cy.keepWaiting;
-				else if (w is AsyncOperation ao) ready = ao.isDone;
 				else ready = Time.frameCount > c._frame;
 				if (ready) Step(c);
 			}
@@ -257,23 +195,6 @@ namespace UnityEngine
 		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
 		{
 			foreach (var c in _coroutines.ToArray()) if (c._owner == (object)owner && (match == null || match(c))) { c._stopped = true; _coroutines.Remove(c); }
-		}
-
-		// --- Invoke ---
-		internal static void AddInvoke(MonoBehaviour target, string method, float time, float rate)
-		{
-			if (FindMethod(target.GetType(), method, 0) == null) { Debug.LogError("Trying to Invoke method: " + target.GetType().Name + "." + method + " couldn't be called."); return; }
-			_invokes.Add(new InvokeEntry { target = target, method = method, at = Time.time + time, rate = rate });
-		}
-		static void RunInvokes()
-		{
-			foreach (var i in _invokes.OrderBy(x => x.at).ToArray())
-			{
-				if (i.target._destroyed) { _invokes.Remove(i); continue; }
-				if (i.at > Time.time || !_invokes.Contains(i)) continue;
-				if (i.rate > 0) i.at += i.rate; else _invokes.Remove(i);
-				if (i.target._go.activeInHierarchy || i.rate <= 0) Call(i.target, i.method);
-			}
 		}
 
 		// --- destruction (deferred to the end of the frame, as Unity does) ---
@@ -303,7 +224,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb)
 				{
 					if (mb._onEnableCalled) { mb._onEnableCalled = false; Call(mb, "OnDisable"); }
-					StopCoroutines(mb, null); _invokes.RemoveAll(i => i.target == mb);
+					StopCoroutines(mb, null);
 					if (mb._awoken) Call(mb, "OnDestroy");
 				}
 				c._destroyed = true;
@@ -321,19 +242,12 @@ namespace UnityEngine
 			foreach (var c in go._components.ToArray())
 				if (c is MonoBehaviour mb)
 				{
-					StopCoroutines(mb, null); _invokes.RemoveAll(i => i.target == mb);
+					StopCoroutines(mb, null);
 					if (mb._awoken && !go._isAsset) Call(mb, "OnDestroy");
 				}
 			foreach (var c in go._components) c._destroyed = true;
 			go._destroyed = true;
 			_all.Remove(go);
-		}
-
-		/// <summary>Application.LoadLevel's part: destroys every root object not kept by DontDestroyOnLoad.</summary>
-		internal static void UnloadScene()
-		{
-			foreach (var go in _all.Where(g => g.transform._parent == null && !g._dontDestroyOnLoad && !g._destroyed).ToArray()) DestroyNow(go);
-			_levelLoadTime = Time._time;
 		}
 	}
 }

@@ -30,21 +30,10 @@ namespace UnityEngine
 		public float volume { get; set; } = 1f;
 		public float pitch { get; set; } = 1f;
 		public bool loop { get; set; }
-		public bool mute { get; set; }
-		public bool playOnAwake { get; set; } = true;
 		public bool bypassEffects { get; set; }
-		public bool ignoreListenerPause { get; set; }
-		public float spatialBlend { get; set; }
-		public float minDistance { get; set; } = 1f;
-		public float maxDistance { get; set; } = 500f;
-		public int priority { get; set; } = 128;
 		public bool isPlaying { get { return clip != null && _clock.Running(clip.length / Math.Max(0.01f, Math.Abs(pitch)), loop); } }
-		public float time { get { return clip == null ? 0f : loop && clip.length > 0 ? _clock.Elapsed % clip.length : Math.Min(_clock.Elapsed, clip.length); } }
 		public void Play() { if (clip != null && isActiveAndEnabled) _clock.Start(); }
 		public void Stop() { _clock.Stop(); }
-		public void Pause() { _clock.Stop(); }
-		public void PlayOneShot(AudioClip c) { }
-		public void PlayOneShot(AudioClip c, float volumeScale) { }
 	}
 
 	public sealed class MovieTexture : Texture
@@ -60,32 +49,22 @@ namespace UnityEngine
 		public bool isPlaying { get { return _clock.Running(duration, loop); } }
 		public void Play() { if (!isPlaying) _clock.Start(); }
 		public void Stop() { _clock.Stop(); }
-		public void Pause() { _clock.Stop(); }
 	}
 
+	/// <summary>Plays (as a looping system) until stopped; Emit counts the particles asked for.</summary>
 	public class ParticleSystem : Component
 	{
-		PlayClock _clock;
-		public bool loop { get; set; } = true;
-		public float duration { get; set; } = 5f;
-		public bool playOnAwake { get; set; } = true;
+		bool _playing;
 		public bool enableEmission { get; set; } = true;
-		public float emissionRate { get; set; } = 10f;
 		public Color startColor { get; set; } = Color.white;
-		/// <summary>Particles emitted by Emit calls (nothing ages or dies; Clear empties it).</summary>
 		public int particleCount { get; private set; }
-		public bool isPlaying { get { return _clock.Running(duration, loop); } }
-		public bool isStopped { get { return !isPlaying; } }
-		public void Play() { if (!isPlaying) _clock.Start(); }
-		public void Play(bool withChildren) { Play(); if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.Play(); }
-		public void Stop() { _clock.Stop(); }
-		public void Stop(bool withChildren) { Stop(); if (withChildren) foreach (var p in GetComponentsInChildren<ParticleSystem>()) p.Stop(); }
-		public void Clear() { particleCount = 0; }
+		public bool isPlaying { get { return _playing; } }
+		public void Play() { _playing = true; }
+		public void Stop() { _playing = false; }
 		public void Emit(int count) { particleCount += Math.Max(0, count); }
 	}
 
 	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
-	public enum PlayMode { StopSameLayer = 0, StopAll = 4 }
 
 	public sealed class AnimationClip : Object
 	{
@@ -99,36 +78,20 @@ namespace UnityEngine
 		PlayClock _clock; AnimationClip _playing;
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public bool playAutomatically { get; set; } = true;
 		public void AddClip(AnimationClip c, string newName) { _clips[newName] = c; }
-		public int GetClipCount() { return _clips.Count; }
 		bool Loops(AnimationClip c) { var w = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode; return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever; }
 		public bool isPlaying { get { return _playing != null && _clock.Running(_playing.length, Loops(_playing)); } }
-		public bool IsPlaying(string name) { return isPlaying && _clips.TryGetValue(name, out var c) && c == _playing; }
 		public bool Play() { return Start(clip); }
-		public bool Play(PlayMode mode) { return Start(clip); }
 		public bool Play(string animation) { return Start(_clips.TryGetValue(animation, out var c) ? c : null); }
-		public bool Play(string animation, PlayMode mode) { return Play(animation); }
-		public void CrossFade(string animation) { Play(animation); }
-		public void CrossFade(string animation, float fadeLength) { Play(animation); }
 		bool Start(AnimationClip c) { if (c == null || !isActiveAndEnabled) return false; _playing = c; _clock.Start(); return true; }
 		public void Stop() { _playing = null; _clock.Stop(); }
-		public void Stop(string name) { if (IsPlaying(name)) Stop(); }
 		public void Rewind() { if (_playing != null) _clock.Start(); }
-		public void Rewind(string name) { if (IsPlaying(name)) _clock.Start(); }
 	}
 
 	public class Animator : Behaviour
 	{
 		readonly Dictionary<string, object> _params = new Dictionary<string, object>();
-		public float speed { get; set; } = 1f;
 		public void SetBool(string name, bool value) { _params[name] = value; }
 		public bool GetBool(string name) { return _params.TryGetValue(name, out var v) && v is bool b && b; }
-		public void SetFloat(string name, float value) { _params[name] = value; }
-		public float GetFloat(string name) { return _params.TryGetValue(name, out var v) && v is float f ? f : 0f; }
-		public void SetInteger(string name, int value) { _params[name] = value; }
-		public int GetInteger(string name) { return _params.TryGetValue(name, out var v) && v is int i ? i : 0; }
-		public void SetTrigger(string name) { _params[name] = true; }
-		public void ResetTrigger(string name) { _params.Remove(name); }
 	}
 }

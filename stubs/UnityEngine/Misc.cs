@@ -10,58 +10,46 @@ namespace UnityEngine
 	{
 		/// <summary>Receives every log line, already tagged ("[log] ...", "[log] warning: ...", "[log] error: ..."). The host may replace it.</summary>
 		public static Action<string> LogHandler = line => Console.Out.WriteLine(line);
-		public static bool isDebugBuild { get { return true; } }
 		static void Write(string kind, object message) { LogHandler?.Invoke("[log] " + kind + (message == null ? "Null" : message.ToString())); }
 		public static void Log(object message) { Write("", message); }
 		public static void Log(object message, Object context) { Write("", message); }
-		public static void LogFormat(string format, params object[] args) { Write("", string.Format(format, args)); }
 		public static void LogWarning(object message) { Write("warning: ", message); }
 		public static void LogWarning(object message, Object context) { Write("warning: ", message); }
-		public static void LogWarningFormat(string format, params object[] args) { Write("warning: ", string.Format(format, args)); }
 		public static void LogError(object message) { Write("error: ", message); }
 		public static void LogError(object message, Object context) { Write("error: ", message); }
-		public static void LogErrorFormat(string format, params object[] args) { Write("error: ", string.Format(format, args)); }
 		public static void LogException(Exception exception) { Write("error: ", Trim(exception)); }
 		public static void LogException(Exception exception, Object context) { Write("error: ", Trim(exception)); }
 		static string Trim(Exception e) { return string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_")).Select(l => l.TrimEnd('\r'))); }
 		public static void DrawLine(Vector3 start, Vector3 end) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
-		public static void DrawRay(Vector3 start, Vector3 dir) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-		public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
-		public static void Break() { }
 	}
 
 	/// <summary>Input that the host sets (axes and buttons); everything else is quiet.</summary>
 	public static class Input
 	{
 		static readonly Dictionary<string, float> _axes = new Dictionary<string, float>();
-		static readonly HashSet<string> _held = new HashSet<string>(), _prev = new HashSet<string>(), _down = new HashSet<string>(), _up = new HashSet<string>();
+		static readonly HashSet<string> _held = new HashSet<string>(), _prev = new HashSet<string>(), _down = new HashSet<string>();
 		public static void SetAxis(string name, float value) { _axes[name] = Mathf.Clamp(value, -1f, 1f); }
 		public static void SetButton(string name, bool down) { if (down) _held.Add(name); else _held.Remove(name); }
 		internal static void NewFrame()
 		{
-			_down.Clear(); _up.Clear();
+			_down.Clear();
 			foreach (var b in _held) if (!_prev.Contains(b)) _down.Add(b);
-			foreach (var b in _prev) if (!_held.Contains(b)) _up.Add(b);
 			_prev.Clear(); _prev.UnionWith(_held);
 		}
 		public static float GetAxis(string axisName) { return _axes.TryGetValue(axisName, out var v) ? v : 0f; }
-		public static float GetAxisRaw(string axisName) { var v = GetAxis(axisName); return v > 0 ? 1f : v < 0 ? -1f : 0f; }
 		public static bool GetButton(string buttonName) { return _prev.Contains(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return _down.Contains(buttonName); }
-		public static bool GetButtonUp(string buttonName) { return _up.Contains(buttonName); }
 	}
 
 	public class TextAsset : Object
 	{
-		readonly string _text; readonly byte[] _bytes;
+		readonly string _text;
 		public TextAsset() : this("") { }
-		public TextAsset(string text) { _text = text ?? ""; _bytes = System.Text.Encoding.UTF8.GetBytes(_text); }
-		internal TextAsset(string name, byte[] bytes) { this.name = name; _bytes = bytes; _text = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
+		public TextAsset(string text) { _text = text ?? ""; }
+		internal TextAsset(string name, byte[] bytes) { this.name = name; _text = System.Text.Encoding.UTF8.GetString(bytes).TrimStart('\uFEFF'); }
 		public string text { get { return _text; } }
-		public byte[] bytes { get { return _bytes; } }
 		public override string ToString() { return _text; }
 	}
 
@@ -91,7 +79,6 @@ namespace UnityEngine
 			}
 			return null;
 		}
-		public static AsyncOperation UnloadUnusedAssets() { return new AsyncOperation(); }
 	}
 
 	public static class PlayerPrefs
@@ -106,40 +93,23 @@ namespace UnityEngine
 		public static float GetFloat(string key, float defaultValue) { return _prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return _prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-		public static bool HasKey(string key) { return _prefs.ContainsKey(key); }
-		public static void DeleteKey(string key) { _prefs.Remove(key); }
-		public static void DeleteAll() { _prefs.Clear(); }
 		public static void Save() { }
 	}
 
-	public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, OSXWebPlayer = 3, OSXDashboardPlayer = 4, WindowsWebPlayer = 5, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16, WebGLPlayer = 17 }
-
 	public static class Application
 	{
-		public static RuntimePlatform platform { get { return RuntimePlatform.LinuxPlayer; } }
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		public static bool isMobilePlatform { get { return false; } }
-		public static int targetFrameRate { get; set; } = -1;
-		public static bool runInBackground { get; set; }
-		public static string persistentDataPath { get { return Path.Combine(Path.GetTempPath(), "unity-standin"); } }
-		public static string dataPath { get { return AppContext.BaseDirectory; } }
-		public static int loadedLevel { get; private set; }
-		public static string loadedLevelName { get; private set; } = "";
 		/// <summary>Host-visible record of the last OpenURL / ExternalEval calls (nothing is opened or run).</summary>
 		public static string lastOpenedURL, lastExternalEval;
 		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
 		public static void ExternalEval(string script) { lastExternalEval = script; }
-		public static void LoadLevel(int index) { EngineLoop.UnloadScene(); loadedLevel = index; loadedLevelName = ""; }
-		public static void LoadLevel(string name) { EngineLoop.UnloadScene(); loadedLevelName = name; }
-		public static void Quit() { }
 	}
 
 	public static class Screen
 	{
 		public static int width { get; set; } = 1280;
 		public static int height { get; set; } = 720;
-		public static float dpi { get { return 96f; } }
 	}
 
 	public struct LayerMask
@@ -157,7 +127,5 @@ namespace UnityEngine
 			if (_names.Count >= 32) return -1;
 			_names.Add(layerName); return _names.Count - 1;
 		}
-		public static string LayerToName(int layer) { return layer >= 0 && layer < _names.Count ? _names[layer] : ""; }
-		public static int GetMask(params string[] layerNames) { int m = 0; foreach (var n in layerNames) { int l = NameToLayer(n); if (l >= 0) m |= 1 << l; } return m; }
 	}
 }

@@ -7,8 +7,6 @@ using System.Reflection;
 
 namespace UnityEngine
 {
-	public enum HideFlags { None = 0, HideInHierarchy = 1, HideInInspector = 2, DontSaveInEditor = 4, NotEditable = 8, DontSaveInBuild = 16, DontUnloadUnusedAsset = 32, DontSave = 52, HideAndDontSave = 61 }
-
 	public class Object
 	{
 		static int _nextId;
@@ -16,8 +14,6 @@ namespace UnityEngine
 		internal bool _destroyed;
 		string _name = "";
 		public virtual string name { get { return _name; } set { _name = value; } }
-		public HideFlags hideFlags { get; set; }
-		public int GetInstanceID() { return _id; }
 
 		static bool IsNull(Object o) { return ReferenceEquals(o, null) || o._destroyed; }
 		public static bool operator ==(Object a, Object b) { bool an = IsNull(a), bn = IsNull(b); return an || bn ? an && bn : ReferenceEquals(a, b); }
@@ -30,7 +26,6 @@ namespace UnityEngine
 		public static void Destroy(Object obj) { Destroy(obj, 0f); }
 		public static void Destroy(Object obj, float t) { if (!IsNull(obj)) EngineLoop.ScheduleDestroy(obj, t); }
 		public static void DestroyImmediate(Object obj) { if (!IsNull(obj)) EngineLoop.DestroyNow(obj); }
-		public static void DestroyImmediate(Object obj, bool allowDestroyingAssets) { DestroyImmediate(obj); }
 		public static void DontDestroyOnLoad(Object target)
 		{
 			var go = target as GameObject ?? (target as Component)?.gameObject;
@@ -39,7 +34,6 @@ namespace UnityEngine
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
 		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
-		public static T[] FindObjectsOfType<T>() where T : Object { return FindObjectsOfType(typeof(T)).Cast<T>().ToArray(); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var r = new List<Object>();
@@ -55,12 +49,7 @@ namespace UnityEngine
 
 		public static Object Instantiate(Object original) { return Instantiate(original, null, false, null, null); }
 		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation) { return Instantiate(original, null, false, position, rotation); }
-		public static Object Instantiate(Object original, Vector3 position, Quaternion rotation, Transform parent) { return Instantiate(original, parent, false, position, rotation); }
-		public static Object Instantiate(Object original, Transform parent) { return Instantiate(original, parent, false, null, null); }
-		public static Object Instantiate(Object original, Transform parent, bool instantiateInWorldSpace) { return Instantiate(original, parent, instantiateInWorldSpace, null, null); }
 		public static T Instantiate<T>(T original) where T : Object { return (T)Instantiate(original, null, false, null, null); }
-		public static T Instantiate<T>(T original, Vector3 position, Quaternion rotation) where T : Object { return (T)Instantiate(original, null, false, position, rotation); }
-		public static T Instantiate<T>(T original, Transform parent) where T : Object { return (T)Instantiate(original, parent, false, null, null); }
 
 		static Object Instantiate(Object original, Transform parent, bool worldSpace, Vector3? pos, Quaternion? rot)
 		{
@@ -89,7 +78,7 @@ namespace UnityEngine
 		{
 			var go = new GameObject(src.name, false);
 			map[src] = go; map[src.transform] = go.transform;
-			go.layer = src.layer; go.tag = src.tag; go._activeSelf = src._activeSelf;
+			go.layer = src.layer; go._activeSelf = src._activeSelf;
 			var st = src.transform; var t = go.transform;
 			t._localPosition = st._localPosition; t._localRotation = st._localRotation; t._localScale = st._localScale;
 			foreach (var c in src._components)
@@ -116,6 +105,8 @@ namespace UnityEngine
 				return _fieldCache[type] = l.ToArray();
 			}
 		}
+		// A [Serializable] class of the game or a library (not the runtime's own types), which Unity copies by value.
+		static bool IsSerializableClass(Type t) { var ns = t.Namespace ?? ""; return !t.IsValueType && t.IsDefined(typeof(SerializableAttribute), false) && !typeof(Delegate).IsAssignableFrom(t) && ns != "System" && !ns.StartsWith("System."); }
 		static bool IsSerialized(FieldInfo f) { return !Attribute.IsDefined(f, typeof(NonSerializedAttribute)) && (f.IsPublic || f.IsDefined(typeof(SerializeField), true)); }
 
 		// Unity copies the serialized fields; non-serialized ones keep what the constructor made, unless it made nothing.
@@ -129,7 +120,7 @@ namespace UnityEngine
 				if (!f.FieldType.IsValueType && !(v is string) && !(v is Object) && f.GetValue(dst) != null)
 				{
 					var t = v.GetType();
-					bool serialized = IsSerialized(f) && (v is Array || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || (t.IsDefined(typeof(SerializableAttribute), false) && !(v is Delegate) && !(t.Namespace ?? "System").StartsWith("System")));
+					bool serialized = IsSerialized(f) && (v is Array || (t.IsGenericType && t.GetGenericTypeDefinition() == typeof(List<>)) || IsSerializableClass(t));
 					if (!serialized) continue;
 				}
 				f.SetValue(dst, CopyValue(v, map));
@@ -155,7 +146,7 @@ namespace UnityEngine
 				foreach (var e in (IList)v) nl.Add(CopyValue(e, map));
 				return nl;
 			}
-			if (!t.IsValueType && t.IsDefined(typeof(SerializableAttribute), false) && !(v is Delegate) && t.Namespace != "System" && !(t.Namespace ?? "").StartsWith("System."))
+			if (IsSerializableClass(t))
 			{
 				var c = MemberwiseCopy(v); map[v] = c;
 				foreach (var f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
@@ -190,14 +181,4 @@ namespace UnityEngine
 	[AttributeUsage(AttributeTargets.Field)] public sealed class SerializeField : Attribute { }
 	[AttributeUsage(AttributeTargets.Field)] public sealed class HideInInspector : Attribute { }
 	[AttributeUsage(AttributeTargets.Class)] public sealed class ExecuteInEditMode : Attribute { }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class DisallowMultipleComponent : Attribute { }
-	[AttributeUsage(AttributeTargets.Class, AllowMultiple = true)] public sealed class RequireComponent : Attribute { public Type m_Type0; public RequireComponent(Type t) { m_Type0 = t; } }
-	[AttributeUsage(AttributeTargets.Class)] public sealed class AddComponentMenu : Attribute { public AddComponentMenu(string menu) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class RangeAttribute : Attribute { public readonly float min, max; public RangeAttribute(float min, float max) { this.min = min; this.max = max; } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TooltipAttribute : Attribute { public readonly string tooltip; public TooltipAttribute(string t) { tooltip = t; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class HeaderAttribute : Attribute { public readonly string header; public HeaderAttribute(string h) { header = h; } }
-	[AttributeUsage(AttributeTargets.Field, AllowMultiple = true)] public sealed class SpaceAttribute : Attribute { public SpaceAttribute() { } public SpaceAttribute(float h) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class MultilineAttribute : Attribute { public MultilineAttribute() { } public MultilineAttribute(int lines) { } }
-	[AttributeUsage(AttributeTargets.Field)] public sealed class TextAreaAttribute : Attribute { public TextAreaAttribute() { } public TextAreaAttribute(int min, int max) { } }
-	[AttributeUsage(AttributeTargets.Method)] public sealed class ContextMenu : Attribute { public ContextMenu(string name) { } }
 }

@@ -4,28 +4,17 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-	public class Shader : Object
-	{
-		public static Shader Find(string name) { return new Shader { name = name }; }
-	}
-
 	public class Material : Object
 	{
 		Dictionary<string, object> _props = new Dictionary<string, object>();
-		public Material(Shader shader) { this.shader = shader; name = shader != null ? shader.name : ""; }
-		public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source._props) _props[kv.Key] = kv.Value; }
-		public Shader shader { get; set; }
+		/// <summary>Stand-in constructor for the host (Unity makes materials from a shader).</summary>
+		public Material() { }
+		public Material(Material source) { name = source.name; foreach (var kv in source._props) _props[kv.Key] = kv.Value; }
 		public int passCount { get { return 1; } }
 		public bool HasProperty(string propertyName) { return _props.ContainsKey(propertyName); }
 		T Get<T>(string n, T def) { return _props.TryGetValue(n, out var v) && v is T t ? t : def; }
-		public Color color { get { return GetColor("_Color"); } set { SetColor("_Color", value); } }
-		public Texture mainTexture { get { return GetTexture("_MainTex"); } set { SetTexture("_MainTex", value); } }
 		public Color GetColor(string n) { return Get(n, Color.clear); }
 		public void SetColor(string n, Color c) { _props[n] = c; }
-		public float GetFloat(string n) { return Get(n, 0f); }
-		public void SetFloat(string n, float v) { _props[n] = v; }
-		public int GetInt(string n) { return (int)GetFloat(n); }
-		public void SetInt(string n, int v) { _props[n] = (float)v; }
 		public Vector4 GetVector(string n) { return Get(n, Vector4.zero); }
 		public void SetVector(string n, Vector4 v) { _props[n] = v; }
 		public Texture GetTexture(string n) { return Get<Texture>(n, null); }
@@ -40,12 +29,10 @@ namespace UnityEngine
 		Material[] _shared = new Material[0];
 		bool _instanced;
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
-		public bool isVisible { get { return _enabled && gameObject.activeInHierarchy; } }
 		public Material sharedMaterial { get { return _shared.Length > 0 ? _shared[0] : null; } set { _shared = new[] { value }; _instanced = false; } }
 		public Material[] sharedMaterials { get { return (Material[])_shared.Clone(); } set { _shared = (Material[])value.Clone(); _instanced = false; } }
 		/// <summary>As in Unity, the first access copies the shared materials into this renderer's own instances.</summary>
 		public Material material { get { MakeInstances(); return sharedMaterial; } set { sharedMaterial = value; _instanced = true; } }
-		public Material[] materials { get { MakeInstances(); return sharedMaterials; } set { sharedMaterials = value; _instanced = true; } }
 		void MakeInstances()
 		{
 			if (_instanced) return; _instanced = true;
@@ -72,14 +59,12 @@ namespace UnityEngine
 		public Vector2[] uv { get { return (Vector2[])_uv.Clone(); } set { _uv = (Vector2[])(value ?? new Vector2[0]).Clone(); } }
 		public Color[] colors { get { return (Color[])_colors.Clone(); } set { _colors = (Color[])(value ?? new Color[0]).Clone(); } }
 		public int[] triangles { get { return (int[])_triangles.Clone(); } set { _triangles = (int[])(value ?? new int[0]).Clone(); RecalculateBounds(); } }
-		public int vertexCount { get { return _vertices.Length; } }
 		public Bounds bounds { get; set; }
 		public void RecalculateBounds()
 		{
 			if (_vertices.Length == 0) { bounds = new Bounds(); return; }
 			var b = new Bounds(_vertices[0], Vector3.zero); foreach (var v in _vertices) b.Encapsulate(v); bounds = b;
 		}
-		public void Clear() { _vertices = new Vector3[0]; _normals = new Vector3[0]; _tangents = new Vector4[0]; _uv = new Vector2[0]; _colors = new Color[0]; _triangles = new int[0]; bounds = new Bounds(); }
 		internal Mesh Copy(string newName) { return new Mesh { name = newName, _vertices = _vertices, _normals = _normals, _tangents = _tangents, _uv = _uv, _colors = _colors, _triangles = _triangles, bounds = bounds }; }
 		/// <summary>Joins the meshes into this one, each moved by its matrix (one sub-mesh either way).</summary>
 		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
@@ -120,9 +105,6 @@ namespace UnityEngine
 		}
 	}
 
-	public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
-	public enum TextureWrapMode { Repeat = 0, Clamp = 1 }
-	public enum TextureFormat { Alpha8 = 1, RGB24 = 3, RGBA32 = 4, ARGB32 = 5 }
 	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
 	public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
 
@@ -130,80 +112,52 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public TextureWrapMode wrapMode { get; set; }
 	}
 
 	public class Texture2D : Texture
 	{
 		Color[] _pixels;
-		public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
-		public Texture2D(int width, int height, TextureFormat format, bool mipmap) { base.width = width; base.height = height; this.format = format; _pixels = new Color[Math.Max(0, width * height)]; }
-		public TextureFormat format { get; private set; }
+		public Texture2D(int width, int height) { base.width = width; base.height = height; _pixels = new Color[Math.Max(0, width * height)]; }
 		public Color GetPixel(int x, int y) { if (_pixels.Length == 0) return Color.clear; x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return _pixels[y * width + x]; }
 		public Color GetPixelBilinear(float u, float v) { return GetPixel(Mathf.FloorToInt(u * width), Mathf.FloorToInt(v * height)); }
 		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
-		public Color[] GetPixels() { return (Color[])_pixels.Clone(); }
-		public void SetPixels(Color[] colors) { if (colors.Length == _pixels.Length) colors.CopyTo(_pixels, 0); }
-		public Color32[] GetPixels32() { return Array.ConvertAll(_pixels, c => (Color32)c); }
 		public void Apply() { }
-		public void Apply(bool updateMipmaps) { }
 	}
 
 	public class RenderTexture : Texture
 	{
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default) { }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format) : this(width, height, depth, format, RenderTextureReadWrite.Default) { }
-		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { base.width = width; base.height = height; this.depth = depth; this.format = format; }
-		public int depth { get; set; }
-		public RenderTextureFormat format { get; set; }
+		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { base.width = width; base.height = height; }
+		public void MarkRestoreExpected() { }
 		public bool IsCreated() { return _created; }
 		bool _created;
 		public bool Create() { _created = true; return true; }
 		public void Release() { _created = false; }
-		public void DiscardContents() { }
-		public void MarkRestoreExpected() { }
-		public static RenderTexture active { get; set; }
 	}
-
-	public enum CameraClearFlags { Skybox = 1, SolidColor = 2, Depth = 3, Nothing = 4 }
 
 	public class Camera : Behaviour
 	{
-		static readonly List<Camera> _cameras = new List<Camera>();
-		public Camera() { _cameras.Add(this); }
-		/// <summary>The first enabled, active camera tagged "MainCamera".</summary>
-		public static Camera main { get { _cameras.RemoveAll(c => c._destroyed); return _cameras.Find(c => c.isActiveAndEnabled && c.CompareTag("MainCamera")); } }
-		public static Camera current { get { return main; } }
-		public static Camera[] allCameras { get { _cameras.RemoveAll(c => c._destroyed); return _cameras.FindAll(c => c.isActiveAndEnabled).ToArray(); } }
 		public float fieldOfView { get; set; } = 60f;
-		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
 		public bool orthographic { get; set; }
 		public float orthographicSize { get; set; } = 5f;
-		public float depth { get; set; }
-		public int cullingMask { get; set; } = -1;
-		public Color backgroundColor { get; set; } = new Color(0.192f, 0.302f, 0.475f, 0f);
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
 		public RenderTexture targetTexture { get; set; }
 		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); } }
 		public float aspect { get { return pixelHeight == 0 ? 1f : (float)pixelWidth / pixelHeight; } }
-		public void Render() { }
 
 		// View space: camera looks along +z of its transform (Unity's view matrix flips z; the result is the same).
 		Vector3 ToViewport(Vector3 world)
 		{
 			var v = transform.InverseTransformDirection(world - transform.position);
-			float hh = orthographic ? orthographicSize : v.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), hw = hh * aspect;
+			float hh = orthographic ? orthographicSize : v.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), hw = hh * aspect;
 			if (hh == 0) return new Vector3(0.5f, 0.5f, v.z);
 			return new Vector3(0.5f + v.x / hw * 0.5f, 0.5f + v.y / hh * 0.5f, v.z);
 		}
 		Vector3 FromViewport(Vector3 p)
 		{
-			float hh = orthographic ? orthographicSize : p.z * Mathf.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), hw = hh * aspect;
+			float hh = orthographic ? orthographicSize : p.z * (float)Math.Tan(fieldOfView * 0.5f * Mathf.Deg2Rad), hw = hh * aspect;
 			var v = new Vector3((p.x - 0.5f) * 2f * hw, (p.y - 0.5f) * 2f * hh, p.z);
 			return transform.position + transform.TransformDirection(v);
 		}
@@ -211,51 +165,30 @@ namespace UnityEngine
 		public Vector3 ViewportToWorldPoint(Vector3 position) { return FromViewport(position); }
 		public Vector3 WorldToScreenPoint(Vector3 position) { var p = ToViewport(position); var r = pixelRect; return new Vector3(r.x + p.x * r.width, r.y + p.y * r.height, p.z); }
 		public Vector3 ScreenToWorldPoint(Vector3 position) { var r = pixelRect; return FromViewport(new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z)); }
-		public Vector3 ScreenToViewportPoint(Vector3 position) { var r = pixelRect; return new Vector3((position.x - r.x) / r.width, (position.y - r.y) / r.height, position.z); }
-		public Vector3 ViewportToScreenPoint(Vector3 position) { var r = pixelRect; return new Vector3(r.x + position.x * r.width, r.y + position.y * r.height, position.z); }
-		public Ray ScreenPointToRay(Vector3 position) { var p = ScreenToWorldPoint(new Vector3(position.x, position.y, nearClipPlane)); return new Ray(orthographic ? p : transform.position, orthographic ? transform.forward : p - transform.position); }
-	}
-
-	public enum LightType { Spot = 0, Directional = 1, Point = 2 }
-	public class Light : Behaviour
-	{
-		public LightType type { get; set; } = LightType.Point;
-		public Color color { get; set; } = Color.white;
-		public float intensity { get; set; } = 1f;
-		public float range { get; set; } = 10f;
 	}
 
 	public static class GL
 	{
-		public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1;
+		public const int QUADS = 7;
 		public static void PushMatrix() { }
 		public static void PopMatrix() { }
 		public static void LoadOrtho() { }
-		public static void LoadIdentity() { }
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Vertex3(float x, float y, float z) { }
 		public static void Vertex(Vector3 v) { }
-		public static void TexCoord2(float x, float y) { }
-		public static void Color(Color c) { }
-		public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) { }
 	}
 
 	public static class Graphics
 	{
 		public static void Blit(Texture source, RenderTexture dest) { }
 		public static void Blit(Texture source, RenderTexture dest, Material mat) { }
-		public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) { }
 	}
 
 	public static class Gizmos
 	{
 		public static Color color { get; set; } = Color.white;
 		public static void DrawSphere(Vector3 center, float radius) { }
-		public static void DrawWireSphere(Vector3 center, float radius) { }
 		public static void DrawLine(Vector3 from, Vector3 to) { }
-		public static void DrawCube(Vector3 center, Vector3 size) { }
-		public static void DrawWireCube(Vector3 center, Vector3 size) { }
-		public static void DrawRay(Vector3 from, Vector3 direction) { }
 	}
 }

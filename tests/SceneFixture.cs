@@ -1,0 +1,29 @@
+using System.IO;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+/// <summary>The start's scene, built once as `dotnet run --project host` builds it, with its output kept.</summary>
+public class SceneFixture
+{
+	public readonly StringWriter Output = new StringWriter();
+	public readonly GameHost Host;
+
+	public SceneFixture()
+	{
+		Host = new GameHost(Output);
+		Host.BuildScene();
+		Host.RunFrames(1f);
+	}
+
+	/// <summary>Runs one command and returns what it printed.</summary>
+	public string Run(string command)
+	{
+		int start = Output.GetStringBuilder().Length;
+		Host.Execute(command);
+		return Output.ToString().Substring(start);
+	}
+}
+
+[CollectionDefinition("Scene")]
+public class SceneCollection : ICollectionFixture<SceneFixture> { }
