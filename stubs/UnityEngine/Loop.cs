@@ -29,8 +29,6 @@ namespace UnityEngine
 		}
 
 		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine, null); }
-		public void StopCoroutine(Coroutine routine) { if (routine != null) routine._stopped = true; }
-		public void StopAllCoroutines() { EngineLoop.StopCoroutines(this, null); }
 	}
 
 	public class YieldInstruction { }

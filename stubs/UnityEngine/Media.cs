@@ -78,7 +78,6 @@ namespace UnityEngine
 		PlayClock _clock; AnimationClip _playing;
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
-		public void AddClip(AnimationClip c, string newName) { _clips[newName] = c; }
 		bool Loops(AnimationClip c) { var w = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode; return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever; }
 		public bool isPlaying { get { return _playing != null && _clock.Running(_playing.length, Loops(_playing)); } }
 		public bool Play() { return Start(clip); }
@@ -92,6 +91,5 @@ namespace UnityEngine
 	{
 		readonly Dictionary<string, object> _params = new Dictionary<string, object>();
 		public void SetBool(string name, bool value) { _params[name] = value; }
-		public bool GetBool(string name) { return _params.TryGetValue(name, out var v) && v is bool b && b; }
 	}
 }

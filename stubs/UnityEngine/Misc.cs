@@ -85,7 +85,6 @@ namespace UnityEngine
 	{
 		static readonly Dictionary<string, object> _prefs = new Dictionary<string, object>();
 		public static void SetInt(string key, int value) { _prefs[key] = value; }
-		public static void SetFloat(string key, float value) { _prefs[key] = value; }
 		public static void SetString(string key, string value) { _prefs[key] = value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return _prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }

@@ -120,7 +120,6 @@ namespace UnityEngine
 		public Texture2D(int width, int height) { base.width = width; base.height = height; _pixels = new Color[Math.Max(0, width * height)]; }
 		public Color GetPixel(int x, int y) { if (_pixels.Length == 0) return Color.clear; x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return _pixels[y * width + x]; }
 		public Color GetPixelBilinear(float u, float v) { return GetPixel(Mathf.FloorToInt(u * width), Mathf.FloorToInt(v * height)); }
-		public void SetPixel(int x, int y, Color c) { if (x >= 0 && y >= 0 && x < width && y < height) _pixels[y * width + x] = c; }
 		public void Apply() { }
 	}
 
@@ -129,10 +128,8 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default, RenderTextureReadWrite.Default) { }
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { base.width = width; base.height = height; }
 		public void MarkRestoreExpected() { }
-		public bool IsCreated() { return _created; }
-		bool _created;
-		public bool Create() { _created = true; return true; }
-		public void Release() { _created = false; }
+		public bool Create() { return true; }
+		public void Release() { }
 	}
 
 	public class Camera : Behaviour
