@@ -112,6 +112,7 @@ public class MissionIntroManager : MonoBehaviour, ILocationHandler
 
         // Registered after the state table is built so the instance is only reachable once ready.
         _singleton.Set(this);
+        FlowFacade.AddLocationHandler(this);
     }
 
     private void

@@ -1,13 +1,21 @@
 using System;
 using System.Collections.Generic;
+using LitJson;
 using UnityEngine;
+using GameDefines;
 
 /// <summary>
 /// Scene singleton that runs the missions: holds the current MissionSession and resolves the
 /// scene's object groups for the goals.
+/// The session starts with the level, plays while the flow is at PLAY_LOCATION and is paused
+/// elsewhere; when it finishes, the results go to the results screen and the flow follows
+/// "Complete". A level left before then (exit, retry) ends its session without results.
+/// An object group is the level's objects named like the group id, with their children.
 /// </summary>
-public class MissionManager : MonoBehaviour
+public class MissionManager : MonoBehaviour, ILocationHandler
 {
+	private const string PLAY_LOCATION = "FrontEndFlow.InGame.Play";
+
 	private static MissionManager _instance;
 
 	private MissionSession _currentSession;
@@ -21,17 +29,67 @@ public class MissionManager : MonoBehaviour
 
 	public bool _pIsMissionPlaying
 	{
-		get { throw new NotImplementedException(); }
+		get { return _currentSession != null && _currentSession._pIsPlaying; }
+	}
+
+	int ILocationHandler.locationChangePriority
+	{
+		get { return 0; }
+	}
+
+	void ILocationHandler.ChangeLocation(string previous, ref string current, string linkName, JsonData linkData, JsonData currentLocationData)
+	{
+		if (_currentSession != null)
+		{
+			_currentSession.SetPlaying(current == PLAY_LOCATION);
+		}
 	}
 
 	void Awake()
 	{
 		if (_instance == null) _instance = this;
 		else Debug.LogWarning("[MissionManager] Singleton instance already exists", gameObject);
+		FlowFacade.AddLocationHandler(this);
+	}
+
+	/// <summary>
+	/// The level has loaded: the session of the current mission starts, its definition read in
+	/// context so that the goals find their object groups.
+	/// </summary>
+	void Start()
+	{
+		Screen_GameOver._pInstance.OnLevelStart();
+		ManagerPoints._pInstance.OnLevelStart();
+
+		ZoneData zone = GlobalDefines.GetZoneData(GlobalDefines._pCurrentZoneIndex);
+		JsonData missionData = GlobalDefines._pCurrentMissionData[zone.GetMissionIndex(GlobalDefines._pCurrentMissionId)];
+		_currentSession = new MissionSession(MissionDefinition.CreateInstance(missionData));
+		_currentSession.PrepareGoals();
+	}
+
+	void Update()
+	{
+		if (!_pIsMissionPlaying)
+		{
+			return;
+		}
+
+		_currentSession.OnUpdate(Time.deltaTime);
+		if (_currentSession._pIsFinished)
+		{
+			OnSessionFinished();
+		}
 	}
 
 	void OnDestroy()
 	{
+		if (_currentSession != null && !_currentSession._pIsFinished)
+		{
+			_currentSession.SetPlaying(false);
+			_currentSession.CleanUp();
+		}
+		_currentSession = null;
+		Facades<FlowFacade>.Instance.RemoveLocationChangeTarget(this);
 		if (_instance == this) _instance = null;
 	}
 
@@ -40,6 +98,38 @@ public class MissionManager : MonoBehaviour
 	/// </summary>
 	public void GetObjectGroupComponents<T>(List<T> outObjects, string objectGroupId, Predicate<T> filter) where T : Component
 	{
-		throw new NotImplementedException();
+		foreach (Transform groupObject in FindObjectsOfType(typeof(Transform)))
+		{
+			if (groupObject.name != objectGroupId)
+			{
+				continue;
+			}
+			foreach (T component in groupObject.GetComponentsInChildren<T>(true))
+			{
+				if (filter == null || filter(component))
+				{
+					outObjects.Add(component);
+				}
+			}
+		}
+	}
+
+	/// <summary>
+	/// Hands the results to the results screen, cleans up the goals and goes on to the outro.
+	/// </summary>
+	private void OnSessionFinished()
+	{
+		ManagerPoints._pInstance.OnLevelFinish();
+
+		Screen_GameOver.Reset();
+		foreach (MissionGoal goal in _currentSession._pMissionDef._pGoalList)
+		{
+			MissionGoal reportedGoal = goal;
+			Screen_GameOver.AddGoalReport(ref reportedGoal);
+		}
+		Screen_GameOver.Subtitle = _currentSession._pMissionDef._pMissionName;
+
+		_currentSession.CleanUp();
+		Facades<FlowFacade>.Instance.FollowLink("Complete");
 	}
 }

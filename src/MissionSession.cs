@@ -12,34 +12,55 @@ public class MissionSession
 	/// </summary>
 	public static event Action<bool> _onIsPaused;
 
+	private MissionDefinition _missionDef;
+	private float _timeRemaining;
+	private float _timeElapsed;
+	private bool _isPlaying;
+	private bool _isFinished;
+	private bool _hasWon;
+	private float _totalCollectableGrass;
+
+	/// <summary>
+	/// A session of missionDef (read in context), with its clock full.
+	/// </summary>
+	public MissionSession(MissionDefinition missionDef)
+	{
+		_missionDef = missionDef;
+		_timeRemaining = missionDef._pTimeLimit;
+		_totalCollectableGrass = GrassManager.Instance == null ? 0f : GrassManager.Instance.ComputeTotalCollectableGrass(GardenInfo.Instance._pCurrGameArea);
+	}
+
 	public MissionDefinition _pMissionDef
 	{
-		get { throw new NotImplementedException(); }
+		get { return _missionDef; }
 	}
 
 	public float _pTimeRemaining
 	{
-		get { throw new NotImplementedException(); }
+		get { return _timeRemaining; }
 	}
 
 	public float _pTimeElapsed
 	{
-		get { throw new NotImplementedException(); }
+		get { return _timeElapsed; }
 	}
 
 	public bool _pIsPlaying
 	{
-		get { throw new NotImplementedException(); }
+		get { return _isPlaying; }
 	}
 
 	public bool _pIsFinished
 	{
-		get { throw new NotImplementedException(); }
+		get { return _isFinished; }
 	}
 
+	/// <summary>
+	/// Decided when the session finishes: every goal required for the win was achieved.
+	/// </summary>
 	public bool _pHasWon
 	{
-		get { throw new NotImplementedException(); }
+		get { return _hasWon; }
 	}
 
 	/// <summary>
@@ -47,12 +68,95 @@ public class MissionSession
 	/// </summary>
 	public float _pGrassCollectedPercent
 	{
-		get { throw new NotImplementedException(); }
+		get { return _totalCollectableGrass > 0f ? 100f * GrassManager.Instance._pRunningTotal / _totalCollectableGrass : 0f; }
 	}
 
+	/// <summary>
+	/// The grass of the play area when the session started (0 without grass).
+	/// </summary>
 	public float _pTotalCollectableGrass
 	{
-		get { throw new NotImplementedException(); }
+		get { return _totalCollectableGrass; }
+	}
+
+	/// <summary>
+	/// True once every goal required for ending ASAP is achieved, when the mission has such goals.
+	/// </summary>
+	private bool _pIsEndAsapReached
+	{
+		get
+		{
+			bool hasEndAsapGoal = false;
+			foreach (MissionGoal goal in _missionDef._pGoalList)
+			{
+				if (!goal._pIsRequiredForEndAsap)
+				{
+					continue;
+				}
+				if (!goal._pIsAchieved)
+				{
+					return false;
+				}
+				hasEndAsapGoal = true;
+			}
+			return hasEndAsapGoal;
+		}
+	}
+
+	/// <summary>
+	/// Initialises the goals and activates those that can start before play. The goals reach the
+	/// session through the MissionManager, so it must be the current session by then.
+	/// </summary>
+	public void PrepareGoals()
+	{
+		ForEachGoal(goal => goal.InitializeGoal(), false);
+		ForEachGoal(goal => goal.CheckActivateGoal(false), false);
+	}
+
+	/// <summary>
+	/// Plays or pauses the session (a finished one stays stopped). A change is raised with
+	/// _onIsPaused and passed to the mower as gameplay active or not.
+	/// </summary>
+	public void SetPlaying(bool isPlaying)
+	{
+		if (_isFinished || _isPlaying == isPlaying)
+		{
+			return;
+		}
+
+		_isPlaying = isPlaying;
+		if (_onIsPaused != null)
+		{
+			_onIsPaused(!isPlaying);
+		}
+		Facades<MowerFacade>.Instance.OnSetGameplayActive(isPlaying);
+	}
+
+	/// <summary>
+	/// One frame of play (called only while playing): the clock runs down, the goals update and may
+	/// show their messages, and the session finishes when the time is up or the goals required for
+	/// ending ASAP are achieved.
+	/// </summary>
+	public void OnUpdate(float dt)
+	{
+		_timeElapsed += dt;
+		_timeRemaining = Mathf.Max(0f, _timeRemaining - dt);
+
+		ForEachGoal(goal => goal.UpdateGoal(dt), false);
+		ForEachGoal(goal => goal.ShowMessage());
+
+		if (_timeRemaining <= 0f || _pIsEndAsapReached)
+		{
+			Finish();
+		}
+	}
+
+	/// <summary>
+	/// Resets the goals' run state (trigger items, event subscriptions) once the session is over.
+	/// </summary>
+	public void CleanUp()
+	{
+		ForEachGoal(goal => goal.CleanUpGoal(), false);
 	}
 
 	/// <summary>
@@ -60,7 +164,13 @@ public class MissionSession
 	/// </summary>
 	public void ForEachGoal(Action<MissionGoal> action, bool isActiveOnly = true)
 	{
-		throw new NotImplementedException();
+		foreach (MissionGoal goal in _missionDef._pGoalList)
+		{
+			if (!isActiveOnly || goal._pIsActive)
+			{
+				action(goal);
+			}
+		}
 	}
 
 	/// <summary>
@@ -68,7 +178,7 @@ public class MissionSession
 	/// </summary>
 	public int RegisterMessage(string message, Action onShown)
 	{
-		throw new NotImplementedException();
+		return Screen_HUD.Instance.RegisterMessage(onShown);
 	}
 
 	/// <summary>
@@ -76,7 +186,7 @@ public class MissionSession
 	/// </summary>
 	public bool ShowMessage(int id, string text, Screen_HUD.EMessageType messageType)
 	{
-		throw new NotImplementedException();
+		return Screen_HUD.Instance.ShowMessage(id, text, messageType);
 	}
 
 	/// <summary>
@@ -84,11 +194,26 @@ public class MissionSession
 	/// </summary>
 	public int RegisterDynamicCounter(string label, string iconName, Color colour, float minValue, float maxValue, bool isPercent)
 	{
-		throw new NotImplementedException();
+		return Screen_HUD.Instance.RegisterDynamicCounter(label, iconName, colour, minValue, maxValue, isPercent);
 	}
 
 	public void SetDynamicCounter(int id, float value)
 	{
-		throw new NotImplementedException();
+		Screen_HUD.Instance.SetDynamicCounter(id, value);
+	}
+
+	/// <summary>
+	/// Stops play and finalises the goals; the session is won when every goal required for the
+	/// win is achieved.
+	/// </summary>
+	private void Finish()
+	{
+		SetPlaying(false);
+		_isFinished = true;
+
+		ForEachGoal(goal => goal.FinalizeGoal(), false);
+		_hasWon = _missionDef._pGoalList.TrueForAll(goal => !goal._pIsRequiredForWin || goal._pIsAchieved);
+
+		GameplayEvents._pMissionSessionEnded.OnEvent(this);
 	}
 }

@@ -788,7 +788,7 @@ public class Screen_GameOver : ProjectScreenBase, IPlayerLevelSource {
 		int hiScore;
 		string hiScorePlayerID;
 		WebDemo.GetTopSavedScore(out hiScore, out hiScorePlayerID);
-		_hiScore.text = hiScore.ToString();
+		_hiScore.text = Mathf.Max(hiScore, 0).ToString();
 		_oldScore = hiScore;
 
 		_labelMainGoalProgress.text = achievedMainGoalCtr + "/" + numMainGoals;

@@ -1,5 +1,6 @@
-using System;
+using System.Collections.Generic;
 using UnityEngine;
+using GameDefines;
 
 /// <summary>
 /// The level select map: one MissionButton per mission, selecting, scrolling to and playing a
@@ -10,28 +11,126 @@ public class Screen_Map : ProjectScreenBase
 	private static Screen_Map _instance;
 	public static Screen_Map Instance { get { return _instance; } }
 
+	// Editor
+	/// <summary>
+	/// Copied once per mission on the first show; the template itself stays hidden.
+	/// </summary>
+	public MissionButton _missionButtonTemplate;
+	public UIGrid _buttonGrid;
+
+	/// <summary>
+	/// The buttons by progression index, named MissionButton1, MissionButton2...
+	/// </summary>
+	private List<MissionButton> _missionButtons = new List<MissionButton>();
+	private MissionButton _currentButton;
+
 	protected override void OnRegisterScreen()
 	{
 		base.OnRegisterScreen();
 		_instance = this;
+
+		_missionButtonTemplate.gameObject.SetActive(false);
 	}
 
 	/// <summary>
-	/// Selects the mission at this progression index (button = its button, when known).
+	/// Fills every button from the saved stats, then selects the current mission, or the latest
+	/// unlocked one when no mission has been chosen yet.
 	/// </summary>
-	public void SelectMission(int progressionIndex, bool option, MissionButton button = null)
+	protected override void OnShowScreen()
 	{
-		throw new NotImplementedException();
+		base.OnShowScreen();
+
+		if (_missionButtons.Count == 0)
+		{
+			CreateMissionButtons();
+		}
+
+		int latestUnlocked = 0;
+		for (int i = 0; i < _missionButtons.Count; i++)
+		{
+			_missionButtons[i].OnShow(i);
+			if (!_missionButtons[i]._lock.enabled)
+			{
+				latestUnlocked = i;
+			}
+		}
+
+		int selected = GlobalDefines._pCurrentMission != null ? GlobalDefines._pCurrentMissionIndex : latestUnlocked;
+		SelectMission(selected, false);
+		ScrollToButton(selected);
 	}
 
+	/// <summary>
+	/// One button per mission in progression order (every zone's missions, zone by zone), laid
+	/// out by the grid.
+	/// </summary>
+	private void CreateMissionButtons()
+	{
+		int numMissions = 0;
+		for (int zone = 0; GlobalDefines.GetZoneData(zone) != null; zone++)
+		{
+			numMissions += GlobalDefines.GetZoneData(zone)._numMissions;
+		}
+
+		for (int i = 0; i < numMissions; i++)
+		{
+			MissionButton button = Instantiate(_missionButtonTemplate);
+			button.name = "MissionButton" + (i + 1);
+			button.transform.parent = _buttonGrid.transform;
+			button._map = this;
+			button.gameObject.SetActive(true);
+			_missionButtons.Add(button);
+		}
+
+		_buttonGrid.repositionNow = true;
+	}
+
+	/// <summary>
+	/// Selects the mission at this progression index (button = its button, when known) and makes
+	/// it the current mission; the other buttons are deselected. A locked mission can be selected
+	/// but not played.
+	/// </summary>
+	public void SelectMission(int progressionIndex, bool playSound, MissionButton button = null)
+	{
+		if (button == null)
+		{
+			button = _missionButtons[progressionIndex];
+		}
+
+		for (int i = 0; i < _missionButtons.Count; i++)
+		{
+			if (_missionButtons[i] != button)
+			{
+				_missionButtons[i]._pSelected = false;
+			}
+		}
+		button._pSelected = true;
+		_currentButton = button;
+
+		GlobalDefines.SetCurrentMission(progressionIndex);
+
+		if (playSound)
+		{
+			PlaySoundGUINext();
+		}
+	}
+
+	/// <summary>
+	/// The selected mission's button.
+	/// </summary>
 	public MissionButton getCurrentButton()
 	{
-		throw new NotImplementedException();
+		return _currentButton;
 	}
 
+	/// <summary>
+	/// Moves the grid so that this mission's button sits at the middle of the map.
+	/// </summary>
 	public void ScrollToButton(int progressionIndex)
 	{
-		throw new NotImplementedException();
+		Vector3 gridPosition = _buttonGrid.transform.localPosition;
+		gridPosition.x = -progressionIndex * _buttonGrid.cellWidth;
+		_buttonGrid.transform.localPosition = gridPosition;
 	}
 
 	/// <summary>
@@ -39,21 +138,37 @@ public class Screen_Map : ProjectScreenBase
 	/// </summary>
 	public void enablePlay(int progressionIndex, object context)
 	{
-		throw new NotImplementedException();
+		_missionButtons[progressionIndex]._pPlayButton.RequestDisableInput(false, context);
 	}
 
 	public void HideButtonTutorialArrows()
 	{
-		throw new NotImplementedException();
+		for (int i = 0; i < _missionButtons.Count; i++)
+		{
+			_missionButtons[i]._tutorialArrow.enabled = false;
+		}
 	}
 
+	/// <summary>
+	/// Goes on to the brief of the selected mission; nothing happens while a locked one is
+	/// selected.
+	/// </summary>
 	public void OnNextPressed()
 	{
-		throw new NotImplementedException();
+		if (_currentButton == null || _currentButton._lock.enabled)
+		{
+			return;
+		}
+
+		PlaySoundGUINext();
+		Navigate("Next", false);
 	}
 
+	/// <summary>
+	/// The mission leaderboards are online; until they are in, the press is only logged.
+	/// </summary>
 	public void OnLeaderBoardPressed()
 	{
-		throw new NotImplementedException();
+		Debug.Log("[Screen_Map] No mission leaderboard yet");
 	}
 }

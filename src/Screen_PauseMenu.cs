@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -7,6 +6,14 @@ using UnityEngine;
 /// </summary>
 public class Screen_PauseMenu : ProjectScreenBase
 {
+	public ScreenButton _continueButton;
+	public ScreenButton _exitButton;
+	public ScreenButton _goalButton;
+	public ScreenButton _restartButton;
+	public ScreenButton _audioButton;
+	public GameObject _tutorialChangerPointer;
+	public GameObject _tutorialContinuePointer;
+
 	private static Screen_PauseMenu _instance;
 	public static Screen_PauseMenu Instance { get { return _instance; } }
 
@@ -22,19 +29,52 @@ public class Screen_PauseMenu : ProjectScreenBase
 		_instance = this;
 	}
 
-	public void enableContinueBtn() { throw new NotImplementedException(); }
-	public void disableContinueBtn() { throw new NotImplementedException(); }
-	public void enableExitBtn() { throw new NotImplementedException(); }
-	public void disableExitBtn() { throw new NotImplementedException(); }
-	public void enableGoalBtn() { throw new NotImplementedException(); }
-	public void disableGoalBtn() { throw new NotImplementedException(); }
-	public void enableRestartBtn() { throw new NotImplementedException(); }
-	public void disableRestartBtn() { throw new NotImplementedException(); }
-	public void enableAudioBtn() { throw new NotImplementedException(); }
-	public void disableAudioBtn() { throw new NotImplementedException(); }
+	/// <summary>
+	/// Back to play, through the resume countdown.
+	/// </summary>
+	public void OnContinuePressed()
+	{
+		PlaySoundGUINext();
+		Navigate("Continue");
+	}
 
-	public void showTutorialChangerPointer() { throw new NotImplementedException(); }
-	public void hideTutorialChangerPointer() { throw new NotImplementedException(); }
-	public void showTutorialContinuePointer() { throw new NotImplementedException(); }
-	public void hideTutorialContinuePointer() { throw new NotImplementedException(); }
+	/// <summary>
+	/// Leaves the mission for the map; its session ends without results.
+	/// </summary>
+	public void OnExitPressed()
+	{
+		PlaySoundGUIBack();
+		Navigate("Exit");
+	}
+
+	/// <summary>
+	/// Plays the mission again from its loading screen.
+	/// </summary>
+	public void OnRestartPressed()
+	{
+		PlaySoundGUINext();
+		Navigate("Retry");
+	}
+
+	public void OnAudioPressed()
+	{
+		PlaySoundGUINext();
+		GameDefines.GlobalDefines.IS_MUTE = !GameDefines.GlobalDefines.IS_MUTE;
+	}
+
+	public void enableContinueBtn() { _continueButton.RequestDisableInput(false, this); }
+	public void disableContinueBtn() { _continueButton.RequestDisableInput(true, this); }
+	public void enableExitBtn() { _exitButton.RequestDisableInput(false, this); }
+	public void disableExitBtn() { _exitButton.RequestDisableInput(true, this); }
+	public void enableGoalBtn() { _goalButton.RequestDisableInput(false, this); }
+	public void disableGoalBtn() { _goalButton.RequestDisableInput(true, this); }
+	public void enableRestartBtn() { _restartButton.RequestDisableInput(false, this); }
+	public void disableRestartBtn() { _restartButton.RequestDisableInput(true, this); }
+	public void enableAudioBtn() { _audioButton.RequestDisableInput(false, this); }
+	public void disableAudioBtn() { _audioButton.RequestDisableInput(true, this); }
+
+	public void showTutorialChangerPointer() { _tutorialChangerPointer.SetActive(true); }
+	public void hideTutorialChangerPointer() { _tutorialChangerPointer.SetActive(false); }
+	public void showTutorialContinuePointer() { _tutorialContinuePointer.SetActive(true); }
+	public void hideTutorialContinuePointer() { _tutorialContinuePointer.SetActive(false); }
 }

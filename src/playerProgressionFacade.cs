@@ -1,11 +1,14 @@
 using System;
 using System.Collections.Generic;
+using LitJson;
 using UnityEngine;
 
 /// <summary>
 /// The player's save: level and XP, cowbells and moolah, tutorial stage, per-mission goal
 /// stats, rewards and social flags. Level, XP and currencies are kept in PlayerPrefs (keys
-/// prefixed with GlobalDefines._prePend); a new player starts at level 0 with nothing.
+/// prefixed with GlobalDefines._prePend); a new player starts at level 0 with nothing. Each mission's
+/// stats are kept under "mission" + its progression index as MissionStats JSON, and each goal whose
+/// XP was given under "rewarded" + mission index + "." + goal uid + "." + goal kind.
 /// </summary>
 public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 {
@@ -13,11 +16,15 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	private const string XP_KEY = "xp";
 	private const string COWBELLS_KEY = "cowbells";
 	private const string PREMIUM_KEY = "premium";
+	private const string MISSION_KEY = "mission";
+	private const string REWARDED_KEY = "rewarded";
 
 	// --- Nested types ---
 
 	/// <summary>
-	/// Saved results of one mission.
+	/// Saved results of one mission: unlocked (the first always is, the next once it is won), pro
+	/// medal and high score, and the goals achieved: one list per goal kind that reports its stats,
+	/// and one for the kinds that report none (Exit, Health, Time).
 	/// </summary>
 	public class MissionStats
 	{
@@ -30,17 +37,19 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		public List<destroyStats> _destroyedGoals = new List<destroyStats>();
 		public List<mowStats> _mowGoals = new List<mowStats>();
 		public List<pointsStats> _pointGoals = new List<pointsStats>();
+		public List<goalStats> _otherGoals = new List<goalStats>();
 	}
 
 	/// <summary>
 	/// Saved state of one goal, by goal uid; one class per goal kind.
 	/// </summary>
-	public class boostStats { public int _uid; public bool _achieved; }
-	public class collectStats { public int _uid; public bool _achieved; }
-	public class comboStats { public int _uid; public bool _achieved; }
-	public class destroyStats { public int _uid; public bool _achieved; }
-	public class mowStats { public int _uid; public bool _achieved; }
-	public class pointsStats { public int _uid; public bool _achieved; }
+	public class goalStats { public int _uid; public bool _achieved; }
+	public class boostStats : goalStats { }
+	public class collectStats : goalStats { }
+	public class comboStats : goalStats { }
+	public class destroyStats : goalStats { }
+	public class mowStats : goalStats { }
+	public class pointsStats : goalStats { }
 
 	// --- Singleton ---
 
@@ -57,6 +66,10 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	private int _moolahRewardedForLogin;
 	private bool _hasLiked;
 	private bool _hasFollowed;
+	/// <summary>
+	/// Mission stats read or made so far, by progression index.
+	/// </summary>
+	private Dictionary<int, MissionStats> _missionStats = new Dictionary<int, MissionStats>();
 
 	public int _pPlayerLevel { get { return _playerLevel; } }
 	public int _pPlayerXP { get { return _playerXP; } }
@@ -75,7 +88,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	/// </summary>
 	public float _pCurrentMissionHighScore
 	{
-		get { throw new NotImplementedException(); }
+		get { return getSavedMissionSessionStats()._highScore; }
 	}
 
 	/// <summary>
@@ -83,7 +96,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	/// </summary>
 	public MissionSession _pSession
 	{
-		get { throw new NotImplementedException(); }
+		get { return MissionManager._pInstance == null ? null : MissionManager._pInstance._pCurrentSession; }
 	}
 
 	// --- Unity methods ---
@@ -132,11 +145,34 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	}
 
 	/// <summary>
-	/// Adds XP; true when the player went up a level.
+	/// Adds XP and saves it; true when the player went up a level (to each level whose XP required
+	/// the total reaches). A level up is passed on to Screen_BoostSelect before this returns, so the
+	/// boost slot it unlocks is raised while the caller listens.
 	/// </summary>
 	public bool playerGainXP(int xp)
 	{
-		throw new NotImplementedException();
+		int oldLevel = _playerLevel;
+		_playerXP += xp;
+
+		PlayerLevelData next = PlayerLevelsDataManager._pInstance.GetLevelData(_playerLevel + 1);
+		while (next != null && _playerXP >= next._pXpRequired)
+		{
+			_playerLevel++;
+			next = PlayerLevelsDataManager._pInstance.GetLevelData(_playerLevel + 1);
+		}
+
+		SavePlayerData();
+
+		if (_playerLevel == oldLevel)
+		{
+			return false;
+		}
+
+		if (Screen_BoostSelect.Instance != null)
+		{
+			Screen_BoostSelect.Instance.OnPlayerLevelChanged();
+		}
+		return true;
 	}
 
 	// --- Currencies ---
@@ -181,9 +217,31 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Saves the outcome of the session just played for the current mission: the pro medal once
+	/// achieved, the best score, the goals of the kinds that report no stats (the others saved
+	/// themselves when achieved, through the set* methods), and a won mission unlocks the next one.
+	/// </summary>
 	public void SaveCurrentMission(bool achievedProMedal)
 	{
-		throw new NotImplementedException();
+		int missionIndex = GameDefines.GlobalDefines._pCurrentMissionIndex;
+		MissionStats stats = getSavedMissionSessionStats(missionIndex, true);
+		_pSession.ForEachGoal(delegate(MissionGoal goal)
+		{
+			if (goal._pType == EMissionGoal.Exit || goal._pType == EMissionGoal.Health || goal._pType == EMissionGoal.Time)
+			{
+				SetGoalStats(stats._otherGoals, goal._pUid, goal._pIsAchieved);
+			}
+		}, false);
+		stats._proMedal |= achievedProMedal;
+		stats._highScore = Mathf.Max(stats._highScore, ManagerPoints._pInstance._pTotalMissionScore);
+		SaveMissionStats(missionIndex);
+
+		if (_pSession._pHasWon)
+		{
+			getSavedMissionSessionStats(missionIndex + 1, true)._unlocked = true;
+			SaveMissionStats(missionIndex + 1);
+		}
 	}
 
 	public void SaveAllMissionDataOnline(Action onComplete)
@@ -211,73 +269,157 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 
 	// --- Mission stats ---
 
+	/// <summary>
+	/// The mission's stats, never null (a mission never saved has blank ones).
+	/// </summary>
 	public MissionStats getMissionStats(int progressionIndex)
 	{
-		throw new NotImplementedException();
+		return getSavedMissionSessionStats(progressionIndex, true);
 	}
 
 	/// <summary>
-	/// Saved stats of a mission; may be null.
+	/// Saved stats of a mission, read from PlayerPrefs on first use; when none are saved, new blank
+	/// ones if create, else null.
 	/// </summary>
 	public MissionStats getSavedMissionSessionStats(int missionIndex, bool create)
 	{
-		throw new NotImplementedException();
+		MissionStats stats;
+		if (_missionStats.TryGetValue(missionIndex, out stats))
+		{
+			return stats;
+		}
+
+		string json = PlayerPrefsFacade.GetString(GameDefines.GlobalDefines._prePend + MISSION_KEY + missionIndex);
+		if (json != string.Empty)
+		{
+			stats = JsonMapper.ToObject<MissionStats>(json);
+		}
+		else if (create)
+		{
+			stats = new MissionStats();
+			stats._unlocked = (missionIndex == 0);
+		}
+		else
+		{
+			return null;
+		}
+
+		_missionStats[missionIndex] = stats;
+		return stats;
 	}
 
 	/// <summary>
-	/// Saved stats of the current mission; may be null.
+	/// Stats of the current mission, never null.
 	/// </summary>
 	public MissionStats getSavedMissionSessionStats()
 	{
-		throw new NotImplementedException();
-	}
-
-	public bool IsAchieved(MissionGoal goal, int progressionIndex)
-	{
-		throw new NotImplementedException();
+		return getSavedMissionSessionStats(GameDefines.GlobalDefines._pCurrentMissionIndex, true);
 	}
 
 	/// <summary>
-	/// Whether the goal's XP reward has already been given.
+	/// Whether the goal was achieved in a play of the mission.
+	/// </summary>
+	public bool IsAchieved(MissionGoal goal, int progressionIndex)
+	{
+		MissionStats stats = getSavedMissionSessionStats(progressionIndex, false);
+		if (stats == null)
+		{
+			return false;
+		}
+
+		switch (goal._pType)
+		{
+			case EMissionGoal.Boost: return IsAchieved(stats._boostGoals, goal._pUid);
+			case EMissionGoal.Collect: return IsAchieved(stats._collectedGoals, goal._pUid);
+			case EMissionGoal.Combo: return IsAchieved(stats._comboGoals, goal._pUid);
+			case EMissionGoal.Destroy: return IsAchieved(stats._destroyedGoals, goal._pUid);
+			case EMissionGoal.Mow: return IsAchieved(stats._mowGoals, goal._pUid);
+			case EMissionGoal.Points: return IsAchieved(stats._pointGoals, goal._pUid);
+		}
+		return IsAchieved(stats._otherGoals, goal._pUid);
+	}
+
+	/// <summary>
+	/// Whether the XP reward of the current mission's goal has already been given.
 	/// </summary>
 	public bool GetRewarded(int goalId, EMissionGoal goalType)
 	{
-		throw new NotImplementedException();
+		return PlayerPrefsFacade.GetInt(RewardedKey(goalId, goalType)) != 0;
 	}
 
 	public void SetRewarded(int goalId, EMissionGoal goalType)
 	{
-		throw new NotImplementedException();
+		PlayerPrefsFacade.SetInt(RewardedKey(goalId, goalType), 1);
 	}
+
+	// The goals of the current mission report here when achieved, and are saved at once.
 
 	public void setBoost(bool achieved, int uid, bool isTimed, float timer)
 	{
-		throw new NotImplementedException();
+		SetGoalStats(getSavedMissionSessionStats()._boostGoals, uid, achieved);
 	}
 
 	public void setCurrentCollected(int collected, int uid, bool achieved, bool isTimed, float timer)
 	{
-		throw new NotImplementedException();
+		SetGoalStats(getSavedMissionSessionStats()._collectedGoals, uid, achieved);
 	}
 
 	public void setCombo(int bestCombo, bool achieved, int uid, bool isTimed, float timer)
 	{
-		throw new NotImplementedException();
+		SetGoalStats(getSavedMissionSessionStats()._comboGoals, uid, achieved);
 	}
 
 	public void setCurrentDestroyed(float destroyedPercent, int uid, bool achieved, bool isTimed, float timer)
 	{
-		throw new NotImplementedException();
+		SetGoalStats(getSavedMissionSessionStats()._destroyedGoals, uid, achieved);
 	}
 
 	public void setMowedGoal(int mowedPercent, bool achieved, int uid, bool isTimed, float timer)
 	{
-		throw new NotImplementedException();
+		SetGoalStats(getSavedMissionSessionStats()._mowGoals, uid, achieved);
 	}
 
 	public void setPoints(int score, bool achieved, int uid, bool isTimed, float usedTime)
 	{
-		throw new NotImplementedException();
+		SetGoalStats(getSavedMissionSessionStats()._pointGoals, uid, achieved);
+	}
+
+	private static bool IsAchieved(IEnumerable<goalStats> goals, int uid)
+	{
+		foreach (goalStats goal in goals)
+		{
+			if (goal._uid == uid)
+			{
+				return goal._achieved;
+			}
+		}
+		return false;
+	}
+
+	/// <summary>
+	/// Marks the current mission's goal achieved (once achieved it stays so) and saves the mission.
+	/// </summary>
+	private void SetGoalStats<T>(List<T> goals, int uid, bool achieved) where T : goalStats, new()
+	{
+		T goal = goals.Find(g => g._uid == uid);
+		if (goal == null)
+		{
+			goal = new T();
+			goal._uid = uid;
+			goals.Add(goal);
+		}
+		goal._achieved |= achieved;
+		SaveMissionStats(GameDefines.GlobalDefines._pCurrentMissionIndex);
+	}
+
+	private void SaveMissionStats(int missionIndex)
+	{
+		PlayerPrefsFacade.SetString(GameDefines.GlobalDefines._prePend + MISSION_KEY + missionIndex, JsonMapper.ToJson(_missionStats[missionIndex]));
+	}
+
+	private static string RewardedKey(int goalId, EMissionGoal goalType)
+	{
+		return GameDefines.GlobalDefines._prePend + REWARDED_KEY + GameDefines.GlobalDefines._pCurrentMissionIndex + "." + goalId + "." + goalType;
 	}
 
 	// --- Social ---
@@ -302,9 +444,14 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// The reward for a Facebook invite, which the results screen shows on its invite button: none
+	/// until the online part gives invites their reward.
+	/// </summary>
 	public void GetFacebookInviteReward(out int amount, out Currencies currency)
 	{
-		throw new NotImplementedException();
+		amount = 0;
+		currency = Currencies.COW_BELLS;
 	}
 
 	public void GetFacebookShareReward(out int amount, out Currencies currency)

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
 
@@ -67,32 +68,102 @@ namespace GameDefines
 		// --- Zones and missions ---
 
 		/// <summary>
-		/// Builds the zone list from the zone data files.
+		/// Zone list file in Resources: a JSON array, one entry a zone in play order, each with its
+		/// level ("scene"), its mission data file ("dataFile", a JSON array of mission configs) and
+		/// the ids of those missions in play order ("missionIds", one per config, same order).
+		/// </summary>
+		private const string ZONES_DATA_FILE = "Zones";
+
+		private static List<ZoneData> _zones = null;
+
+		/// <summary>
+		/// Builds the zone list from the zone data files: each zone's missions are read into
+		/// definitions out of context (for the front-end screens).
 		/// </summary>
 		public static void SetUpZoneData()
 		{
-			throw new NotImplementedException();
-		}
+			JsonData zonesJson = JsonLoader.data(ZONES_DATA_FILE);
+			_zones = new List<ZoneData>();
+			for (int zoneIndex = 0; zoneIndex < zonesJson.Count; zoneIndex++)
+			{
+				ZoneData zone = new ZoneData();
+				zone._zoneIndex = zoneIndex;
+				zone._zoneJson = zonesJson[zoneIndex];
+				zone._nameScene = (string)zone._zoneJson["scene"];
+				zone._nameDataFile = (string)zone._zoneJson["dataFile"];
+				zone._missionJson = JsonLoader.data(zone._nameDataFile);
 
-		public static ZoneData GetZoneData(int zoneIndex)
-		{
-			throw new NotImplementedException();
+				JsonData missionIds = zone._zoneJson["missionIds"];
+				zone._numMissions = missionIds.Count;
+				zone._missionsIDs = new List<int>();
+				zone._namesMissions = new List<string>();
+				zone._missionDefs = new List<MissionDefinition>();
+				for (int i = 0; i < zone._numMissions; i++)
+				{
+					MissionDefinition missionDef = MissionDefinition.CreateInstance(zone._missionJson[i]);
+					zone._missionsIDs.Add((int)missionIds[i]);
+					zone._namesMissions.Add(missionDef._pMissionName);
+					zone._missionDefs.Add(missionDef);
+				}
+
+				zone._initialised = true;
+				_zones.Add(zone);
+			}
 		}
 
 		/// <summary>
-		/// Zone and mission id of the mission at this place in the play order.
+		/// The zone at this index (setting the zones up on first use), or null when there is none.
+		/// </summary>
+		public static ZoneData GetZoneData(int zoneIndex)
+		{
+			if (_zones == null)
+			{
+				SetUpZoneData();
+			}
+			return zoneIndex >= 0 && zoneIndex < _zones.Count ? _zones[zoneIndex] : null;
+		}
+
+		/// <summary>
+		/// Zone and mission id of the mission at this place in the play order: the zones in order,
+		/// each zone's missions in order. Past the last mission the zone has no data (missionId -1).
 		/// </summary>
 		public static ZoneMissionPair GetZoneAndMissionAtProgressionOrderIndex(int progressionIndex)
 		{
-			throw new NotImplementedException();
+			ZoneMissionPair zoneMission = new ZoneMissionPair();
+			zoneMission.zoneIndex = 0;
+			zoneMission.missionId = -1;
+
+			ZoneData zone = GetZoneData(zoneMission.zoneIndex);
+			while (zone != null && progressionIndex >= zone._numMissions)
+			{
+				progressionIndex -= zone._numMissions;
+				zoneMission.zoneIndex++;
+				zone = GetZoneData(zoneMission.zoneIndex);
+			}
+
+			if (zone != null)
+			{
+				zoneMission.missionId = zone._missionsIDs[progressionIndex];
+			}
+			return zoneMission;
 		}
 
 		/// <summary>
-		/// Makes the mission at this progression index the current one.
+		/// Makes the mission at this progression index the current one: its zone, id, the zone's
+		/// mission configs, its definition (out of context) and the brief's name and text.
 		/// </summary>
 		public static void SetCurrentMission(int progressionIndex)
 		{
-			throw new NotImplementedException();
+			ZoneMissionPair zoneMission = GetZoneAndMissionAtProgressionOrderIndex(progressionIndex);
+			ZoneData zone = GetZoneData(zoneMission.zoneIndex);
+
+			_pCurrentMissionIndex = progressionIndex;
+			_pCurrentZoneIndex = zoneMission.zoneIndex;
+			_pCurrentMissionId = zoneMission.missionId;
+			_pCurrentMissionData = zone._missionJson;
+			_pCurrentMission = zone._missionDefs[zone.GetMissionIndex(zoneMission.missionId)];
+			_pBriefGameName = _pCurrentMission._pMissionName;
+			_pBriefGoalDest = _pCurrentMission._pMissionBrief;
 		}
 
 		// --- NPC players ---
@@ -109,9 +180,12 @@ namespace GameDefines
 
 		// --- Lookups ---
 
+		/// <summary>
+		/// The boost's display name, from localisation key "Boosts.Name." + its enum name.
+		/// </summary>
 		public static string GetLocalisedBoostName(EBoostType boostType)
 		{
-			throw new NotImplementedException();
+			return LocalisationFacade.Instance.GetString("Boosts.Name." + boostType);
 		}
 
 		/// <summary>

@@ -46,6 +46,12 @@ public class MirevexNGUILocalize : MonoBehaviour
 {
 	public string key;
 
+	/// <summary>It sits on the label that it localises.</summary>
+	private void Awake()
+	{
+		if (GetComponent<UILabel>() == null) gameObject.AddComponent<UILabel>();
+	}
+
 	public void AssignTextFromKey()
 	{
 		UILabel label = GetComponent<UILabel>();

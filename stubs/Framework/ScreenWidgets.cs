@@ -46,7 +46,8 @@ public class ScreenButton : MonoBehaviour
 /// <summary>
 /// Tweens a widget between its tween-in start state (rest position + _startOffset, rest scale *
 /// _startScale, alpha _startAlpha) and its rest state, captured in Awake, over TWEEN_TIME seconds of
-/// real time. _pTweenType: IDLE (out, or never tweened), TWEENING_IN, TWEENED_IN, TWEENING_OUT.
+/// real time. _pTweenType: TWEENING_IN or TWEENING_OUT while a tween runs, IDLE when none does (so
+/// IDLE follows a finished TweenIn as well as a finished TweenOut; TWEENED_IN is never reported).
 /// _pConsideredTweenedIn is the logical state: set by TweenIn, cleared by TweenOut, or set directly.
 /// </summary>
 public class ScreenObjectTransitionWidget : MonoBehaviour
@@ -101,7 +102,6 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 	{
 		Capture();
 		_consideredTweenedIn = true;
-		if (_tweenType == TweenType.TWEENED_IN) return;
 		if (_tweenType == TweenType.IDLE) _progress = 0f;
 		_tweenType = TweenType.TWEENING_IN;
 	}
@@ -110,8 +110,7 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 	{
 		Capture();
 		_consideredTweenedIn = false;
-		if (_tweenType == TweenType.IDLE) return;
-		if (_tweenType == TweenType.TWEENED_IN) _progress = 1f;
+		if (_tweenType == TweenType.IDLE && _progress <= 0f) return;
 		_tweenType = TweenType.TWEENING_OUT;
 	}
 
@@ -143,7 +142,7 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 		{
 			_progress = Math.Min(1f, _progress + RealTime.deltaTime / TWEEN_TIME);
 			Apply(_progress);
-			if (_progress >= 1f) _tweenType = TweenType.TWEENED_IN;
+			if (_progress >= 1f) _tweenType = TweenType.IDLE;
 		}
 		else if (_tweenType == TweenType.TWEENING_OUT)
 		{
