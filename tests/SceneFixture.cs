@@ -8,12 +8,15 @@ public class SceneFixture
 {
 	public readonly StringWriter Output = new StringWriter();
 	public readonly GameHost Host;
+	/// <summary>What `show` printed once the start reached its first screens.</summary>
+	public readonly string StartShown;
 
 	public SceneFixture()
 	{
 		Host = new GameHost(Output);
 		Host.BuildScene();
 		Host.RunFrames(1f);
+		StartShown = Run("show");
 	}
 
 	/// <summary>Runs one command and returns what it printed.</summary>
