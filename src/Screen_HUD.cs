@@ -292,7 +292,9 @@ public class Screen_HUD : ProjectScreenBase
 		_counters.Add(counter);
 
 		counter._panel._pIsEnabled = true;
-		counter._panel.SetTitle(label);
+		// The goals pass their target name's localisation key.
+		string title = LocalisationFacade.Instance.GetString(label);
+		counter._panel.SetTitle(title == null ? label : title);
 		counter._panel.SetIcon(iconName);
 		counter._panel.setMaxValue(maxValue - minValue);
 		SetDynamicCounter(id, minValue);
