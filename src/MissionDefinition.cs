@@ -166,44 +166,13 @@ public class MissionDefinition : ScriptableObject, ConfigData.ITarget
 		Debug.LogWarning("Unhandled game config data: " + path._pFullPath);
 	}
 
+	/// <summary>
+	/// Mission data is only read, never written back.
+	/// </summary>
 	JsonData ConfigData.ITarget.GetValue(ConfigData.IPath path)
 	{
-		JsonData valueData = null;
-		switch (path._pFullPath)
-		{
-		case "name":
-			valueData = new JsonData(_missionName);
-			break;
-		case "brief":
-			valueData = new JsonData(_missionBrief);
-			break;
-		case "timeLimit":
-			valueData = new JsonData(_timeLimit);
-			break;
-		case "startHealth":
-			valueData = new JsonData(_startHealth);
-			break;
-		case "introCamera":
-			valueData = new JsonData(_introCameraId);
-			break;
-		case "introStory":
-			valueData = new JsonData(_introStoryId);
-			break;
-		case "trophyPoints":
-			valueData = new JsonData(_trophyPointsWorth);
-			break;
-		default:
-			if (path._pElements.Count == 2 && path._pElements[0] == "recommendedBoosts" && path._pIndices[1].HasValue)
-			{
-				valueData = new JsonData(_recommendedBoosts[path._pIndices[1].Value].ToString());
-			}
-			break;
-		}
-		if (valueData == null)
-		{
-			Debug.LogWarning("Unhandled game config data: " + path._pFullPath);
-		}
-		return valueData;
+		Debug.LogWarning("Unhandled game config data: " + path._pFullPath);
+		return null;
 	}
 
 	void ConfigData.ITarget.SetArrayLength(ConfigData.IPath path, int length)
@@ -229,16 +198,8 @@ public class MissionDefinition : ScriptableObject, ConfigData.ITarget
 
 	int ConfigData.ITarget.GetArrayLength(ConfigData.IPath path)
 	{
-		switch (path._pFullPath)
-		{
-		case "goals":
-			return _goalList.Count;
-		case "recommendedBoosts":
-			return _recommendedBoosts.Count;
-		default:
-			Debug.LogWarning("Unhandled game config data: " + path._pFullPath);
-			return 0;
-		}
+		Debug.LogWarning("Unhandled game config data: " + path._pFullPath);
+		return 0;
 	}
 
 	/// <summary>
