@@ -1,3 +1,4 @@
+using System;
 using UnityEngine;
 
 /// <summary>
@@ -22,21 +23,20 @@ public class GameServicesFacade_OURMOW : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Reports the mission's result to the game service, which keeps results of signed-in players
-	/// only; the game service stand-in never signs in, so there is nothing to report.
+	/// Reports the mission's result to the game service, which keeps the results of signed-in
+	/// players only.
 	/// </summary>
 	public void saveLevel(int missionIndex, int score, bool won, bool proMedal)
 	{
-	}
-
-	/// <summary>
-	/// Shows the mission's leaderboard; nothing to show while signed out.
-	/// </summary>
-	public void showLeaderboardUI(int missionIndex)
-	{
 		if (!GameServicesFacade.Instance._pIsSignedIn)
 		{
-			Debug.LogWarning("[GameServicesFacade_OURMOW] Not signed in: no leaderboard to show");
+			return;
 		}
+		throw new NotImplementedException();
+	}
+
+	public void showLeaderboardUI(int missionIndex)
+	{
+		throw new NotImplementedException();
 	}
 }

@@ -108,12 +108,13 @@ public class MissionDefinition : ScriptableObject, ConfigData.ITarget
 	}
 
 	/// <summary>
-	/// Whether the scene object belongs to this mission's local area. A mission plays over its
-	/// whole garden, so every object does.
+	/// Whether the scene object lies in the garden's area in play (every object does when the
+	/// garden has none).
 	/// </summary>
 	public bool IsLocalAreaObject(GameObject obj)
 	{
-		return true;
+		GameArea gameArea = GardenInfo.Instance._pCurrGameArea;
+		return gameArea == null || gameArea.DoesContainScenePoint(obj.transform.position);
 	}
 
 	/// <summary>
