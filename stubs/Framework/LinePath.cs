@@ -14,6 +14,14 @@ public class LinePath : MonoBehaviour
 
 	readonly List<Vertex> _vertices = new List<Vertex>();
 
+	/// <summary>The path's points in local space as the scene gives them; Awake makes them the vertices.</summary>
+	public Vector3[] _points = new Vector3[0];
+
+	void Awake()
+	{
+		foreach (Vector3 point in _points) AddVertex(point, false);
+	}
+
 	public bool IsOpen { get; set; } = true;
 	public bool IsClosed { get { return !IsOpen; } }
 	/// <summary>Whether the path is meant flat on the ground (collision space).</summary>

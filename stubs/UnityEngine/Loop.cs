@@ -70,6 +70,9 @@ namespace UnityEngine
 		/// <summary>Live (not destroyed, not prefab asset) GameObjects, active or not.</summary>
 		public static IEnumerable<GameObject> AllGameObjects { get { return _all.Where(g => !g._destroyed).ToArray(); } }
 
+		/// <summary>Whether a scene load leaves the object (DontDestroyOnLoad was called on it).</summary>
+		public static bool IsKeptOnLoad(GameObject go) { return go._dontDestroyOnLoad; }
+
 		internal static void Register(GameObject go) { if (!go._isAsset) _all.Add(go); }
 		internal static void RegisterBehaviour(MonoBehaviour mb) { _behaviours.Add(mb); }
 		internal static void MarkAsset(GameObject go)
@@ -82,6 +85,7 @@ namespace UnityEngine
 		public static void RunFrame(float dt)
 		{
 			Input.NewFrame();
+			Debug.NewFrame();
 			Time.frameCount++;
 			Time._unscaledDeltaTime = dt; Time._realtime += dt;
 			Time._deltaTime = Math.Min(dt, 1f / 3f) * Time.timeScale;

@@ -74,14 +74,15 @@ namespace UnityEngine
 
 	public class Animation : Behaviour
 	{
-		readonly Dictionary<string, AnimationClip> _clips = new Dictionary<string, AnimationClip>();
+		/// <summary>The clips that the scene gives the component, played by their names.</summary>
+		[SerializeField] AnimationClip[] _animations = new AnimationClip[0];
 		PlayClock _clock; AnimationClip _playing;
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
 		bool Loops(AnimationClip c) { var w = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode; return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever; }
 		public bool isPlaying { get { return _playing != null && _clock.Running(_playing.length, Loops(_playing)); } }
 		public bool Play() { return Start(clip); }
-		public bool Play(string animation) { return Start(_clips.TryGetValue(animation, out var c) ? c : null); }
+		public bool Play(string animation) { return Start(System.Array.Find(_animations, c => c.name == animation)); }
 		bool Start(AnimationClip c) { if (c == null || !isActiveAndEnabled) return false; _playing = c; _clock.Start(); return true; }
 		public void Stop() { _playing = null; _clock.Stop(); }
 		public void Rewind() { if (_playing != null) _clock.Start(); }

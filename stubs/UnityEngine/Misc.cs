@@ -20,9 +20,13 @@ namespace UnityEngine
 		public static void LogException(Exception exception) { Write("error: ", Trim(exception)); }
 		public static void LogException(Exception exception, Object context) { Write("error: ", Trim(exception)); }
 		static string Trim(Exception e) { return string.Join("\n", e.ToString().Split('\n').Where(l => !l.Contains("System.Reflection.") && !l.Contains("InvokeStub_")).Select(l => l.TrimEnd('\r'))); }
-		public static void DrawLine(Vector3 start, Vector3 end) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+		static List<(Vector3, Vector3, Color)> _lines = new List<(Vector3, Vector3, Color)>();
+		/// <summary>Host API: the lines drawn in the last whole frame (a line lasts one frame; durations are not kept).</summary>
+		public static IList<(Vector3 start, Vector3 end, Color color)> _pLastFrameLines { get; private set; } = new List<(Vector3, Vector3, Color)>();
+		internal static void NewFrame() { _pLastFrameLines = _lines; _lines = new List<(Vector3, Vector3, Color)>(); }
+		public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color) { _lines.Add((start, end, color)); }
+		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { DrawLine(start, end, color); }
 	}
 
 	/// <summary>Input that the host sets (axes and buttons); everything else is quiet.</summary>

@@ -26,7 +26,7 @@ namespace UnityEngine
 	public class Renderer : Component
 	{
 		internal bool _enabled = true;
-		Material[] _shared = new Material[0];
+		[SerializeField] Material[] _shared = new Material[0];
 		bool _instanced;
 		public bool enabled { get { return _enabled; } set { _enabled = value; } }
 		public Material sharedMaterial { get { return _shared.Length > 0 ? _shared[0] : null; } set { _shared = new[] { value }; _instanced = false; } }
