@@ -42,7 +42,13 @@ public abstract class ActorBaseProject : MonoBehaviour
 	/// </summary>
 	public void TakeDamage(float amount, Vector3 pos, Vector3 normal, int damagerActorId, bool isForced, int damageType)
 	{
-		throw new System.NotImplementedException();
+		// Through the virtual setter, so a subclass sees the change.
+		_pHealth -= amount;
+		OnDamage(amount, pos, normal, damagerActorId, damageType);
+		if (_pHealth <= 0f)
+		{
+			OnDeath();
+		}
 	}
 
 	/// <summary>

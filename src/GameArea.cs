@@ -6,9 +6,15 @@ using UnityEngine;
 /// </summary>
 public class GameArea : MonoBehaviour
 {
+	/// <summary>
+	/// Whether the point lies in the area's rectangle on the ground: its position, sized by its
+	/// scale in x and z.
+	/// </summary>
 	public bool DoesContainScenePoint(Vector3 scenePoint)
 	{
-		throw new NotImplementedException();
+		Vector3 centre = transform.position;
+		Vector3 size = transform.lossyScale;
+		return Mathf.Abs(scenePoint.x - centre.x) <= 0.5f * size.x && Mathf.Abs(scenePoint.z - centre.z) <= 0.5f * size.z;
 	}
 
 	/// <summary>

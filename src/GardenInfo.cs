@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using LitJson;
 using MirevexPhysics;
 using UnityEngine;
@@ -16,14 +17,18 @@ public class GardenInfo : MonoBehaviour
 	[Serializable]
 	public class BumpSpec
 	{
+		/// <summary>
+		/// Nothing in the game reads bumps yet, so every key is unexpected.
+		/// </summary>
 		public void SetConfigValue(ConfigData.IPath path, JsonData valueData)
 		{
-			throw new NotImplementedException();
+			Debug.LogWarning("[GardenInfo.BumpSpec] Unexpected config data: " + path._pFullPath);
 		}
 
 		public JsonData GetConfigValue(ConfigData.IPath path)
 		{
-			throw new NotImplementedException();
+			Debug.LogWarning("[GardenInfo.BumpSpec] Unexpected config data: " + path._pFullPath);
+			return null;
 		}
 	}
 
@@ -31,6 +36,13 @@ public class GardenInfo : MonoBehaviour
 	private static GardenInfo _instance;
 	private static readonly MirevexEngine.ManagedUpdate.TargetList _managedFixedUpdates = new MirevexEngine.ManagedUpdate.TargetList();
 	private static readonly MirevexEngine.ManagedUpdate.TargetList _managedLateUpdates = new MirevexEngine.ManagedUpdate.TargetList();
+
+	// instance data
+	private readonly CollisionWorld2d _world = new CollisionWorld2d();
+	private readonly HashSet<GardenCollider> _gardenColliders = new HashSet<GardenCollider>();
+	private RigidBody3d _groundBody3d;
+	private GardenAreaMap _areaMap;
+	private GameArea _gameArea;
 
 	//-----------------------------------------------------------------------------------------
 	//  static methods - facade
@@ -69,7 +81,16 @@ public class GardenInfo : MonoBehaviour
 	/// </summary>
 	public static void SyncColliderWithLinePath(Collider2d collider, LinePath linePath, bool isTrigger)
 	{
-		throw new NotImplementedException();
+		// The path's scene points, put into the collider owner's collision space.
+		Transform2d pose = collider.Owner.Transform;
+		float c = Mathf.Cos(-pose.Rotation), s = Mathf.Sin(-pose.Rotation);
+		List<Vector2> points = new List<Vector2>();
+		foreach (LinePath.Vertex vertex in linePath.Vertices)
+		{
+			Vector2 p = Instance.SceneToCollisionPoint(vertex.ScenePos) - pose.Position;
+			points.Add(new Vector2(c * p.x - s * p.y, s * p.x + c * p.y));
+		}
+		collider.InitialiseLine(points, linePath.Radius, linePath.IsClosed, isTrigger);
 	}
 
 	//-----------------------------------------------------------------------------------------
@@ -77,7 +98,7 @@ public class GardenInfo : MonoBehaviour
 
 	public float GroundHeight
 	{
-		get { throw new NotImplementedException(); }
+		get { return transform.position.y; }
 	}
 
 	/// <summary>
@@ -85,48 +106,28 @@ public class GardenInfo : MonoBehaviour
 	/// </summary>
 	public RigidBody3d GroundBody3d
 	{
-		get { throw new NotImplementedException(); }
+		get { return _groundBody3d; }
 	}
 
+	/// <summary>
+	/// Nothing in the game disables garden damage yet.
+	/// </summary>
 	public bool _pIsDamageDisabled
 	{
-		get { throw new NotImplementedException(); }
+		get { return false; }
 	}
 
 	public GameArea _pCurrGameArea
 	{
-		get { throw new NotImplementedException(); }
+		get { return _gameArea; }
 	}
 
-	public bool IsStaticCollisionEnabled
-	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
-	}
-
-	public bool IsLargeDynamicCollisionEnabled
-	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
-	}
-
-	public bool IsSmallDynamicCollisionEnabled
-	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
-	}
-
-	public bool IsCollisionTestEnabled
-	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
-	}
-
-	public bool IsContactOcclusionCullingEnabled
-	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
-	}
+	// Developer options (Screen_DevDebugOptions): kept as plain state.
+	public bool IsStaticCollisionEnabled { get; set; } = true;
+	public bool IsLargeDynamicCollisionEnabled { get; set; } = true;
+	public bool IsSmallDynamicCollisionEnabled { get; set; } = true;
+	public bool IsCollisionTestEnabled { get; set; } = true;
+	public bool IsContactOcclusionCullingEnabled { get; set; } = true;
 
 	//-----------------------------------------------------------------------------------------
 	//  monobehaviour methods
@@ -135,6 +136,21 @@ public class GardenInfo : MonoBehaviour
 	{
 		if (_instance == null) _instance = this;
 		else if (_instance != this) Debug.LogWarning("[GardenInfo] Singleton instance already exists", gameObject);
+
+		_groundBody3d = new RigidBody3d();
+		_groundBody3d.SetSphereMass(float.MaxValue, 1f);
+		_areaMap = GetComponentInChildren<GardenAreaMap>();
+		_gameArea = GetComponentInChildren<GameArea>();
+	}
+
+	void Start()
+	{
+		// Colliders that no item owns (walls) are set up here; the items set up their own.
+		foreach (GardenCollider gardenCollider in GetComponentsInChildren<GardenCollider>(true))
+		{
+			if (!gardenCollider._pIsOwned) gardenCollider.Initialize();
+		}
+		MirevexEngine.ManagedInitTarget.FindAndInitialize(MirevexEngine.EManagedInitType.FULL, gameObject, true, true, null);
 	}
 
 	void OnDestroy()
@@ -145,6 +161,7 @@ public class GardenInfo : MonoBehaviour
 	void FixedUpdate()
 	{
 		_managedFixedUpdates.Update(Time.fixedDeltaTime);
+		_world.DoCollisionDetection(Time.fixedDeltaTime);
 	}
 
 	void LateUpdate()
@@ -157,27 +174,27 @@ public class GardenInfo : MonoBehaviour
 
 	public bool IsColliderAdded(Collider2d collider)
 	{
-		throw new NotImplementedException();
+		return _world.IsColliderAdded(collider);
 	}
 
 	public void AddCollider(Collider2d collider)
 	{
-		throw new NotImplementedException();
+		_world.AddCollider(collider);
 	}
 
 	public void RemoveCollider(Collider2d collider)
 	{
-		throw new NotImplementedException();
+		_world.RemoveCollider(collider);
 	}
 
 	public bool IsGardenColliderRegistered(GardenCollider gardenCollider)
 	{
-		throw new NotImplementedException();
+		return _gardenColliders.Contains(gardenCollider);
 	}
 
 	public void RegisterGardenCollider(GardenCollider gardenCollider)
 	{
-		throw new NotImplementedException();
+		_gardenColliders.Add(gardenCollider);
 	}
 
 	/// <summary>
@@ -185,7 +202,15 @@ public class GardenInfo : MonoBehaviour
 	/// </summary>
 	public void RefreshColliderAdded(GardenCollider gardenCollider, bool isRegister, bool isRefreshStatic)
 	{
-		throw new NotImplementedException();
+		if (isRegister) RegisterGardenCollider(gardenCollider);
+		if (!IsGardenColliderRegistered(gardenCollider)) return;
+
+		Collider2d collider = gardenCollider._pCollider;
+		bool isAdded = IsColliderAdded(collider);
+		if (gardenCollider.IsWantColliderAdded == isAdded) return;
+		if (isAdded) RemoveCollider(collider);
+		else AddCollider(collider);
+		if (isRefreshStatic) RefreshStaticCollision();
 	}
 
 	/// <summary>
@@ -193,15 +218,29 @@ public class GardenInfo : MonoBehaviour
 	/// </summary>
 	public void RefreshStaticCollision()
 	{
-		throw new NotImplementedException();
+		// The world re-reads every collider's pose on each detection pass, so there is no
+		// static partition to rebuild.
 	}
 
 	//-----------------------------------------------------------------------------------------
 	//  ground
 
+	/// <summary>
+	/// The area map's height and material where it has a cell, else the garden's ground height and
+	/// grass. isFast changes nothing: the map look-up is already cheap.
+	/// </summary>
 	public void GetGroundInfo(Vector3 scenePos, out float height, out GardenMaterialId materialId, bool isFast)
 	{
-		throw new NotImplementedException();
+		materialId = _areaMap != null ? _areaMap.GetMaterial(scenePos) : GardenMaterialId.Null;
+		if (materialId != GardenMaterialId.Null)
+		{
+			height = _areaMap.GetHeight(scenePos);
+		}
+		else
+		{
+			height = GroundHeight;
+			materialId = GardenMaterialId.Grass;
+		}
 	}
 
 	//-----------------------------------------------------------------------------------------
@@ -209,12 +248,12 @@ public class GardenInfo : MonoBehaviour
 
 	public Vector2 SceneToCollisionPoint(Vector3 scenePoint)
 	{
-		throw new NotImplementedException();
+		return new Vector2(scenePoint.x, scenePoint.z);
 	}
 
 	public Vector2 SceneToCollisionDirection(Vector3 sceneDirection)
 	{
-		throw new NotImplementedException();
+		return new Vector2(sceneDirection.x, sceneDirection.z);
 	}
 
 	/// <summary>
@@ -222,21 +261,22 @@ public class GardenInfo : MonoBehaviour
 	/// </summary>
 	public float SceneToCollisionRotation(Vector3 sceneEulerAngles)
 	{
-		throw new NotImplementedException();
+		// Scene yaw turns clockwise seen from above; collision rotation turns counter-clockwise.
+		return -sceneEulerAngles.y * Mathf.Deg2Rad;
 	}
 
 	public Vector3 CollisionToScenePoint(Vector2 collisionPoint)
 	{
-		throw new NotImplementedException();
+		return new Vector3(collisionPoint.x, GroundHeight, collisionPoint.y);
 	}
 
 	public Vector3 CollisionToSceneDirection(Vector2 collisionDirection)
 	{
-		throw new NotImplementedException();
+		return new Vector3(collisionDirection.x, 0f, collisionDirection.y);
 	}
 
 	public Vector3 CollisionToSceneEulerAngles(float collisionRotation)
 	{
-		throw new NotImplementedException();
+		return new Vector3(0f, -collisionRotation * Mathf.Rad2Deg, 0f);
 	}
 }

@@ -330,14 +330,14 @@ public class GardenItem : ActorBaseProject, MirevexEngine.ObjectSpawner.ISpawnOb
 			return;
 		}
 
-		GardenCollider.InitializeColliders(_colliders);
-
 		//	set colliders to report touches if this is a 'touch' type
 		for (int i = 0; i < _colliders.Count; i++) {
 			if (_damageReceiveType == EDamageReceiveType.Touch) {
 				_colliders[i]._pIsCheckTouches = true;
 			}
 		}
+
+		GardenCollider.InitializeColliders(_colliders);
 	}
 
 	private void FindDynamics()

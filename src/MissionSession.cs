@@ -134,8 +134,8 @@ public class MissionSession
 
 	/// <summary>
 	/// One frame of play (called only while playing): the clock runs down, the goals update and may
-	/// show their messages, and the session finishes when the time is up or the goals required for
-	/// ending ASAP are achieved.
+	/// show their messages, and the session finishes when the time is up, the goals required for
+	/// ending ASAP are achieved or the mower has no health left.
 	/// </summary>
 	public void OnUpdate(float dt)
 	{
@@ -145,7 +145,7 @@ public class MissionSession
 		ForEachGoal(goal => goal.UpdateGoal(dt), false);
 		ForEachGoal(goal => goal.ShowMessage());
 
-		if (_timeRemaining <= 0f || _pIsEndAsapReached)
+		if (_timeRemaining <= 0f || _pIsEndAsapReached || Facades<MowerFacade>.Instance._pMowerHealth <= 0f)
 		{
 			Finish();
 		}

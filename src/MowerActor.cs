@@ -6,95 +6,144 @@ using UnityEngine;
 /// </summary>
 public class MowerActor : ActorBaseProject
 {
+	public float _collectionRadius;
+
+	private float _mowerShieldLevel = 1f;
+	private float _mowerImpactMultiplier = 1f;
+	private float _tailShieldLevel = 1f;
+	private float _tailImpactMultiplier = 1f;
+	private float _bladeImpactMultiplier = 1f;
+	private float _magnetRadius;
+	private float _magnetForce;
+	private bool _isGameplayActive;
+	private MowerDynamics _dynamics;
+
 	public float _pHealthNormalised
 	{
 		get { return _pHealth / _pHealthMax; }
 	}
 
+	/// <summary>
+	/// Multiplies the damage the mower takes from hits.
+	/// </summary>
 	public float _pMowerShieldLevel
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _mowerShieldLevel; }
+		set { _mowerShieldLevel = value; }
 	}
 
 	public float _pMowerImpactMultiplier
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _mowerImpactMultiplier; }
+		set { _mowerImpactMultiplier = value; }
 	}
 
+	/// <summary>
+	/// Multiplies the tail's collision impulses (ApplyTailShields).
+	/// </summary>
 	public float _pTailShieldLevel
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _tailShieldLevel; }
+		set { _tailShieldLevel = value; }
 	}
 
 	public float _pTailImpactMultiplier
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _tailImpactMultiplier; }
+		set { _tailImpactMultiplier = value; }
 	}
 
 	public float _pBladeImpactMultiplier
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _bladeImpactMultiplier; }
+		set { _bladeImpactMultiplier = value; }
 	}
 
+	/// <summary>
+	/// Pickups are collected only while gameplay is active.
+	/// </summary>
 	public bool _pIsCollecting
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return _isGameplayActive; }
 	}
 
 	public float _pCollectionRadius
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _collectionRadius; }
+		set { _collectionRadius = value; }
 	}
 
+	/// <summary>
+	/// Pickups are pulled (into the vortex, and by the magnet) only while gameplay is active.
+	/// </summary>
 	public bool _pIsAttracting
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return _isGameplayActive; }
 	}
 
+	/// <summary>
+	/// The magnet's reach: nothing is pulled from outside the vortex without a magnet.
+	/// </summary>
 	public float _pAttractionRadius
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return _magnetRadius; }
 	}
 
 	public float _pAttractionForce
 	{
-		get { throw new System.NotImplementedException(); }
+		get { return _magnetForce; }
 	}
 
 	public float _pMagnetRadius
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _magnetRadius; }
+		set { _magnetRadius = value; }
 	}
 
 	public float _pMagnetForce
 	{
-		get { throw new System.NotImplementedException(); }
-		set { throw new System.NotImplementedException(); }
+		get { return _magnetForce; }
+		set { _magnetForce = value; }
 	}
 
-	public void Reset()
+	protected override void Awake()
 	{
-		throw new System.NotImplementedException();
+		base.Awake();
+		_dynamics = GetComponent<MowerDynamics>();
 	}
 
-	public void OnSetGameplayActive(bool isActive)
+	private void Start()
 	{
-		throw new System.NotImplementedException();
+		Reset();
 	}
 
 	/// <summary>
-	/// Called after the mower config has been pushed to the mower's parts.
+	/// Full health: the current mission's start health, or the prefab's without a mission.
+	/// </summary>
+	public void Reset()
+	{
+		if (MissionManager._pInstance != null && MissionManager._pInstance._pCurrentSession != null)
+		{
+			_pHealthMax = MissionManager._pInstance._pCurrentSession._pMissionDef._pStartHealth;
+		}
+		_pHealth = _pHealthMax;
+	}
+
+	/// <summary>
+	/// The player drives, and pickups are collected and pulled, only while gameplay is active.
+	/// </summary>
+	public void OnSetGameplayActive(bool isActive)
+	{
+		_isGameplayActive = isActive;
+		_dynamics._pIsInputEnabled = isActive;
+	}
+
+	/// <summary>
+	/// Called after the mower config has been pushed to the mower's parts. Nothing of the actor
+	/// comes from the config.
 	/// </summary>
 	public void OnMowerConfigured()
 	{
-		throw new System.NotImplementedException();
 	}
 
 	/// <summary>
@@ -102,16 +151,17 @@ public class MowerActor : ActorBaseProject
 	/// </summary>
 	public float ApplyTailShields(float impulse)
 	{
-		throw new System.NotImplementedException();
+		return impulse * _tailShieldLevel;
 	}
 
+	/// <summary>
+	/// The mower is the facade's own; there is nothing to give back.
+	/// </summary>
 	public override void ReturnActor()
 	{
-		throw new System.NotImplementedException();
 	}
 
 	protected override void UpdateLookAtPos()
 	{
-		throw new System.NotImplementedException();
 	}
 }

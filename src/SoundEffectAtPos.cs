@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
@@ -15,15 +16,24 @@ public class SoundEffectAtPos : MonoBehaviour
 		bool _pIsWantStop { get; }
 	}
 
+	private static readonly Dictionary<IPlayer, SoundEffectAtPos> _instances = new Dictionary<IPlayer, SoundEffectAtPos>();
+
+	private IPlayer _player;
+	private AudioSource _source;
+	private float _volumeMax;
+
 	public float _pVolume
 	{
-		get { throw new NotImplementedException(); }
-		set { throw new NotImplementedException(); }
+		get { return _source.volume; }
+		set { _source.volume = value; }
 	}
 
+	/// <summary>
+	/// The volume the sound trigger gives.
+	/// </summary>
 	public float _pVolumeMax
 	{
-		get { throw new NotImplementedException(); }
+		get { return _volumeMax; }
 	}
 
 	/// <summary>
@@ -31,6 +41,32 @@ public class SoundEffectAtPos : MonoBehaviour
 	/// </summary>
 	public static void Play(IPlayer player, string sfx, Vector3 pos, Action<SoundEffectAtPos, bool> onUpdate, bool isLoop)
 	{
-		throw new NotImplementedException();
+		SoundEffectAtPos instance;
+		bool isNew = !_instances.TryGetValue(player, out instance);
+		if (isNew)
+		{
+			if (SFXTriggerManager.Instance == null) return;
+
+			GameObject go = new GameObject("SoundEffectAtPos");
+			instance = go.AddComponent<SoundEffectAtPos>();
+			instance._player = player;
+			instance._source = go.AddComponent<AudioSource>();
+			SFXTriggerManager.Instance.Fire(sfx, instance._source, isLoop);
+			instance._volumeMax = instance._source.volume;
+			_instances[player] = instance;
+		}
+		instance.transform.position = pos;
+
+		if (onUpdate != null) onUpdate(instance, isNew);
+	}
+
+	void Update()
+	{
+		if (!_source.isPlaying || _player._pIsWantStop)
+		{
+			_source.Stop();
+			_instances.Remove(_player);
+			Destroy(gameObject);
+		}
 	}
 }
