@@ -1,0 +1,146 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using MirevexEngine;
+using UnityEngine;
+using Xunit;
+
+/// <summary>The mower on the first mission's garden, driven as a player drives it from the start.</summary>
+[Collection("Scene")]
+public class GardenTests
+{
+	readonly SceneFixture _scene;
+	public GardenTests(SceneFixture scene) { _scene = scene; }
+
+	static string Location { get { return Facades<FlowFacade>.Instance.CurrentLocation; } }
+	static MowerFacade Mower { get { return Facades<MowerFacade>.Instance; } }
+
+	static GameObject Find(string name) { return EngineLoop.AllGameObjects.First(g => g.name == name); }
+
+	/// <summary>From wherever the flow stands, into play of the first mission: a new level and a new mower at its start.</summary>
+	void Play()
+	{
+		if (Location == "FrontEndFlow.InGame.Play")
+		{
+			_scene.Run("tap Screen_HUD.OnPausePressed");
+			_scene.Run("wait 1");
+			_scene.Run("tap Screen_PauseMenu.OnExitPressed");
+		}
+		if (Location == "FrontEndFlow.InGame.Results") _scene.Run("tap Screen_GameOver.OnContinuePressed");
+		if (Location == "FrontEndFlow.Title") _scene.Run("tap Screen_Title.OnStartPressed");
+		foreach (string command in new[] { "tap MissionButton1.OnSelect", "tap Screen_Map.OnNextPressed", "wait 1", "tap Screen_Brief.OnPressedPlay", "wait 1", "tap Screen_GameLoading.OnPressedPlay", "wait 8" })
+		{
+			_scene.Run(command);
+		}
+		Assert.Equal("FrontEndFlow.InGame.Play", Location);
+	}
+
+	[Fact]
+	public void DrivingReachesNearTopSpeedSteeringTurnsAndAWallStops()
+	{
+		Play();
+		Vector3 start = Mower._pMowerPosition;
+		_scene.Run("drive 1 0 2");
+		Assert.True(Mower._pMowerPosition.z - start.z > 4f);
+		Assert.InRange(Mower._pMowerFlatSpeed, 0.9f * Mower._pMowerMaxSpeed, 1.01f * Mower._pMowerMaxSpeed);
+
+		_scene.Run("drive 1 1 1");
+		Assert.True(Mower._pMowerForward.x > 0.7f);
+
+		_scene.Run("drive 1 0 4");
+		Assert.InRange(Mower._pMowerPosition.x, 13f, 14.5f);
+		Assert.True(Mower._pMowerFlatSpeed < 1f);
+	}
+
+	[Fact]
+	public void AHigherPlayerLevelGivesAHigherTopSpeed()
+	{
+		Play();
+		float topSpeed = Mower._pMowerMaxSpeed;
+		playerProgressionFacade progression = playerProgressionFacade.Instance;
+		progression.playerGainXP(PlayerLevelsDataManager._pInstance.GetLevelData(progression._pPlayerLevel + 1)._pXpRequired - progression._pPlayerXP);
+
+		Play();
+		Assert.True(Mower._pMowerMaxSpeed > topSpeed);
+		_scene.Run("drive 1 0 2");
+		Assert.True(Mower._pMowerFlatSpeed > topSpeed + 0.05f);
+	}
+
+	[Fact]
+	public void AnItemDrivenIntoLosesHealthDiesAtZeroAndAResetRestoresIt()
+	{
+		Play();
+		GardenItem fence = Find("Fence").GetComponent<GardenItem>();
+		List<GardenItem> damaged = new List<GardenItem>(), destroyed = new List<GardenItem>();
+		Action<GardenItem, float, int> onDamaged = (item, amount, type) => damaged.Add(item);
+		Action<GardenItem> onDestroyed = item => destroyed.Add(item);
+		GameplayEvents._pGardenItemDamaged._pCallbacks += onDamaged;
+		GameplayEvents._pGardenItemDestroyed._pCallbacks += onDestroyed;
+		try
+		{
+			for (int i = 0; i < 50 && fence._pHealth == fence._pHealthMax; i++) _scene.Run("drive 1 0 0.1");
+			Assert.InRange(fence._pHealth, 0.01f, 0.99f * fence._pHealthMax);
+			_scene.Run("drive 1 0 2");
+			Assert.True(fence._pHealth <= 0f);
+			Assert.False(fence.gameObject.activeSelf);
+			Assert.Contains(fence, damaged);
+			Assert.Contains(fence, destroyed);
+			Assert.True(Mower._pMowerHealth < Mower._pMowerHealthMax);
+		}
+		finally
+		{
+			GameplayEvents._pGardenItemDamaged._pCallbacks -= onDamaged;
+			GameplayEvents._pGardenItemDestroyed._pCallbacks -= onDestroyed;
+		}
+
+		ManagedInitTarget.FindAndInitialize(EManagedInitType.RESET, Find("Garden"), true, true, null);
+		Assert.True(fence.gameObject.activeSelf);
+		Assert.Equal(fence._pHealthMax, fence._pHealth);
+	}
+
+	[Fact]
+	public void ATouchItemDiesAtOneTouchAndIsKnockedAwayAndAMowingItemWearsDownWhileTheBladeIsOverIt()
+	{
+		Play();
+		GameObject gnome = Find("Gnome");
+		Vector3 gnomeStart = gnome.transform.position;
+		Mower._pMowerPosition = new Vector3(-5f, 0f, -2f);
+		_scene.Run("drive 1 0 1.5");
+		Assert.True(gnome.GetComponent<GardenItem>()._pHealth <= 0f);
+		Assert.True((gnome.transform.position - gnomeStart).magnitude > 0.5f);
+
+		GardenItem flowers = Find("Flowers").GetComponent<GardenItem>();
+		Mower._pMowerPosition = new Vector3(-4f, 0f, -8.4f);
+		_scene.Run("wait 0.1");
+		Assert.InRange(flowers._pHealth, 0.01f, 0.99f * flowers._pHealthMax);
+		_scene.Run("wait 0.3");
+		Assert.True(flowers._pHealth <= 0f);
+	}
+
+	[Fact]
+	public void TheBladeThroughAHedgesMiddleLeavesTwoPiecesAndLowersItsHealth()
+	{
+		Play();
+		GardenItem hedge = Find("Hedge").GetComponent<GardenItem>();
+		Mower._pMowerPosition = new Vector3(0f, 0f, 0f);
+		_scene.Run("drive 1 0 1.5");
+		Assert.Single(EngineLoop.AllGameObjects, g => g.name == "GeneratedHedge" && g.activeInHierarchy);
+		Assert.InRange(hedge._pHealth, 0.01f, 0.99f * hedge._pHealthMax);
+	}
+
+	[Fact]
+	public void TheMissionEndsWhenTheMowerHasNoHealthLeft()
+	{
+		Play();
+		Mower._pMowerHealth = 0f;
+		_scene.Run("wait 0.1");
+		Assert.NotEqual("FrontEndFlow.InGame.Play", Location);
+	}
+
+	[Fact]
+	public void TheGjkViewDrawsTheClosestPointsOfItsTwoPaths()
+	{
+		Play();
+		Assert.Contains("line (-12.00, 0.00, 0.00) -> (-10.00, 0.00, 0.00)", _scene.Run("world"));
+	}
+}
