@@ -119,6 +119,7 @@ namespace UnityEngine
 		Color[] _pixels;
 		public Texture2D(int width, int height) { base.width = width; base.height = height; _pixels = new Color[Math.Max(0, width * height)]; }
 		public Color GetPixel(int x, int y) { if (_pixels.Length == 0) return Color.clear; x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return _pixels[y * width + x]; }
+		public void SetPixels(Color[] colors) { _pixels = (Color[])colors.Clone(); }
 		public Color GetPixelBilinear(float u, float v) { return GetPixel(Mathf.FloorToInt(u * width), Mathf.FloorToInt(v * height)); }
 		public void Apply() { }
 	}
