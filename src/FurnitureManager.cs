@@ -10,6 +10,11 @@ public class FurnitureManager : MonoBehaviour
 	public static FurnitureManager Instance { get { return _instance; } }
 	public static bool Exists { get { return _instance != null; } }
 
+	/// <summary>
+	/// The furniture prefabs that items are made from (each with a MowerTailItem).
+	/// </summary>
+	public GameObject[] _itemPrefabs;
+
 	void Awake()
 	{
 		if (_instance == null) _instance = this;
@@ -22,10 +27,11 @@ public class FurnitureManager : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Creates a random furniture item at the given pose.
+	/// Creates a random furniture item at the given pose: an instance of one of the prefabs.
 	/// </summary>
 	public GameObject CreateRandomItem(Vector3 position, Quaternion rotation)
 	{
-		throw new System.NotImplementedException();
+		GameObject prefab = _itemPrefabs[Random.Range(0, _itemPrefabs.Length)];
+		return (GameObject)Instantiate(prefab, position, rotation);
 	}
 }

@@ -22,6 +22,11 @@ public class GameArea : MonoBehaviour
 	/// </summary>
 	public bool DoesOverlapSceneRect(Rect rect, Func<Vector3, Vector2> toRectSpace)
 	{
-		throw new NotImplementedException();
+		Vector3 centre = transform.position;
+		Vector3 halfSize = 0.5f * transform.lossyScale;
+		Vector2 a = toRectSpace(new Vector3(centre.x - halfSize.x, centre.y, centre.z - halfSize.z));
+		Vector2 b = toRectSpace(new Vector3(centre.x + halfSize.x, centre.y, centre.z + halfSize.z));
+		Rect area = new Rect(Mathf.Min(a.x, b.x), Mathf.Min(a.y, b.y), Mathf.Abs(b.x - a.x), Mathf.Abs(b.y - a.y));
+		return area.Overlaps(rect);
 	}
 }

@@ -3,13 +3,36 @@ using UnityEngine;
 
 /// <summary>
 /// The grass of one grass material: a quadtree (GrassQT) of grass heights, mown by the mower.
+/// The tree is built on first use from the grass mask (alpha = grass height) laid over the scene
+/// extents, subdivided _depth times where the garden's play area is.
 /// </summary>
 [Serializable]
 public class GrassData : ScriptableObject
 {
-	public Vector2 _pPlayerPos
+	[SerializeField]
+	private Texture2D _mask;
+	[SerializeField]
+	private Rect _extents;
+	[SerializeField]
+	private int _depth;
+
+	private GrassQT _root;
+
+	/// <summary>
+	/// The mower's scene position (x, z) of the last update.
+	/// </summary>
+	public Vector2 _pPlayerPos { get; set; }
+
+	private GrassQT _pRoot
 	{
-		set { throw new NotImplementedException(); }
+		get
+		{
+			if (_root == null)
+			{
+				_root = GrassQT.CreateInstance(_extents, _depth, _mask, _extents, true, GardenInfo.Instance._pCurrGameArea);
+			}
+			return _root;
+		}
 	}
 
 	/// <summary>
@@ -17,21 +40,25 @@ public class GrassData : ScriptableObject
 	/// </summary>
 	public float UpdateGrass(Rect worldMowerRect, Vector2 mowerPosUV, float mowerRadiusSqUV, float maxGrassDelta, float minGrassVal, Rect baseRect)
 	{
-		throw new NotImplementedException();
+		GrassQT.SetUpdateArgs(worldMowerRect, mowerPosUV, mowerRadiusSqUV, maxGrassDelta, minGrassVal, baseRect);
+		return _pRoot.UpdateGrassVal();
 	}
 
 	public float GetTotalCollectableGrass(float maxMowDepth, Predicate<GrassQT> nodeFilter)
 	{
-		throw new NotImplementedException();
+		return _pRoot.GetTotalCollectableGrassVal(maxMowDepth, nodeFilter);
 	}
 
+	/// <summary>
+	/// Grows every leaf back to its height in the mask.
+	/// </summary>
 	public void ResetGrass()
 	{
-		throw new NotImplementedException();
+		_pRoot.ResetGrassVal();
 	}
 
 	public void RenderGizmos(float renderPosY, float renderAlpha)
 	{
-		throw new NotImplementedException();
+		_pRoot.RenderGizmos(renderPosY, renderAlpha);
 	}
 }

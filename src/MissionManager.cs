@@ -54,9 +54,10 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 
 	/// <summary>
 	/// The level has loaded: the session of the current mission starts, its definition read in
-	/// context so that the goals find their object groups.
+	/// context so that the goals find their object groups; the goals are prepared a frame later,
+	/// once the garden has initialised its items.
 	/// </summary>
-	void Start()
+	System.Collections.IEnumerator Start()
 	{
 		Screen_GameOver._pInstance.OnLevelStart();
 		ManagerPoints._pInstance.OnLevelStart();
@@ -64,6 +65,7 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 		ZoneData zone = GlobalDefines.GetZoneData(GlobalDefines._pCurrentZoneIndex);
 		JsonData missionData = GlobalDefines._pCurrentMissionData[zone.GetMissionIndex(GlobalDefines._pCurrentMissionId)];
 		_currentSession = new MissionSession(MissionDefinition.CreateInstance(missionData));
+		yield return null;
 		_currentSession.PrepareGoals();
 	}
 

@@ -51,6 +51,7 @@ public class MowerDynamics : MonoBehaviour, Collider2d.IOwner
 	private float _frictionScale;
 	private float _startSlipSpeed;
 	private float _stopSlipSpeed;
+	private float _tailBumpImpulseScale;
 	private readonly RollingParticle.WallCollisionParams _wallCollisionParams = new RollingParticle.WallCollisionParams();
 
 	private bool _isAutoDriveEnabled;
@@ -60,6 +61,7 @@ public class MowerDynamics : MonoBehaviour, Collider2d.IOwner
 	private RigidBody3d _body;
 	private Collider2d _collider;
 	private MowerActor _actor;
+	private MowerTail _tail;
 	private Vector3 _initPos;
 	private Quaternion _initRot;
 	private float _yaw;
@@ -133,6 +135,7 @@ public class MowerDynamics : MonoBehaviour, Collider2d.IOwner
 		_collider = new Collider2d(this);
 		_collider.Initialise(ColliderShape.Sphere, Vector2.zero, new Vector2(_colliderRadius, _colliderRadius), false);
 		_actor = GetComponent<MowerActor>();
+		_tail = GetComponent<MowerTail>();
 		_initPos = transform.position;
 		_initRot = transform.rotation;
 		Reset();
@@ -362,6 +365,7 @@ public class MowerDynamics : MonoBehaviour, Collider2d.IOwner
 		_frictionScale = dynamics._frictionScale;
 		_startSlipSpeed = dynamics._startSlipSpeed;
 		_stopSlipSpeed = dynamics._stopSlipSpeed;
+		_tailBumpImpulseScale = dynamics._tailBumpImpulseScale;
 		_wallCollisionParams.Copy(dynamics._wallCollisionParams);
 	}
 
@@ -385,6 +389,7 @@ public class MowerDynamics : MonoBehaviour, Collider2d.IOwner
 		dynamics._frictionScale = _frictionScale;
 		dynamics._startSlipSpeed = _startSlipSpeed;
 		dynamics._stopSlipSpeed = _stopSlipSpeed;
+		dynamics._tailBumpImpulseScale = _tailBumpImpulseScale;
 		dynamics._wallCollisionParams.Copy(_wallCollisionParams);
 	}
 
@@ -404,6 +409,8 @@ public class MowerDynamics : MonoBehaviour, Collider2d.IOwner
 			if (contact.State == ContactState.New && other.IsSolid && hitSpeed > 0f)
 			{
 				isNewHit = true;
+				_tail.OnCollisionImpulse(hitSpeed);
+				_tail.StartWave(_tailBumpImpulseScale * hitSpeed * GardenInfo.Instance.CollisionToSceneDirection(normal));
 				if (_actor._pHealth > 0f)
 				{
 					_actor.TakeDamage(hitSpeed * _actor._pMowerShieldLevel, GardenInfo.Instance.CollisionToScenePoint(contact.GetPosition(_collider)),
