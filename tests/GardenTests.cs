@@ -143,4 +143,108 @@ public class GardenTests
 		Play();
 		Assert.Contains("line (-12.00, 0.00, 0.00) -> (-10.00, 0.00, 0.00)", _scene.Run("world"));
 	}
+
+	/// <summary>Puts the mower at a pose on the garden, as a checkpoint does.</summary>
+	static void Place(Vector3 position, float yaw)
+	{
+		GameObject pose = new GameObject("Pose");
+		pose.transform.position = position;
+		pose.transform.rotation = Quaternion.Euler(0f, yaw, 0f);
+		Mower._pMowerTransform = pose.transform;
+		UnityEngine.Object.DestroyImmediate(pose);
+	}
+
+	[Fact]
+	public void MowingAStripLowersTheGrassAndRaisesTheSessionsPercentMownGrassStaysMownAndAResetGrowsItBack()
+	{
+		Play();
+		MissionSession session = MissionManager._pInstance._pCurrentSession;
+		Func<float> mowStrip = () =>
+		{
+			float percent = session._pGrassCollectedPercent;
+			Mower.ResetMower();
+			_scene.Run("drive 1 0 1.5");
+			return session._pGrassCollectedPercent - percent;
+		};
+		float firstPass = mowStrip();
+		Assert.True(firstPass > 5f);
+		Assert.True(mowStrip() < firstPass / 4f);
+
+		GrassManager.Instance.ResetGrass();
+		Assert.True(mowStrip() >= firstPass);
+	}
+
+	[Fact]
+	public void HitsWithinTheComboWindowMakeOneComboThatBanksTheirSumTimesTheMultiplier()
+	{
+		Play();
+		List<float[]> combos = new List<float[]>();
+		Action<int, float> onFinished = (count, total) => combos.Add(new float[] { count, total });
+		GameplayEvents._pScoreComboFinished._pCallbacks += onFinished;
+		try
+		{
+			Place(new Vector3(-3f, 0f, -11f), -90f);
+			_scene.Run("drive 1 0 1.8");
+			_scene.Run("drive 0 0 1.5");
+		}
+		finally
+		{
+			GameplayEvents._pScoreComboFinished._pCallbacks -= onFinished;
+		}
+		GardenItem chair = Find("GardenChair1").GetComponent<GardenItem>(), table = Find("GardenTable1").GetComponent<GardenItem>();
+		Assert.True(chair._pHealth <= 0f && table._pHealth <= 0f);
+		Assert.Single(combos);
+		Assert.Equal(2, (int)combos[0][0]);
+		Assert.Equal((chair._pointsWorth + table._pointsWorth) * 3f, combos[0][1]);
+		Assert.Equal(combos[0][1], ManagerPoints._pInstance._pTotalGameplayScore);
+	}
+
+	[Fact]
+	public void ADestroyedDropperDropsItsPickupsAndCollectingOneAwardsItsCurrency()
+	{
+		Play();
+		Func<CollectableItem[]> dropped = () => EngineLoop.AllGameObjects.Where(g => g.activeInHierarchy && g.transform.parent == null)
+			.Select(g => g.GetComponent<CollectableItem>()).Where(c => c != null).ToArray();
+		int cowbells = playerProgressionFacade.Instance._pPlayerCowBells, awarded = 0;
+		Action<int> onAwarded = amount => awarded += amount;
+		GameplayEvents._pGameCurrencyAwarded._pCallbacks += onAwarded;
+		try
+		{
+			Place(new Vector3(12f, 0f, -10f), 0f);
+			_scene.Run("drive 1 0 1");
+			Assert.True(Find("PiggyBank").GetComponent<GardenItem>()._pHealth <= 0f);
+			Assert.Equal(3, dropped().Count(c => c._pPickupType == GameDefines.EPickupType.GAME_CURRENCY));
+			Assert.Equal(1, dropped().Count(c => c._pPickupType == GameDefines.EPickupType.PREMIUM_CURRENCY));
+
+			CollectableItem pickup = dropped().First(c => c._pPickupType == GameDefines.EPickupType.GAME_CURRENCY);
+			_scene.Run("drive 0 0 1");
+			Place(pickup.transform.position, 0f);
+			_scene.Run("wait 1.5");
+			Assert.True(pickup._pIsCollected || !pickup.gameObject.activeSelf);
+		}
+		finally
+		{
+			GameplayEvents._pGameCurrencyAwarded._pCallbacks -= onAwarded;
+		}
+		Assert.True(awarded >= 1);
+		Assert.Equal(cowbells + awarded, playerProgressionFacade.Instance._pPlayerCowBells);
+	}
+
+	[Fact]
+	public void ADeadItemDrivenIntoGoesIntoTheTailAndAHardWallHitEjectsIt()
+	{
+		Play();
+		MowerTail tail = EngineLoop.AllGameObjects.Select(g => g.GetComponent<MowerTail>()).First(t => t != null);
+		Place(new Vector3(-7f, 0f, -11f), -90f);
+		_scene.Run("drive 1 0 0.6");
+		GardenItem chair = Find("GardenChair1").GetComponent<GardenItem>();
+		Assert.True(chair._pHealth <= 0f);
+		Assert.Contains(chair.GetComponent<MowerTailItem>(), tail._items);
+
+		int carried = tail._items.Count;
+		Place(new Vector3(-13f, 0f, 5f), -90f);
+		_scene.Run("drive 1 0 0.8");
+		Assert.True(Mower._pMowerFlatSpeed < 1f);
+		Assert.True(tail._items.Count < carried);
+	}
 }
