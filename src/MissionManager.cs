@@ -54,8 +54,9 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 
 	/// <summary>
 	/// The level has loaded: the session of the current mission starts, its definition read in
-	/// context so that the goals find their object groups; the goals are prepared a frame later,
-	/// once the garden has initialised its items.
+	/// context so that the goals find their object groups, with the game changers applied to it (the
+	/// time changer extends its clock); the goals are prepared a frame later, once the garden has
+	/// initialised its items.
 	/// </summary>
 	System.Collections.IEnumerator Start()
 	{
@@ -64,7 +65,12 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 
 		ZoneData zone = GlobalDefines.GetZoneData(GlobalDefines._pCurrentZoneIndex);
 		JsonData missionData = GlobalDefines._pCurrentMissionData[zone.GetMissionIndex(GlobalDefines._pCurrentMissionId)];
+		GameChangers.OnMissionStarted();
 		_currentSession = new MissionSession(MissionDefinition.CreateInstance(missionData));
+		if (GameChangers._pGameChangerTime)
+		{
+			_currentSession.ExtendTime(GameChangers.BONUS * _currentSession._pMissionDef._pTimeLimit);
+		}
 		yield return null;
 		_currentSession.PrepareGoals();
 	}

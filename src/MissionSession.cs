@@ -28,6 +28,10 @@ public class MissionSession
 		_missionDef = missionDef;
 		_timeRemaining = missionDef._pTimeLimit;
 		_totalCollectableGrass = GrassManager.Instance == null ? 0f : GrassManager.Instance.ComputeTotalCollectableGrass(GardenInfo.Instance._pCurrGameArea);
+		if (GameChangers._pGameChangerGrass)
+		{
+			_totalCollectableGrass /= 1f + GameChangers.BONUS;
+		}
 	}
 
 	public MissionDefinition _pMissionDef
@@ -72,7 +76,8 @@ public class MissionSession
 	}
 
 	/// <summary>
-	/// The grass of the play area when the session started (0 without grass).
+	/// The grass of the play area when the session started (0 without grass); with the grass game
+	/// changer the grass mown counts a quarter more, so the total it is counted against is that much less.
 	/// </summary>
 	public float _pTotalCollectableGrass
 	{
@@ -149,6 +154,15 @@ public class MissionSession
 		{
 			Finish();
 		}
+	}
+
+	/// <summary>
+	/// Adds seconds to the clock, raised with _pMissionSessionExtended.
+	/// </summary>
+	public void ExtendTime(float seconds)
+	{
+		_timeRemaining += seconds;
+		GameplayEvents._pMissionSessionExtended.OnEvent(this);
 	}
 
 	/// <summary>

@@ -1,5 +1,3 @@
-using System;
-
 /// <summary>
 /// Quick purchase of the moolah bundle that covers a shortfall.
 /// </summary>
@@ -7,10 +5,10 @@ public static class MoolahBundles
 {
 	/// <summary>
 	/// Offers the smallest bundle that covers moolahNeeded, following flowLink to the shop. Every
-	/// caller passes false for both flags.
+	/// caller passes false for both flags. Until the shop is written (issue 11) it only follows the link.
 	/// </summary>
 	public static void CheckQuickPurchase(int moolahNeeded, bool optionA, bool optionB, string flowLink)
 	{
-		throw new NotImplementedException();
+		Facades<FlowFacade>.Instance.FollowLink(flowLink);
 	}
 }

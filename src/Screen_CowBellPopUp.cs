@@ -118,6 +118,7 @@ public class Screen_CowBellPopUp : ScreenBase
 		// Example: 5 needed gives "You need 5 more Cow Bells".
 		string tmp1 = NEEDCOWBELLS.Replace(REPLACEKEY, cowBellString);
 		_panelMessage.text = tmp1;
+		Facades<ScreenFacade>.Instance.ManualShowScreen( this );
 	}
 
 	private void HidePanel()
@@ -125,5 +126,6 @@ public class Screen_CowBellPopUp : ScreenBase
 		Screen_ResourceBar.Instance.enableButtons( this );
 		Screen_NavigationOverlay.Instance.enableButtons( this );
 		gameObject.SetActive( false );
+		Facades<ScreenFacade>.Instance.ManualExitScreen( this );
 	}
 }

@@ -83,7 +83,7 @@ public class Screen_DialogueOverlay : ProjectScreenBase
     private string _navigateOnComplete;
     private string _currentDialogue = "Story1";
     private DialogueState _currentState = DialogueState.OUT;
-    private bool _dialogueFinished = false;
+    private bool _dialogueFinished = true;
     public bool _pDialogueFinished {get { return _dialogueFinished; }}
 
 	public bool _flipBackgroundOnDirection = false;

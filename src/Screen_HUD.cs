@@ -33,6 +33,10 @@ public class Screen_HUD : ProjectScreenBase
 	}
 
 	public BoostIconInfo[] _boostIcons;
+	/// <summary>
+	/// One button per equipped boost slot: _pBoostLeft, _pBoostRight, _pBoostRight2.
+	/// </summary>
+	public Screen_HUDBoostButton[] _boostButtons;
 
 	public UILabel _timeLabel;
 	public UILabel _scoreLabel;
@@ -151,6 +155,13 @@ public class Screen_HUD : ProjectScreenBase
 		{
 			_messageBanners[i].OnShowScreen(_messageQueues[i]);
 		}
+
+		EBoostType[] equippedBoosts = { GlobalDefines._pBoostLeft, GlobalDefines._pBoostRight, GlobalDefines._pBoostRight2 };
+		for (int i = 0; i < _boostButtons.Length; i++)
+		{
+			_boostButtons[i]._pType = equippedBoosts[i];
+			_boostButtons[i].OnShowScreen();
+		}
 	}
 
 	/// <summary>
@@ -167,6 +178,11 @@ public class Screen_HUD : ProjectScreenBase
 		base.Update();
 
 		UpdateCountdown();
+
+		foreach (Screen_HUDBoostButton boostButton in _boostButtons)
+		{
+			boostButton.OnUpdate(Time.deltaTime);
+		}
 
 		MissionSession session = MissionManager._pInstance == null ? null : MissionManager._pInstance._pCurrentSession;
 		if (session != null)

@@ -332,12 +332,12 @@ public class Screen_HUDGoalTimerNav : MonoBehaviour
 				// to the opposite screen edge to point the right way.
 				if (targetPos.x < centre.x) 
 					targetPos.x = screenBotRight.x;
-				if (targetPos.x > centre.x) 
+				else if (targetPos.x > centre.x) 
 					targetPos.x = screenTopLeft.x;
 				
 				if (targetPos.y < centre.y) 
 					targetPos.y = screenBotRight.y;
-				if (targetPos.y > centre.y) 
+				else if (targetPos.y > centre.y) 
 					targetPos.y = screenTopLeft.y;
 
 				targetPos.z = 0f;

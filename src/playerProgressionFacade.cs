@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using LitJson;
 using UnityEngine;
@@ -18,6 +19,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	private const string PREMIUM_KEY = "premium";
 	private const string MISSION_KEY = "mission";
 	private const string REWARDED_KEY = "rewarded";
+	private const string BOOST_KEY = "boost";
 
 	// --- Nested types ---
 
@@ -70,6 +72,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	/// Mission stats read or made so far, by progression index.
 	/// </summary>
 	private Dictionary<int, MissionStats> _missionStats = new Dictionary<int, MissionStats>();
+	private consumableInventory _consumables = new consumableInventory();
 
 	public int _pPlayerLevel { get { return _playerLevel; } }
 	public int _pPlayerXP { get { return _playerXP; } }
@@ -82,6 +85,10 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	public int _pMoolahRewardedForLogin { get { return _moolahRewardedForLogin; } }
 	public bool _pHasLiked { get { return _hasLiked; } }
 	public bool _pHasFollowed { get { return _hasFollowed; } }
+	/// <summary>
+	/// The game changers applied to the next mission, saved.
+	/// </summary>
+	public consumableInventory _pConsumables { get { return _consumables; } }
 
 	/// <summary>
 	/// Best score saved for the current mission.
@@ -113,6 +120,22 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		{
 			_instance = null;
 		}
+	}
+
+	/// <summary>
+	/// One frame in, once every screen has registered (registering resets the boost screen's slots):
+	/// ManagerBoost gets the saved boost levels (0 for one never bought) and saves each unlock from
+	/// then on, the boost screen gets its saved slots, and the slots the player's level gives are opened.
+	/// </summary>
+	private IEnumerator Start()
+	{
+		yield return null;
+
+		ManagerBoost boosts = ManagerBoost._pInstance;
+		boosts.SetupBoostsForPlayer(boostIndex => PlayerPrefsFacade.GetInt(GameDefines.GlobalDefines._prePend + BOOST_KEY + boostIndex, 0));
+		boosts._pOnBoostUnlocked += boostType => setBoostInventory((int)boostType, boosts.GetBoostUpgradeLevel(boostType));
+		Screen_BoostSelect.Instance.loadBoostsSlots();
+		OpenBoostSlotsForLevel();
 	}
 
 	// --- Level and XP ---
@@ -171,6 +194,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		if (Screen_BoostSelect.Instance != null)
 		{
 			Screen_BoostSelect.Instance.OnPlayerLevelChanged();
+			OpenBoostSlotsForLevel();
 		}
 		return true;
 	}
@@ -212,9 +236,11 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		PlayerPrefsFacade.SetInt(prePend + PREMIUM_KEY, _playerPremiumCurrency);
 	}
 
+	/// <summary>
+	/// The online save comes with the online issue; until then nothing is sent.
+	/// </summary>
 	public void SavePlayerDataOnline()
 	{
-		throw new NotImplementedException();
 	}
 
 	/// <summary>
@@ -249,13 +275,35 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		throw new NotImplementedException();
 	}
 
+	/// <summary>
+	/// Saves the boost's upgrade level (boostType is its EBoostType index); Start gives it back to
+	/// ManagerBoost.
+	/// </summary>
 	public void setBoostInventory(int boostType, int level)
 	{
-		throw new NotImplementedException();
+		PlayerPrefsFacade.SetInt(GameDefines.GlobalDefines._prePend + BOOST_KEY + boostType, level);
 	}
 
 	/// <summary>
-	/// Reads level, XP, currencies and the tutorial stage from PlayerPrefs (0 when absent).
+	/// Unlocks the boost slots after the first that the player's level gives: its base boost slots,
+	/// and one more when it allows the extra slot.
+	/// </summary>
+	private void OpenBoostSlotsForLevel()
+	{
+		PlayerLevelData levelData = PlayerLevelsDataManager._pInstance.GetLevelData(_playerLevel);
+		int slots = levelData._pBaseBoostSlots + (levelData._pIsExtraBoostSlotAllowed ? 1 : 0);
+		for (int slot = 1; slot < slots; slot++)
+		{
+			if (!Screen_BoostSelect.Instance.IsBoostSlotUnlocked(slot))
+			{
+				Screen_BoostSelect.Instance.UnlockBoostSlot(slot, false);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Reads level, XP, currencies and the tutorial stage from PlayerPrefs (0 when absent), and the
+	/// consumable inventory (empty when absent).
 	/// </summary>
 	private void LoadPlayerData()
 	{
@@ -265,6 +313,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		_playerCowBells = PlayerPrefsFacade.GetInt(prePend + COWBELLS_KEY, 0);
 		_playerPremiumCurrency = PlayerPrefsFacade.GetInt(prePend + PREMIUM_KEY, 0);
 		_tutorialLevel = PlayerPrefsFacade.GetInt(prePend + TutorialManager.TUTORIAL_LEVEL, 0);
+		_consumables.loadInventory();
 	}
 
 	// --- Mission stats ---

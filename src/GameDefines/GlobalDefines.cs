@@ -33,9 +33,24 @@ namespace GameDefines
 
 		// --- Equipped boosts (NUM_BOOST_TYPES = empty slot) ---
 
-		public static EBoostType _pBoostLeft { get; set; } = EBoostType.NUM_BOOST_TYPES;
-		public static EBoostType _pBoostRight { get; set; } = EBoostType.NUM_BOOST_TYPES;
-		public static EBoostType _pBoostRight2 { get; set; } = EBoostType.NUM_BOOST_TYPES;
+		private static EBoostType[] _boosts = { EBoostType.NUM_BOOST_TYPES, EBoostType.NUM_BOOST_TYPES, EBoostType.NUM_BOOST_TYPES };
+
+		public static EBoostType _pBoostLeft { get { return _boosts[0]; } set { SetBoost(0, value); } }
+		public static EBoostType _pBoostRight { get { return _boosts[1]; } set { SetBoost(1, value); } }
+		public static EBoostType _pBoostRight2 { get { return _boosts[2]; } set { SetBoost(2, value); } }
+
+		/// <summary>
+		/// Equips the boost in the slot, and in the boost screen's slot of that index, where its slot
+		/// icons and the brief's read it.
+		/// </summary>
+		private static void SetBoost(int slot, EBoostType boostType)
+		{
+			_boosts[slot] = boostType;
+			if (Screen_BoostSelect.Instance != null)
+			{
+				Screen_BoostSelect.Instance.SetBoostType(slot, boostType);
+			}
+		}
 
 		// --- Flags ---
 
