@@ -20,14 +20,7 @@ public class GardenTests
 	/// <summary>From wherever the flow stands, into play of the first mission: a new level and a new mower at its start.</summary>
 	void Play()
 	{
-		if (Location == "FrontEndFlow.InGame.Play")
-		{
-			_scene.Run("tap Screen_HUD.OnPausePressed");
-			_scene.Run("wait 1");
-			_scene.Run("tap Screen_PauseMenu.OnExitPressed");
-		}
-		if (Location == "FrontEndFlow.InGame.Results") _scene.Run("tap Screen_GameOver.OnContinuePressed");
-		if (Location == "FrontEndFlow.Title") _scene.Run("tap Screen_Title.OnStartPressed");
+		_scene.ToMap();
 		foreach (string command in new[] { "tap MissionButton1.OnSelect", "tap Screen_Map.OnNextPressed", "wait 1", "tap Screen_Brief.OnPressedPlay", "wait 1", "tap Screen_GameLoading.OnPressedPlay", "wait 8" })
 		{
 			_scene.Run(command);

@@ -19,6 +19,22 @@ public class SceneFixture
 		StartShown = Run("show");
 	}
 
+	/// <summary>From play, the results, the brief or the title back to the map, as a player taps it.</summary>
+	public void ToMap()
+	{
+		string location = Facades<FlowFacade>.Instance.CurrentLocation;
+		if (location == "FrontEndFlow.InGame.Play")
+		{
+			Run("tap Screen_HUD.OnPausePressed");
+			Run("wait 1");
+			Run("tap Screen_PauseMenu.OnExitPressed");
+		}
+		if (location == "FrontEndFlow.InGame.Results") Run("tap Screen_GameOver.OnContinuePressed");
+		if (location == "FrontEndFlow.Brief") Run("tap Screen_Brief.OnBackPressed");
+		if (location == "FrontEndFlow.Title") Run("tap Screen_Title.OnStartPressed");
+		Assert.Equal("FrontEndFlow.Map", Facades<FlowFacade>.Instance.CurrentLocation);
+	}
+
 	/// <summary>Runs one command and returns what it printed.</summary>
 	public string Run(string command)
 	{
