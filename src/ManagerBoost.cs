@@ -254,6 +254,21 @@ public class ManagerBoost : InitialisationObject, ConfigData.ITarget
 		}
 	}
 
+	/// <summary>
+	/// The player's level rose from previousLevel: each boost never bought whose level required it
+	/// has now reached is unlocked.
+	/// </summary>
+	public void OnPlayerLevelChanged(int previousLevel)
+	{
+		for (int i = 0; i < NUM_BOOSTS; i++)
+		{
+			if (_upgradeLevels[i] == 0 && GetLevelRequired((EBoostType)i) > previousLevel && IsBoostUnlocked((EBoostType)i))
+			{
+				UnlockBoost((EBoostType)i, false);
+			}
+		}
+	}
+
 	// In mission
 
 	/// <summary>

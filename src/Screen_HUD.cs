@@ -453,7 +453,7 @@ public class Screen_HUD : ProjectScreenBase
 	}
 
 	/// <summary>
-	/// Drops the mission's messages, counters, goal timer and countdown.
+	/// Drops the mission's messages, counters, mow bar amount, goal timer and countdown.
 	/// </summary>
 	private void ClearMission()
 	{
@@ -467,6 +467,7 @@ public class Screen_HUD : ProjectScreenBase
 			panel._pIsEnabled = false;
 		}
 		_counters.Clear();
+		_pMaxGrass = 0f;
 		_goalTimerNav.OnMissionFinalized();
 		_countDown = 0;
 		_countdownLabel.text = string.Empty;

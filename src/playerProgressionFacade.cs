@@ -191,6 +191,10 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 			return false;
 		}
 
+		if (ManagerBoost._pExists)
+		{
+			ManagerBoost._pInstance.OnPlayerLevelChanged(oldLevel);
+		}
 		if (Screen_BoostSelect.Instance != null)
 		{
 			Screen_BoostSelect.Instance.OnPlayerLevelChanged();

@@ -86,6 +86,30 @@ public class BoostTests
 	}
 
 	[Fact]
+	public void ABoostIsRefusedWithoutItsCowbellsAndOneRunningWhenTheMissionEndsIsUndone()
+	{
+		ToBrief(1);
+		EquipLeft(3);
+		_scene.Run("tap Screen_BoostSelect.OnPressedBack");
+		Progression.awardCurrency(-Progression._pPlayerCowBells, Currencies.COW_BELLS);
+		Play();
+		float topSpeed = TopSpeedMph;
+		_scene.Run("tap BoostButtonLeft.OnButtonPressed");
+		Assert.False(Boosts.IsBoostActive(EBoostType.SPEED));
+
+		Progression.awardCurrency(1, Currencies.COW_BELLS);
+		MissionSession session = MissionManager._pInstance._pCurrentSession;
+		_scene.Run("wait " + (session._pTimeRemaining - 1f).ToString(System.Globalization.CultureInfo.InvariantCulture));
+		_scene.Run("tap BoostButtonLeft.OnButtonPressed");
+		Assert.True(Boosts.IsBoostActive(EBoostType.SPEED));
+		_scene.Run("wait 2");
+		Assert.True(session._pIsFinished);
+		Assert.False(Boosts.IsBoostActive(EBoostType.SPEED));
+		Assert.Equal(topSpeed, TopSpeedMph);
+		_scene.Run("wait 10");
+	}
+
+	[Fact]
 	public void TheGoalTimerCountsATimedGoalDownOnTheHud()
 	{
 		ToBrief(1);
