@@ -3,38 +3,28 @@ using System.Globalization;
 using UnityEngine;
 
 /// <summary>
-/// The daily login reward streak: the day reached (0 = next collection is day 1) and when the last
-/// reward was collected, kept in PlayerPrefs. The first launch starts the clock, and a reward can
-/// be collected once a day has passed since the last collection.
+/// The daily login reward run, by the real date: a reward can be collected once on each date after
+/// the last collection, and it pays the day of the run after the one last collected. Kept in
+/// PlayerPrefs (keys prefixed with GlobalDefines._prePend) and read there at each call: "rewardDay"
+/// the day of the run last collected (0 = none), "rewardDate" the date of that collection
+/// (yyyy-MM-dd). The first launch saves its own date, so the first reward comes the next day.
 /// </summary>
 public class DailyRewardFacade : MonoBehaviour
 {
 	private const string DAY_KEY = "rewardDay";
-	private const string TIME_KEY = "rewardTime";
+	private const string DATE_KEY = "rewardDate";
+	private const string DATE_FORMAT = "yyyy-MM-dd";
 
 	private static DailyRewardFacade _instance = null;
 	public static DailyRewardFacade Instance { get { return _instance; } }
-
-	private int _rewardDay;
-	private DateTime _lastCollectTime;
 
 	private void Awake()
 	{
 		_instance = this;
 
-		string prePend = GameDefines.GlobalDefines._prePend;
-		_rewardDay = PlayerPrefsFacade.GetInt(prePend + DAY_KEY, 0);
-
-		long ticks;
-		string savedTime = PlayerPrefsFacade.GetString(prePend + TIME_KEY);
-		if (long.TryParse(savedTime, NumberStyles.Integer, CultureInfo.InvariantCulture, out ticks))
+		if (PlayerPrefsFacade.GetString(GameDefines.GlobalDefines._prePend + DATE_KEY) == string.Empty)
 		{
-			_lastCollectTime = new DateTime(ticks, DateTimeKind.Utc);
-		}
-		else
-		{
-			_lastCollectTime = DateTime.UtcNow;
-			Save();
+			SaveToday();
 		}
 	}
 
@@ -47,46 +37,51 @@ public class DailyRewardFacade : MonoBehaviour
 	}
 
 	/// <summary>
-	/// Time since the last collection (or the first launch).
+	/// Whole days from the date of the last collection (or of the first launch) to today.
 	/// </summary>
 	public TimeSpan getElaspedTime()
 	{
-		return DateTime.UtcNow - _lastCollectTime;
+		string saved = PlayerPrefsFacade.GetString(GameDefines.GlobalDefines._prePend + DATE_KEY);
+		return DateTime.Today - DateTime.ParseExact(saved, DATE_FORMAT, CultureInfo.InvariantCulture);
 	}
 
+	/// <summary>
+	/// Whether today's reward is still to collect: the date has changed since the last collection.
+	/// </summary>
 	public bool canCollectReward()
 	{
 		return getElaspedTime().Days >= 1;
 	}
 
 	/// <summary>
-	/// Number of rewards collected in the current streak.
+	/// The day of the run that today pays (from 1): the day last collected, plus one while today's
+	/// reward is still to collect.
 	/// </summary>
 	public int getRewardDay()
 	{
-		return _rewardDay;
+		int day = PlayerPrefsFacade.GetInt(GameDefines.GlobalDefines._prePend + DAY_KEY);
+		return canCollectReward() ? day + 1 : day;
 	}
 
 	/// <summary>
-	/// Starts the streak again from day 1. Every caller passes false.
+	/// Starts the run again: the next reward is day 1. Every caller passes false.
 	/// </summary>
 	public void resetRewards(bool option)
 	{
-		_rewardDay = 0;
-		Save();
+		PlayerPrefsFacade.SetInt(GameDefines.GlobalDefines._prePend + DAY_KEY, 0);
 	}
 
+	/// <summary>
+	/// Today's reward is collected: saves its day of the run and today's date.
+	/// </summary>
 	public void rewardCollected()
 	{
-		_rewardDay++;
-		_lastCollectTime = DateTime.UtcNow;
-		Save();
+		PlayerPrefsFacade.SetInt(GameDefines.GlobalDefines._prePend + DAY_KEY, getRewardDay());
+		SaveToday();
 	}
 
-	private void Save()
+	private void SaveToday()
 	{
-		string prePend = GameDefines.GlobalDefines._prePend;
-		PlayerPrefsFacade.SetInt(prePend + DAY_KEY, _rewardDay);
-		PlayerPrefsFacade.SetString(prePend + TIME_KEY, _lastCollectTime.Ticks.ToString(CultureInfo.InvariantCulture));
+		PlayerPrefsFacade.SetString(GameDefines.GlobalDefines._prePend + DATE_KEY, DateTime.Today.ToString(DATE_FORMAT, CultureInfo.InvariantCulture));
 	}
 }

@@ -7,7 +7,7 @@ using UnityEngine;
 /// <summary>
 /// Scene singleton of the garden: its 2D collision world (scene x,z as collision x,y), the ground
 /// (height, material, bumps), the play area, and the managed update lists of the garden objects.
-/// Reading Instance creates the garden object when there is none; check Exists to avoid that.
+/// Instance is null while no level is loaded (the developer options read it from the front end).
 /// </summary>
 public class GardenInfo : MonoBehaviour
 {
@@ -56,11 +56,6 @@ public class GardenInfo : MonoBehaviour
 			if (_instance == null)
 			{
 				_instance = FindObjectOfType(typeof(GardenInfo)) as GardenInfo;
-				if (_instance == null)
-				{
-					// Awake sets _instance.
-					new GameObject("GardenInfo").AddComponent<GardenInfo>();
-				}
 			}
 			return _instance;
 		}
@@ -122,10 +117,26 @@ public class GardenInfo : MonoBehaviour
 		get { return _gameArea; }
 	}
 
-	// Developer options (Screen_DevDebugOptions): kept as plain state.
-	public bool IsStaticCollisionEnabled { get; set; } = true;
-	public bool IsLargeDynamicCollisionEnabled { get; set; } = true;
-	public bool IsSmallDynamicCollisionEnabled { get; set; } = true;
+	// Developer options (Screen_DevDebugOptions). The collision switches are the world's; the world
+	// runs no separate collision test and culls no contacts, so those two are kept as plain state.
+	public bool IsStaticCollisionEnabled
+	{
+		get { return _world.IsStaticCollisionEnabled; }
+		set { _world.IsStaticCollisionEnabled = value; }
+	}
+
+	public bool IsLargeDynamicCollisionEnabled
+	{
+		get { return _world.IsLargeDynamicCollisionEnabled; }
+		set { _world.IsLargeDynamicCollisionEnabled = value; }
+	}
+
+	public bool IsSmallDynamicCollisionEnabled
+	{
+		get { return _world.IsSmallDynamicCollisionEnabled; }
+		set { _world.IsSmallDynamicCollisionEnabled = value; }
+	}
+
 	public bool IsCollisionTestEnabled { get; set; } = true;
 	public bool IsContactOcclusionCullingEnabled { get; set; } = true;
 

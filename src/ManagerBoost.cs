@@ -216,16 +216,24 @@ public class ManagerBoost : InitialisationObject, ConfigData.ITarget
 	}
 
 	/// <summary>
-	/// 1 to MAX_UPGRADE_LEVEL for an unlocked boost, 0 for a locked one.
+	/// 1 to MAX_UPGRADE_LEVEL for an unlocked boost, 0 for a locked one or an empty slot.
 	/// </summary>
 	public int GetBoostUpgradeLevel(EBoostType boostType)
 	{
+		if (boostType == EBoostType.NUM_BOOST_TYPES)
+		{
+			return 0;
+		}
 		int level = _upgradeLevels[(int)boostType];
 		return level == 0 && IsBoostUnlocked(boostType) ? 1 : level;
 	}
 
 	public void SetBoostUpgradeLevel(EBoostType boostType, int level)
 	{
+		if (boostType == EBoostType.NUM_BOOST_TYPES)
+		{
+			return;
+		}
 		_upgradeLevels[(int)boostType] = level;
 	}
 

@@ -63,10 +63,16 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 		Screen_GameOver._pInstance.OnLevelStart();
 		ManagerPoints._pInstance.OnLevelStart();
 
+		if (GlobalDefines._pCurrentMission == null)
+		{
+			// Played from the developer menus before any mission was chosen: the first one.
+			GlobalDefines.SetCurrentMission(0);
+		}
 		ZoneData zone = GlobalDefines.GetZoneData(GlobalDefines._pCurrentZoneIndex);
 		JsonData missionData = GlobalDefines._pCurrentMissionData[zone.GetMissionIndex(GlobalDefines._pCurrentMissionId)];
 		GameChangers.OnMissionStarted();
 		_currentSession = new MissionSession(MissionDefinition.CreateInstance(missionData));
+		fuelManager.Instance.useFuel();
 		if (GameChangers._pGameChangerTime)
 		{
 			_currentSession.ExtendTime(GameChangers.BONUS * _currentSession._pMissionDef._pTimeLimit);

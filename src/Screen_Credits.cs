@@ -99,6 +99,8 @@ public class Screen_Credits : ScreenBase
 		
 		_fadeTimer = _fadeInTime;
 		
+		_currentState = CreditsState.FADING_IN;
+		
 		for (int i = 0; i < _logosToDisplay[_logoIndex]._logos.Length; ++i)
 		{
 			_logosToDisplay[_logoIndex]._logos[i].gameObject.SetActive(true);

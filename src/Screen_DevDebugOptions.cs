@@ -38,7 +38,7 @@ public class Screen_DevDebugOptions : ScreenBase
 		base.Awake();
 		
 		// Collected once in Awake, so bars added under this object later are not found.
-		_boolBars = gameObject.GetComponentsInChildren<Screen_BoolBar>();
+		_boolBars = gameObject.GetComponentsInChildren<Screen_BoolBar>(true);
 		
 		_instance = this;
 	}

@@ -13,6 +13,11 @@ public class Screen_NoInternetPopUp : ProjectScreenBase
 	private static Screen_NoInternetPopUp _instance;
 
 	/// <summary>
+	/// Shows the message of the mode: the localised string "NoInternet.MODE".
+	/// </summary>
+	public UILabel _messageLabel;
+
+	/// <summary>
 	/// What failed, for the showing in progress.
 	/// </summary>
 	private EMode _mode;
@@ -30,5 +35,19 @@ public class Screen_NoInternetPopUp : ProjectScreenBase
 	{
 		base.OnRegisterScreen();
 		_instance = this;
+	}
+
+	protected override void OnShowScreen()
+	{
+		base.OnShowScreen();
+		_messageLabel.text = LocalisationFacade.Instance.GetString("NoInternet." + _mode);
+	}
+
+	/// <summary>
+	/// It is only ever shown manually, so it leaves manually.
+	/// </summary>
+	public void OnOkPressed()
+	{
+		Facades<ScreenFacade>.Instance.ManualExitScreen(this);
 	}
 }

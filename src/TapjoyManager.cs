@@ -11,16 +11,29 @@ public class TapjoyManager : MonoBehaviour
 	public static TapjoyManager Instance { get { return _instance; } }
 
 	/// <summary>
-	/// Set when Tapjoy reports a direct-play video ready to show.
+	/// Told how the playing video ended; null while none plays.
 	/// </summary>
-	private bool _isDirectPlayVideoReady = false;
+	private Action<bool> _onVideoComplete = null;
 
 	public bool _pIsConnected { get { return Tapjoy.TapjoyConnection.IsConnected; } }
-	public bool _pIsDirectPlayVideoAvalible { get { return _pIsConnected && _isDirectPlayVideoReady; } }
+	public bool _pIsDirectPlayVideoAvalible { get { return _pIsConnected && Tapjoy.TapjoyConnection.IsDirectPlayVideoReady; } }
 
 	private void Awake()
 	{
 		_instance = this;
+	}
+
+	/// <summary>
+	/// Passes on the end of the playing video: completed, or closed early.
+	/// </summary>
+	private void Update()
+	{
+		if (_onVideoComplete != null && !Tapjoy.TapjoyConnection.IsVideoPlaying)
+		{
+			Action<bool> onComplete = _onVideoComplete;
+			_onVideoComplete = null;
+			onComplete(Tapjoy.TapjoyConnection.IsVideoCompleted);
+		}
 	}
 
 	private void OnDestroy()
@@ -41,6 +54,7 @@ public class TapjoyManager : MonoBehaviour
 	/// </summary>
 	public void showDirectPlayVideoAd(Action<bool> onComplete)
 	{
-		throw new NotImplementedException();
+		_onVideoComplete = onComplete;
+		Tapjoy.TapjoyConnection.ShowDirectPlayVideo();
 	}
 }

@@ -1,8 +1,13 @@
 using System;
+using System.Collections.Generic;
 using UnityEngine;
 
 /// <summary>
-/// The milk-bottle fuel: maxFuel slots, each full or refilling until its refill time.
+/// The milk-bottle fuel: maxFuel slots. PlayerPrefs hold it, read whenever asked: the full slots
+/// (DatabaseManager.FUELINVENTORY_KEY) and, for each slot refilling, when it is full again
+/// (DatabaseManager.FUELSTAMPS_KEY: UTC ticks, comma separated). Refilling goes by the real clock,
+/// so it goes on while the game is closed. The full slots come first: slot i is full while i is
+/// below the fuel count, and the refilling slots follow, soonest full first.
 /// </summary>
 public class fuelManager : MonoBehaviour
 {
@@ -15,24 +20,14 @@ public class fuelManager : MonoBehaviour
 	public int maxFuel = 5;
 
 	/// <summary>
-	/// When each refilling slot is full again; null while the slot is full.
+	/// Seconds that a used slot takes to fill again.
 	/// </summary>
-	private DateTime?[] _refillTimesArray = new DateTime?[0];
+	public float _regenerationTime = 1800f;
 
 	/// <summary>
-	/// One refill time per slot, kept at maxFuel entries.
+	/// The fuel count when the resource bar was last refreshed for it.
 	/// </summary>
-	private DateTime?[] _refillTimes
-	{
-		get
-		{
-			if (_refillTimesArray.Length != Math.Max(0, maxFuel))
-			{
-				Array.Resize(ref _refillTimesArray, Math.Max(0, maxFuel));
-			}
-			return _refillTimesArray;
-		}
-	}
+	private int _refreshedFuelCount = -1;
 
 	private void Awake()
 	{
@@ -48,28 +43,31 @@ public class fuelManager : MonoBehaviour
 	}
 
 	/// <summary>
+	/// Any change of the fuel (a slot used, bought or full again) shows on the resource bar.
+	/// </summary>
+	private void Update()
+	{
+		int fuel = getFuelCount();
+		if (fuel != _refreshedFuelCount && Screen_ResourceBar.Instance != null)
+		{
+			_refreshedFuelCount = fuel;
+			Screen_ResourceBar.Instance.Refresh();
+		}
+	}
+
+	/// <summary>
 	/// Number of full slots.
 	/// </summary>
 	public int getFuelCount()
 	{
-		int count = 0;
-		for (int i = 0; i < _refillTimes.Length; i++)
-		{
-			if (!isRegenerating(i))
-			{
-				count++;
-			}
-		}
-		return count;
+		return loadFuel(new List<DateTime>());
 	}
 
 	public bool isRegenerating(int slot)
 	{
-		if (slot < 0 || slot >= _refillTimes.Length || !_refillTimes[slot].HasValue)
-		{
-			return false;
-		}
-		return _refillTimes[slot].Value > DateTime.UtcNow;
+		List<DateTime> refills = new List<DateTime>();
+		int fuel = loadFuel(refills);
+		return slot >= fuel && slot < fuel + refills.Count;
 	}
 
 	/// <summary>
@@ -77,15 +75,9 @@ public class fuelManager : MonoBehaviour
 	/// </summary>
 	public int findLeastTimeLeftSlot()
 	{
-		int best = -1;
-		for (int i = 0; i < _refillTimes.Length; i++)
-		{
-			if (isRegenerating(i) && (best < 0 || _refillTimes[i].Value < _refillTimes[best].Value))
-			{
-				best = i;
-			}
-		}
-		return best;
+		List<DateTime> refills = new List<DateTime>();
+		int fuel = loadFuel(refills);
+		return refills.Count > 0 ? fuel : -1;
 	}
 
 	/// <summary>
@@ -93,11 +85,13 @@ public class fuelManager : MonoBehaviour
 	/// </summary>
 	public Vector2 getFuelTime(int slot)
 	{
-		if (!isRegenerating(slot))
+		List<DateTime> refills = new List<DateTime>();
+		int index = slot - loadFuel(refills);
+		if (index < 0 || index >= refills.Count)
 		{
 			return Vector2.zero;
 		}
-		TimeSpan left = _refillTimes[slot].Value - DateTime.UtcNow;
+		TimeSpan left = refills[index] - DateTime.UtcNow;
 		return new Vector2((int)left.TotalHours, left.Minutes);
 	}
 
@@ -106,10 +100,57 @@ public class fuelManager : MonoBehaviour
 	/// </summary>
 	public void addFuel()
 	{
-		int slot = findLeastTimeLeftSlot();
-		if (slot >= 0)
+		List<DateTime> refills = new List<DateTime>();
+		int fuel = loadFuel(refills);
+		if (refills.Count > 0)
 		{
-			_refillTimes[slot] = null;
+			refills.RemoveAt(0);
+			saveFuel(fuel + 1, refills);
 		}
+	}
+
+	/// <summary>
+	/// Uses a full slot, which starts refilling; nothing when no slot is full.
+	/// </summary>
+	public void useFuel()
+	{
+		List<DateTime> refills = new List<DateTime>();
+		int fuel = loadFuel(refills);
+		if (fuel > 0)
+		{
+			refills.Add(DateTime.UtcNow.AddSeconds(_regenerationTime));
+			saveFuel(fuel - 1, refills);
+		}
+	}
+
+	/// <summary>
+	/// The saved full slots (all of them when nothing is saved), with the refilling ones whose time has
+	/// passed; the refill times of the others go into refills, soonest first.
+	/// </summary>
+	private int loadFuel(List<DateTime> refills)
+	{
+		string prePend = GameDefines.GlobalDefines._prePend;
+		int fuel = PlayerPrefsFacade.GetInt(prePend + DatabaseManager.FUELINVENTORY_KEY, maxFuel);
+		foreach (string stamp in PlayerPrefsFacade.GetString(prePend + DatabaseManager.FUELSTAMPS_KEY).Split(new char[] { ',' }, StringSplitOptions.RemoveEmptyEntries))
+		{
+			DateTime refill = new DateTime(long.Parse(stamp), DateTimeKind.Utc);
+			if (refill > DateTime.UtcNow)
+			{
+				refills.Add(refill);
+			}
+			else
+			{
+				fuel++;
+			}
+		}
+		refills.Sort();
+		return fuel;
+	}
+
+	private void saveFuel(int fuel, List<DateTime> refills)
+	{
+		string prePend = GameDefines.GlobalDefines._prePend;
+		PlayerPrefsFacade.SetInt(prePend + DatabaseManager.FUELINVENTORY_KEY, fuel);
+		PlayerPrefsFacade.SetString(prePend + DatabaseManager.FUELSTAMPS_KEY, string.Join(",", refills.ConvertAll(refill => refill.Ticks.ToString()).ToArray()));
 	}
 }

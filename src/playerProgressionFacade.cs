@@ -20,6 +20,13 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	private const string MISSION_KEY = "mission";
 	private const string REWARDED_KEY = "rewarded";
 	private const string BOOST_KEY = "boost";
+	private const string LIKED_KEY = "liked";
+	private const string FOLLOWED_KEY = "followed";
+	/// <summary>
+	/// Moolah paid once for the Facebook like and once for the Twitter follow (the title and
+	/// Screen_FreeMoolah show a reward of 30).
+	/// </summary>
+	private const int SOCIAL_REWARD = 30;
 
 	// --- Nested types ---
 
@@ -219,6 +226,10 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 				_playerPremiumCurrency += amount;
 				break;
 		}
+		if (Screen_ResourceBar.Instance != null)
+		{
+			Screen_ResourceBar.Instance.Refresh();
+		}
 	}
 
 	public void OnSuccessfulPurchase(string productId)
@@ -229,7 +240,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	// --- Saving ---
 
 	/// <summary>
-	/// Writes level, XP and currencies to PlayerPrefs.
+	/// Writes level, XP, currencies and the like and follow to PlayerPrefs.
 	/// </summary>
 	public void SavePlayerData()
 	{
@@ -238,6 +249,8 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		PlayerPrefsFacade.SetInt(prePend + XP_KEY, _playerXP);
 		PlayerPrefsFacade.SetInt(prePend + COWBELLS_KEY, _playerCowBells);
 		PlayerPrefsFacade.SetInt(prePend + PREMIUM_KEY, _playerPremiumCurrency);
+		PlayerPrefsFacade.SetInt(prePend + LIKED_KEY, _hasLiked ? 1 : 0);
+		PlayerPrefsFacade.SetInt(prePend + FOLLOWED_KEY, _hasFollowed ? 1 : 0);
 	}
 
 	/// <summary>
@@ -306,8 +319,8 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	}
 
 	/// <summary>
-	/// Reads level, XP, currencies and the tutorial stage from PlayerPrefs (0 when absent), and the
-	/// consumable inventory (empty when absent).
+	/// Reads level, XP, currencies, the tutorial stage and the like and follow from PlayerPrefs (0 when
+	/// absent), and the consumable inventory (empty when absent).
 	/// </summary>
 	private void LoadPlayerData()
 	{
@@ -317,6 +330,8 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		_playerCowBells = PlayerPrefsFacade.GetInt(prePend + COWBELLS_KEY, 0);
 		_playerPremiumCurrency = PlayerPrefsFacade.GetInt(prePend + PREMIUM_KEY, 0);
 		_tutorialLevel = PlayerPrefsFacade.GetInt(prePend + TutorialManager.TUTORIAL_LEVEL, 0);
+		_hasLiked = PlayerPrefsFacade.GetInt(prePend + LIKED_KEY, 0) != 0;
+		_hasFollowed = PlayerPrefsFacade.GetInt(prePend + FOLLOWED_KEY, 0) != 0;
 		_consumables.loadInventory();
 	}
 
@@ -477,14 +492,30 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 
 	// --- Social ---
 
+	/// <summary>
+	/// The Facebook page was opened to like it: pays the reward the first time only, and saves.
+	/// </summary>
 	public void OnFacebookLike()
 	{
-		throw new NotImplementedException();
+		if (!_hasLiked)
+		{
+			_hasLiked = true;
+			awardCurrency(SOCIAL_REWARD, Currencies.POUND_NOTES);
+		}
+		SavePlayerData();
 	}
 
+	/// <summary>
+	/// The Twitter page was opened to follow it: pays the reward the first time only, and saves.
+	/// </summary>
 	public void OnTwitterFollow()
 	{
-		throw new NotImplementedException();
+		if (!_hasFollowed)
+		{
+			_hasFollowed = true;
+			awardCurrency(SOCIAL_REWARD, Currencies.POUND_NOTES);
+		}
+		SavePlayerData();
 	}
 
 	public void OnFacebookInvite()

@@ -367,12 +367,18 @@ namespace MirevexPhysics
 	/// Holds colliders and finds their contacts in DoCollisionDetection: every pair of valid, enabled colliders
 	/// with different owners (not both static, not both small) whose shapes overlap is offered to both owners;
 	/// when both accept, the pair becomes (or stays) a contact. Contacts no longer found end.
+	/// Debug switches: pairs with a static collider, else pairs with a small collider, else pairs of large
+	/// ones are tested only while their switch is on.
 	/// </summary>
 	public class CollisionWorld2d
 	{
 		readonly List<Collider2d> _colliders = new List<Collider2d>();
 		readonly Dictionary<(Collider2d, Collider2d), Contact2d> _contacts = new Dictionary<(Collider2d, Collider2d), Contact2d>();
 		int _pass;
+
+		public bool IsStaticCollisionEnabled = true;
+		public bool IsLargeDynamicCollisionEnabled = true;
+		public bool IsSmallDynamicCollisionEnabled = true;
 
 		public event Action _pOnBeginCollisionDetection;
 		public event Action<float> _pOnEndCollisionDetection;
@@ -433,10 +439,11 @@ namespace MirevexPhysics
 			if (_pOnEndCollisionDetection != null) _pOnEndCollisionDetection(dt);
 		}
 
-		static bool IsPairable(Collider2d a, Collider2d b)
+		bool IsPairable(Collider2d a, Collider2d b)
 		{
 			return a.IsValid && b.IsValid && a.Owner != b.Owner && a.IsEnabled && b.IsEnabled
-				&& !(a.IsStatic && b.IsStatic) && !(a.IsSmall && b.IsSmall);
+				&& !(a.IsStatic && b.IsStatic) && !(a.IsSmall && b.IsSmall)
+				&& (a.IsStatic || b.IsStatic ? IsStaticCollisionEnabled : a.IsSmall || b.IsSmall ? IsSmallDynamicCollisionEnabled : IsLargeDynamicCollisionEnabled);
 		}
 
 		void EndContact(Contact2d c)

@@ -1,4 +1,4 @@
-// Stand-in for the NGUI UI toolkit: UIButton, UIPopupList, UIInput, UIDragObject (the input controls; the host calls their handlers).
+// Stand-in for the NGUI UI toolkit: UIButton, UIPopupList with EventDelegate, UIInput, UIDragObject (the input controls; the host calls their handlers).
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -25,11 +25,33 @@ public class UIButton : MonoBehaviour
 	}
 }
 
-/// <summary>Drop-down list of strings.</summary>
+/// <summary>Drop-down list of strings: a new value (picked, or set by code) calls each onChange handler.</summary>
 public class UIPopupList : MonoBehaviour
 {
+	string _value;
 	public List<string> items = new List<string>();
-	public string value;
+	public EventDelegate[] onChange = new EventDelegate[0];
+
+	public string value
+	{
+		get { return _value; }
+		set
+		{
+			if (_value == value) return;
+			_value = value;
+			foreach (EventDelegate handler in onChange) handler.Execute();
+		}
+	}
+}
+
+/// <summary>A handler that the scene wires to a control: the public method without arguments named methodName on target.</summary>
+[System.Serializable]
+public class EventDelegate
+{
+	public MonoBehaviour target;
+	public string methodName;
+
+	public void Execute() { target.GetType().GetMethod(methodName).Invoke(target, null); }
 }
 
 /// <summary>Text input field.</summary>
