@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,6 +5,11 @@ using UnityEngine;
 /// </summary>
 public class GameServicesFacade_OURMOW : MonoBehaviour
 {
+	/// <summary>
+	/// Each mission's leaderboard is named this and its progression index.
+	/// </summary>
+	private const string LEADERBOARD_PREFIX = "mission";
+
 	private static GameServicesFacade_OURMOW _instance = null;
 	public static GameServicesFacade_OURMOW Instance { get { return _instance; } }
 
@@ -32,11 +36,11 @@ public class GameServicesFacade_OURMOW : MonoBehaviour
 		{
 			return;
 		}
-		throw new NotImplementedException();
+		GameServicesFacade.Instance.reportScore(LEADERBOARD_PREFIX + missionIndex, score);
 	}
 
 	public void showLeaderboardUI(int missionIndex)
 	{
-		throw new NotImplementedException();
+		GameServicesFacade.Instance.showLeaderboardUI(LEADERBOARD_PREFIX + missionIndex);
 	}
 }

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using UnityEngine;
 using Jalrarix;
 
@@ -70,6 +71,21 @@ public class Leaderboard : MonoBehaviour
 		// assumes results fill rows in order and arrive before the call returns.
 		int scoreCount = 0;
 
+		// Logged in to the game server, the rows are the friends' scores on the current mission,
+		// the player's own in the middle; otherwise the web demo's high scores.
+		if (DatabaseManager.Instance != null && DatabaseManager.Instance._pIsLoggedIn)
+		{
+			DatabaseManager.Instance.makeFriendsScoresRequest(DatabaseManager.EMyScorePosition.MIDDLE, _rows.Length,
+			delegate(List<FormDataEntry[]> response)
+			{
+				for (; scoreCount < response.Count && scoreCount < _rows.Length; scoreCount++)
+				{
+					_rows[scoreCount].gameObject.SetActive(true);
+					_rows[scoreCount].populateBar(response[scoreCount]);
+				}
+			}, null);
+		}
+		else
         WebDemo.GetHighScores(
         _rows.Length,
         delegate(int i, int pos, int score, string name, string fbid) 

@@ -10,6 +10,11 @@ public class Screen_InGameShop : ProjectScreenBase
 	private static Screen_InGameShop _instance;
 	public static Screen_InGameShop Instance { get { return _instance; } }
 
+	/// <summary>
+	/// The free moolah button, which the tutorial shows and hides.
+	/// </summary>
+	public GameObject _freeButton;
+
 	protected override void OnRegisterScreen()
 	{
 		base.OnRegisterScreen();
@@ -17,7 +22,7 @@ public class Screen_InGameShop : ProjectScreenBase
 	}
 
 	public void showFreeBtn() { throw new NotImplementedException(); }
-	public void hideFreeBtn() { throw new NotImplementedException(); }
+	public void hideFreeBtn() { _freeButton.SetActive(false); }
 	public void enableFreeButton() { throw new NotImplementedException(); }
 	public void disableFreeButton() { throw new NotImplementedException(); }
 	public void disableBuyButtons() { throw new NotImplementedException(); }

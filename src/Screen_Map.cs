@@ -17,6 +17,10 @@ public class Screen_Map : ProjectScreenBase
 	/// </summary>
 	public MissionButton _missionButtonTemplate;
 	public UIGrid _buttonGrid;
+	/// <summary>
+	/// The selected mission's leaderboard, shown by the leaderboard button.
+	/// </summary>
+	public Leaderboard _leaderboardRef;
 
 	/// <summary>
 	/// The buttons by progression index, named MissionButton1, MissionButton2...
@@ -34,7 +38,8 @@ public class Screen_Map : ProjectScreenBase
 
 	/// <summary>
 	/// Fills every button from the saved stats, then selects the current mission, or the latest
-	/// unlocked one when no mission has been chosen yet.
+	/// unlocked one when no mission has been chosen yet. Logged in, each friend's picture shows on
+	/// the furthest mission they have unlocked.
 	/// </summary>
 	protected override void OnShowScreen()
 	{
@@ -58,6 +63,24 @@ public class Screen_Map : ProjectScreenBase
 		int selected = GlobalDefines._pCurrentMission != null ? GlobalDefines._pCurrentMissionIndex : latestUnlocked;
 		SelectMission(selected, false);
 		ScrollToButton(selected);
+
+		if (DatabaseManager.Instance != null && DatabaseManager.Instance._pIsLoggedInAndReady)
+		{
+			DatabaseManager.Instance.makeFriendsProgressRequest(OnFriendsProgress, null);
+		}
+	}
+
+	private void OnFriendsProgress(List<FormDataEntry[]> response)
+	{
+		foreach (FormDataEntry[] row in response)
+		{
+			List<FormDataEntry[]> rowOnly = new List<FormDataEntry[]> { row };
+			int progression = int.Parse(DatabaseManager.findIdIn(rowOnly, DatabaseManager.PROGRESSION_KEY));
+			if (progression < _missionButtons.Count)
+			{
+				_missionButtons[progression].ShowFacebookProfile(DatabaseManager.findIdIn(rowOnly, "facebookID"));
+			}
+		}
 	}
 
 	/// <summary>
@@ -165,10 +188,11 @@ public class Screen_Map : ProjectScreenBase
 	}
 
 	/// <summary>
-	/// The mission leaderboards are online; until they are in, the press is only logged.
+	/// Shows the selected mission's leaderboard.
 	/// </summary>
 	public void OnLeaderBoardPressed()
 	{
-		Debug.Log("[Screen_Map] No mission leaderboard yet");
+		PlaySoundGUINext();
+		_leaderboardRef.OnShow();
 	}
 }

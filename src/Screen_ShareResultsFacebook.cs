@@ -131,10 +131,11 @@ public class Screen_ShareResultsFacebook : ProjectScreenBase
 				// Every achieved goal writes into the same message, so the last achieved goal that
 				// supplies one wins.
 				missionSession.ForEachGoal(delegate(MissionGoal g) {
-					if (g._pIsAchieved)
+					string goalMessage;
+					if (g._pIsAchieved && g.GetShareMessage(out goalMessage))
 					{
 						// try get proper message
-						g.GetShareMessage(out message);
+						message = goalMessage;
 					}					
 				}, false);
 			}

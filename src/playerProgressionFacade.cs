@@ -22,9 +22,12 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	private const string BOOST_KEY = "boost";
 	private const string LIKED_KEY = "liked";
 	private const string FOLLOWED_KEY = "followed";
+	private const string SHARED_KEY = "shared";
+	private const string INVITED_KEY = "invited";
+	private const string LOGIN_REWARDED_KEY = "loginRewarded";
 	/// <summary>
-	/// Moolah paid once for the Facebook like and once for the Twitter follow (the title and
-	/// Screen_FreeMoolah show a reward of 30).
+	/// Moolah paid once each for the Facebook like, the Twitter follow (the title and
+	/// Screen_FreeMoolah show a reward of 30), the first login, a share and an invite.
 	/// </summary>
 	private const int SOCIAL_REWARD = 30;
 
@@ -75,6 +78,9 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	private int _moolahRewardedForLogin;
 	private bool _hasLiked;
 	private bool _hasFollowed;
+	private bool _hasShared;
+	private bool _hasInvited;
+	private bool _isLoginRewarded;
 	/// <summary>
 	/// Mission stats read or made so far, by progression index.
 	/// </summary>
@@ -119,10 +125,12 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	{
 		_instance = this;
 		LoadPlayerData();
+		DatabaseManager._pOnLoginStatusChanged += OnLoginStatusChanged;
 	}
 
 	private void OnDestroy()
 	{
+		DatabaseManager._pOnLoginStatusChanged -= OnLoginStatusChanged;
 		if (_instance == this)
 		{
 			_instance = null;
@@ -240,7 +248,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	// --- Saving ---
 
 	/// <summary>
-	/// Writes level, XP, currencies and the like and follow to PlayerPrefs.
+	/// Writes level, XP, currencies and the social rewards paid to PlayerPrefs.
 	/// </summary>
 	public void SavePlayerData()
 	{
@@ -251,19 +259,42 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		PlayerPrefsFacade.SetInt(prePend + PREMIUM_KEY, _playerPremiumCurrency);
 		PlayerPrefsFacade.SetInt(prePend + LIKED_KEY, _hasLiked ? 1 : 0);
 		PlayerPrefsFacade.SetInt(prePend + FOLLOWED_KEY, _hasFollowed ? 1 : 0);
+		PlayerPrefsFacade.SetInt(prePend + SHARED_KEY, _hasShared ? 1 : 0);
+		PlayerPrefsFacade.SetInt(prePend + INVITED_KEY, _hasInvited ? 1 : 0);
+		PlayerPrefsFacade.SetInt(prePend + LOGIN_REWARDED_KEY, _isLoginRewarded ? 1 : 0);
 	}
 
 	/// <summary>
-	/// The online save comes with the online issue; until then nothing is sent.
+	/// While logged in, sends level, XP, currencies, the furthest mission unlocked and the data
+	/// (the game changers, boost slots and tutorial progress) to the game server.
 	/// </summary>
 	public void SavePlayerDataOnline()
 	{
+		if (DatabaseManager.Instance == null || !DatabaseManager.Instance._pIsLoggedIn)
+		{
+			return;
+		}
+
+		JsonData data = new JsonData();
+		data[DatabaseManager.CHANGER_KEY] = JsonMapper.ToObject(_consumables.serializeConsumableInventory());
+		data[DatabaseManager.BOOSTSLOTS_KEY] = JsonMapper.ToObject(Screen_BoostSelect.Instance.serializeSlots());
+		data[DatabaseManager.TUTORIAL_KEY] = JsonMapper.ToObject(TutorialManager.Instance.serializeTutorialData());
+
+		int progression = 0;
+		MissionStats next;
+		while ((next = getSavedMissionSessionStats(progression + 1, false)) != null && next._unlocked)
+		{
+			progression++;
+		}
+
+		DatabaseManager.Instance.saveUserData(_playerLevel, _playerXP, _playerCowBells, _playerPremiumCurrency, progression, data.ToJson(), null, null);
 	}
 
 	/// <summary>
 	/// Saves the outcome of the session just played for the current mission: the pro medal once
 	/// achieved, the best score, the goals of the kinds that report no stats (the others saved
 	/// themselves when achieved, through the set* methods), and a won mission unlocks the next one.
+	/// While logged in, the missions and the player go to the game server too.
 	/// </summary>
 	public void SaveCurrentMission(bool achievedProMedal)
 	{
@@ -285,11 +316,103 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 			getSavedMissionSessionStats(missionIndex + 1, true)._unlocked = true;
 			SaveMissionStats(missionIndex + 1);
 		}
+
+		SaveAllMissionDataOnline(null);
+		SavePlayerDataOnline();
 	}
 
+	/// <summary>
+	/// While logged in, sends each unlocked mission's best score and stats to the game server;
+	/// onComplete runs once the server has answered them all.
+	/// </summary>
 	public void SaveAllMissionDataOnline(Action onComplete)
 	{
-		throw new NotImplementedException();
+		JobCounter jobs = new JobCounter(delegate()
+		{
+			if (onComplete != null)
+			{
+				onComplete();
+			}
+		});
+		jobs.BeginJob();
+		if (DatabaseManager.Instance != null && DatabaseManager.Instance._pIsLoggedIn)
+		{
+			MissionStats stats;
+			for (int i = 0; (stats = getSavedMissionSessionStats(i, false)) != null && stats._unlocked; i++)
+			{
+				jobs.BeginJob();
+				DatabaseManager.Instance.saveMission(i, (int)stats._highScore, JsonMapper.ToJson(stats), response => jobs.EndJob(), response => jobs.EndJob());
+			}
+		}
+		jobs.EndJob();
+	}
+
+	/// <summary>
+	/// A login to the game server: a new player's save goes up to the server, and a returning
+	/// player's comes down from it in place of the local one. The first login pays its reward.
+	/// </summary>
+	private void OnLoginStatusChanged(DatabaseManager.ELoginStatusChange changeType, DatabaseManager.LoginResponseData responseData)
+	{
+		_moolahRewardedForLogin = 0;
+		if (changeType != DatabaseManager.ELoginStatusChange.LOGIN_NEW && changeType != DatabaseManager.ELoginStatusChange.LOGIN_RETURNING)
+		{
+			return;
+		}
+
+		if (changeType == DatabaseManager.ELoginStatusChange.LOGIN_RETURNING)
+		{
+			LoadPlayerDataOnline(responseData);
+		}
+		if (PayOnce(ref _isLoginRewarded))
+		{
+			_moolahRewardedForLogin = SOCIAL_REWARD;
+		}
+		if (changeType == DatabaseManager.ELoginStatusChange.LOGIN_NEW)
+		{
+			SaveAllMissionDataOnline(null);
+		}
+		SavePlayerDataOnline();
+	}
+
+	/// <summary>
+	/// Takes the returning player's level, XP, currencies and data from the login, then (the login
+	/// waiting for it) each mission's stats from the game server, and saves them locally.
+	/// </summary>
+	private void LoadPlayerDataOnline(DatabaseManager.LoginResponseData responseData)
+	{
+		_playerLevel = responseData._level.Value;
+		_playerXP = responseData._xp.Value;
+		_playerCowBells = responseData._cowbells.Value;
+		_playerPremiumCurrency = responseData._premium.Value;
+		SavePlayerData();
+		if (!string.IsNullOrEmpty(responseData._data))
+		{
+			JsonData data = JsonMapper.ToObject(responseData._data);
+			_consumables.parseSerialisedConsumableInventory(data[DatabaseManager.CHANGER_KEY]);
+			_consumables.saveInventory(false);
+			_consumables.loadInventory();
+			Screen_BoostSelect.Instance.parseSerialisedSlots(data[DatabaseManager.BOOSTSLOTS_KEY]);
+			Screen_BoostSelect.Instance.saveBoostsSlot(false);
+			TutorialManager.Instance.parseSerializedTutorialData(data[DatabaseManager.TUTORIAL_KEY]);
+			TutorialManager.Instance.saveTutorialProgress(false);
+		}
+
+		DatabaseManager.Instance.ExtendLogin();
+		DatabaseManager.Instance.getMissionData(delegate(List<FormDataEntry[]> response)
+		{
+			foreach (FormDataEntry[] row in response)
+			{
+				List<FormDataEntry[]> rowOnly = new List<FormDataEntry[]> { row };
+				string mission = DatabaseManager.findIdIn(rowOnly, DatabaseManager.MISSION_KEY);
+				string stats = DatabaseManager.findIdIn(rowOnly, DatabaseManager.DATA_KEY);
+				if (mission != null && !string.IsNullOrEmpty(stats))
+				{
+					_missionStats[int.Parse(mission)] = JsonMapper.ToObject<MissionStats>(stats);
+					SaveMissionStats(int.Parse(mission));
+				}
+			}
+			DatabaseManager.Instance.EndLoginExtension();
+		}, response => DatabaseManager.Instance.EndLoginExtension(), -1);
 	}
 
 	/// <summary>
@@ -319,7 +442,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	}
 
 	/// <summary>
-	/// Reads level, XP, currencies, the tutorial stage and the like and follow from PlayerPrefs (0 when
+	/// Reads level, XP, currencies, the tutorial stage and the social rewards paid from PlayerPrefs (0 when
 	/// absent), and the consumable inventory (empty when absent).
 	/// </summary>
 	private void LoadPlayerData()
@@ -332,6 +455,9 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		_tutorialLevel = PlayerPrefsFacade.GetInt(prePend + TutorialManager.TUTORIAL_LEVEL, 0);
 		_hasLiked = PlayerPrefsFacade.GetInt(prePend + LIKED_KEY, 0) != 0;
 		_hasFollowed = PlayerPrefsFacade.GetInt(prePend + FOLLOWED_KEY, 0) != 0;
+		_hasShared = PlayerPrefsFacade.GetInt(prePend + SHARED_KEY, 0) != 0;
+		_hasInvited = PlayerPrefsFacade.GetInt(prePend + INVITED_KEY, 0) != 0;
+		_isLoginRewarded = PlayerPrefsFacade.GetInt(prePend + LOGIN_REWARDED_KEY, 0) != 0;
 		_consumables.loadInventory();
 	}
 
@@ -493,53 +619,67 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	// --- Social ---
 
 	/// <summary>
-	/// The Facebook page was opened to like it: pays the reward the first time only, and saves.
+	/// Pays the social reward unless isPaid says it was paid before, and saves; true when paid.
+	/// </summary>
+	private bool PayOnce(ref bool isPaid)
+	{
+		bool isPaying = !isPaid;
+		if (isPaying)
+		{
+			isPaid = true;
+			awardCurrency(SOCIAL_REWARD, Currencies.POUND_NOTES);
+		}
+		SavePlayerData();
+		return isPaying;
+	}
+
+	/// <summary>
+	/// The Facebook page was opened to like it: pays the reward the first time only.
 	/// </summary>
 	public void OnFacebookLike()
 	{
-		if (!_hasLiked)
-		{
-			_hasLiked = true;
-			awardCurrency(SOCIAL_REWARD, Currencies.POUND_NOTES);
-		}
-		SavePlayerData();
+		PayOnce(ref _hasLiked);
 	}
 
 	/// <summary>
-	/// The Twitter page was opened to follow it: pays the reward the first time only, and saves.
+	/// The Twitter page was opened to follow it: pays the reward the first time only.
 	/// </summary>
 	public void OnTwitterFollow()
 	{
-		if (!_hasFollowed)
-		{
-			_hasFollowed = true;
-			awardCurrency(SOCIAL_REWARD, Currencies.POUND_NOTES);
-		}
-		SavePlayerData();
-	}
-
-	public void OnFacebookInvite()
-	{
-		throw new NotImplementedException();
-	}
-
-	public void OnFacebookShare()
-	{
-		throw new NotImplementedException();
+		PayOnce(ref _hasFollowed);
 	}
 
 	/// <summary>
-	/// The reward for a Facebook invite, which the results screen shows on its invite button: none
-	/// until the online part gives invites their reward.
+	/// Friends were invited: pays the reward the first time only.
+	/// </summary>
+	public void OnFacebookInvite()
+	{
+		PayOnce(ref _hasInvited);
+	}
+
+	/// <summary>
+	/// A result was shared: pays the reward the first time only.
+	/// </summary>
+	public void OnFacebookShare()
+	{
+		PayOnce(ref _hasShared);
+	}
+
+	/// <summary>
+	/// The reward an invite still pays, which the invite buttons show (0 once paid).
 	/// </summary>
 	public void GetFacebookInviteReward(out int amount, out Currencies currency)
 	{
-		amount = 0;
-		currency = Currencies.COW_BELLS;
+		amount = _hasInvited ? 0 : SOCIAL_REWARD;
+		currency = Currencies.POUND_NOTES;
 	}
 
+	/// <summary>
+	/// The reward a share still pays, which the share button shows (0 once paid).
+	/// </summary>
 	public void GetFacebookShareReward(out int amount, out Currencies currency)
 	{
-		throw new NotImplementedException();
+		amount = _hasShared ? 0 : SOCIAL_REWARD;
+		currency = Currencies.POUND_NOTES;
 	}
 }

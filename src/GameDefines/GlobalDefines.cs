@@ -183,14 +183,31 @@ namespace GameDefines
 
 		// --- NPC players ---
 
+		/// <summary>
+		/// The players that the game server puts among everybody's friends have ids that begin
+		/// with this.
+		/// </summary>
+		public const string NPC_FACEBOOK_ID_PREFIX = "npc";
+
 		public static bool IsNpcFacebookId(string facebookId)
 		{
-			throw new NotImplementedException();
+			return facebookId != null && facebookId.StartsWith(NPC_FACEBOOK_ID_PREFIX);
 		}
 
+		/// <summary>
+		/// An NPC's picture is the NPC atlas's sprite named by its id: the texture shows that part
+		/// of the atlas.
+		/// </summary>
 		public static void SetNpcProfilePic(UITexture texture, string facebookId, UIAtlas npcAtlas)
 		{
-			throw new NotImplementedException();
+			texture.mainTexture = npcAtlas.texture;
+			UISpriteData sprite = npcAtlas.GetSprite(facebookId);
+			if (sprite != null)
+			{
+				float width = npcAtlas.texture.width;
+				float height = npcAtlas.texture.height;
+				texture.uvRect = new Rect(sprite.x / width, 1f - (sprite.y + sprite.height) / height, sprite.width / width, sprite.height / height);
+			}
 		}
 
 		// --- Lookups ---

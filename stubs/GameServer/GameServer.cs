@@ -1,9 +1,12 @@
 // Stand-in for the game's server (actions.php): answers the commands DatabaseManager sends (init, saveUser, getUser,
-// saveHiscore, getLeaderboard, getScoreToBeat, getFriendsProgress) from players and scores kept in memory.
+// saveHiscore, getLeaderboard, getScoreToBeat, getFriendsProgress) from players and scores kept in memory. It starts
+// from the players and mission scores of its data file (GameServer/Players.json beside the program); the players
+// marked "npc" are everybody's friends in the leaderboards and the score to beat.
 // The answer is a JSON array of objects, one object a row of key/value strings; a failure is [{"error": "..."}].
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
 using LitJson;
 
@@ -16,6 +19,7 @@ public class GameServer
 	{
 		public string _id, _name, _data = "";
 		public int _level, _xp, _cowbells, _premium, _progression;
+		public bool _isNpc;
 	}
 
 	private class Score
@@ -25,10 +29,35 @@ public class GameServer
 	}
 
 	private readonly Dictionary<string, Player> _players = new Dictionary<string, Player>();
-	/// <summary>Best score per mission, per player id.</summary>
+	/// <summary>Best score and latest data per mission, per player id.</summary>
 	private readonly SortedDictionary<int, Dictionary<string, Score>> _scores = new SortedDictionary<int, Dictionary<string, Score>>();
 	private readonly HashSet<string> _tokens = new HashSet<string>();
 	private int _tokenCount;
+
+	/// <summary>A server with the players and scores of its data file.</summary>
+	public GameServer()
+	{
+		string file = Path.Combine(AppContext.BaseDirectory, "GameServer", "Players.json");
+		if (!File.Exists(file))
+		{
+			return;
+		}
+		foreach (JsonData entry in JsonMapper.ToObject(File.ReadAllText(file))["players"])
+		{
+			Player player = new Player { _id = (string)entry["id"], _name = (string)entry["name"], _level = (int)entry["level"],
+				_progression = (int)entry["progression"], _isNpc = entry.Keys.Contains("npc") && (bool)entry["npc"] };
+			_players[player._id] = player;
+			foreach (string mission in entry["scores"].Keys)
+			{
+				int index = int.Parse(mission, CultureInfo.InvariantCulture);
+				if (!_scores.ContainsKey(index))
+				{
+					_scores[index] = new Dictionary<string, Score>();
+				}
+				_scores[index][player._id] = new Score { _score = (int)entry["scores"][mission], _data = "" };
+			}
+		}
+	}
 
 	private class Fail : Exception
 	{
@@ -123,11 +152,13 @@ public class GameServer
 			_scores[mission] = missionScores;
 		}
 		Score best;
-		if (!missionScores.TryGetValue(player._id, out best) || value > best._score)
+		if (!missionScores.TryGetValue(player._id, out best))
 		{
-			best = new Score { _score = value, _data = request.FindFormData("data", "") ?? "" };
+			best = new Score { _score = value };
 			missionScores[player._id] = best;
 		}
+		best._score = Math.Max(best._score, value);
+		best._data = request.FindFormData("data", "") ?? "";
 		rows.Add(new[] { "mission", Str(mission), "score", Str(best._score) });
 	}
 
@@ -205,7 +236,7 @@ public class GameServer
 		return ids;
 	}
 
-	/// <summary>The listed friends that have a score on the mission, best first (ties by id).</summary>
+	/// <summary>The listed friends and the NPC players that have a score on the mission, best first (ties by id).</summary>
 	private List<KeyValuePair<Player, int>> Ranked(DownloadRequest request)
 	{
 		int mission = Int(request, "mission", -1);
@@ -213,7 +244,15 @@ public class GameServer
 		Dictionary<string, Score> missionScores;
 		if (_scores.TryGetValue(mission, out missionScores))
 		{
-			foreach (string id in Friends(request))
+			List<string> ids = Friends(request);
+			foreach (Player npc in _players.Values)
+			{
+				if (npc._isNpc && !ids.Contains(npc._id))
+				{
+					ids.Add(npc._id);
+				}
+			}
+			foreach (string id in ids)
 			{
 				Score score;
 				if (missionScores.TryGetValue(id, out score))

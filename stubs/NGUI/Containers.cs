@@ -4,8 +4,28 @@ using UnityEngine;
 /// <summary>Top of a UI hierarchy.</summary>
 public class UIRoot : MonoBehaviour { }
 
-/// <summary>Atlas of sprites; the stand-in holds no images.</summary>
-public class UIAtlas : MonoBehaviour { }
+/// <summary>Atlas of sprites: a texture and the named rects on it.</summary>
+public class UIAtlas : MonoBehaviour
+{
+	/// <summary>The atlas's texture (NGUI takes it from the atlas material).</summary>
+	public Texture texture;
+	/// <summary>The sprites, each a pixel rect of the texture (NGUI keeps a list).</summary>
+	public UISpriteData[] spriteList = new UISpriteData[0];
+
+	/// <summary>The sprite of that name, or null.</summary>
+	public UISpriteData GetSprite(string name)
+	{
+		return System.Array.Find(spriteList, sprite => sprite.name == name);
+	}
+}
+
+/// <summary>One sprite of an atlas: its name and pixel rect, from the texture's top left.</summary>
+[System.Serializable]
+public class UISpriteData
+{
+	public string name;
+	public int x, y, width, height;
+}
 
 /// <summary>Group of widgets with a common alpha.</summary>
 public class UIPanel : UIRect

@@ -1,5 +1,7 @@
 // Stand-in for the Facebook SDK (FB_api) and the studio's FacebookFacade: login, user info, friends, pictures, share and invite.
-// Nothing goes on the network. The login dialog answers "not logged in" unless a test sets FB_api.FacebookAccount._pDialogAccount.
+// Nothing goes on the network. The login dialog answers "not logged in" (the player cancels it) unless the player has
+// given it an account (the host's account command) or a test sets FB_api.FacebookAccount._pDialogAccount.
+// A profile picture is a blank placeholder texture.
 using System;
 using UnityEngine;
 
@@ -79,21 +81,21 @@ public class FacebookFacade : MonoBehaviour
 		}
 	}
 
-	/// <summary>The player's own picture. No picture can be downloaded here, so onResult gets null.</summary>
+	/// <summary>The player's own picture; null while logged out.</summary>
 	public void GetProfilePic(string type, Action<Texture2D> onResult, Func<float, bool> onProgress)
 	{
 		if (onResult != null)
 		{
-			onResult(null);
+			onResult(_pIsLoggedIn ? new Texture2D(50, 50) : null);
 		}
 	}
 
-	/// <summary>A user's picture. No picture can be downloaded here, so onResult gets null.</summary>
+	/// <summary>A user's picture; null while logged out.</summary>
 	public void GetProfilePic(string userId, string type, Action<Texture> onResult)
 	{
 		if (onResult != null)
 		{
-			onResult(null);
+			onResult(_pIsLoggedIn ? new Texture2D(50, 50) : null);
 		}
 	}
 
