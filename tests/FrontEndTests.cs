@@ -18,17 +18,7 @@ public class FrontEndTests
 	static fuelManager Fuel { get { return fuelManager.Instance; } }
 	static GameObject Named(string name) { return EngineLoop.AllGameObjects.First(g => g.name == name); }
 
-	/// <summary>From wherever the flow stands to the title, as the player gets there.</summary>
-	void ToTitle()
-	{
-		if (Location != "FrontEndFlow.Title")
-		{
-			if (Location.StartsWith("FrontEndFlow.InGame")) _scene.ToMap();
-			_scene.Run("link ResetTitle");
-		}
-		_scene.Run("wait 0.5");
-		Assert.Equal("FrontEndFlow.Title", Location);
-	}
+	void ToTitle() { _scene.ToTitle(); }
 
 	static void SpendAll(Currencies currency)
 	{

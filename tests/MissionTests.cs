@@ -58,9 +58,9 @@ public class MissionTests
 		string map = _scene.Run("show");
 		Assert.Contains("MissionButton4/_number: 4", map);
 		Assert.DoesNotContain("MissionButton1/_lock", map);
-		Assert.Contains("MissionButton2/_lock: padLock", map);
+		Assert.Contains("MissionButton4/_lock: padLock", map);
 
-		_scene.Run("tap MissionButton2.OnSelect");
+		_scene.Run("tap MissionButton4.OnSelect");
 		_scene.Run("tap Screen_Map.OnNextPressed");
 		Assert.Equal("FrontEndFlow.Map", Location);
 

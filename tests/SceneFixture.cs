@@ -19,7 +19,7 @@ public class SceneFixture
 		StartShown = Run("show");
 	}
 
-	/// <summary>From play, the results, the brief or the title back to the map, as a player taps it.</summary>
+	/// <summary>From play, the results (and the share offer that follows a win while logged in), the brief or the title back to the map, as a player taps it.</summary>
 	public void ToMap()
 	{
 		string location = Facades<FlowFacade>.Instance.CurrentLocation;
@@ -30,9 +30,23 @@ public class SceneFixture
 			Run("tap Screen_PauseMenu.OnExitPressed");
 		}
 		if (location == "FrontEndFlow.InGame.Results") Run("tap Screen_GameOver.OnContinuePressed");
+		if (Facades<FlowFacade>.Instance.CurrentLocation == "FrontEndFlow.InGame.Results.Share") Run("tap Screen_ShareResultsFacebook.OnCancelPressed");
 		if (location == "FrontEndFlow.Brief") Run("tap Screen_Brief.OnBackPressed");
 		if (location == "FrontEndFlow.Title") Run("tap Screen_Title.OnStartPressed");
 		Assert.Equal("FrontEndFlow.Map", Facades<FlowFacade>.Instance.CurrentLocation);
+	}
+
+	/// <summary>From wherever the flow stands to the title, as the player gets there.</summary>
+	public void ToTitle()
+	{
+		string location = Facades<FlowFacade>.Instance.CurrentLocation;
+		if (location != "FrontEndFlow.Title")
+		{
+			if (location.StartsWith("FrontEndFlow.InGame")) ToMap();
+			Run("link ResetTitle");
+		}
+		Run("wait 0.5");
+		Assert.Equal("FrontEndFlow.Title", Facades<FlowFacade>.Instance.CurrentLocation);
 	}
 
 	/// <summary>Runs one command and returns what it printed.</summary>
