@@ -4,11 +4,18 @@
 public static class MoolahBundles
 {
 	/// <summary>
-	/// Offers the smallest bundle that covers moolahNeeded, following flowLink to the shop. Every
-	/// caller passes false for both flags. Until the shop is written (issue 11) it only follows the link.
+	/// Picks the smallest bundle that covers what the player lacks of moolahNeeded, and follows
+	/// flowLink to the waiting screen that buys it. Every caller passes false for both flags.
 	/// </summary>
 	public static void CheckQuickPurchase(int moolahNeeded, bool optionA, bool optionB, string flowLink)
 	{
-		Facades<FlowFacade>.Instance.FollowLink(flowLink);
+		Screen_WaitingForShop.SelectMoolahBundle(playerProgressionFacade.Instance._pPlayerPremiumCurrency, moolahNeeded,
+			delegate(bool isSelected, bool isEnough)
+			{
+				if (isSelected)
+				{
+					Facades<FlowFacade>.Instance.FollowLink(flowLink);
+				}
+			});
 	}
 }

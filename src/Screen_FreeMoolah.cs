@@ -183,6 +183,14 @@ public class Screen_FreeMoolah : ProjectScreenBase
 	private void onVideoComplete(bool didFinishWithoutError)
 	{
 		enableDisableButtons(true);
+
+		// Only a video watched to its end pays, the 5 written to its reward label.
+		if (didFinishWithoutError && playerProgressionFacade.Instance != null)
+		{
+			playerProgressionFacade.Instance.awardCurrency(5, Currencies.POUND_NOTES);
+			playerProgressionFacade.Instance.SavePlayerData();
+			Screen_RewardReceivedPopUp.ManualShow(5);
+		}
 	}
 
 	#endregion

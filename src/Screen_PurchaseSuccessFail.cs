@@ -14,4 +14,22 @@ public class Screen_PurchaseSuccessFail : ProjectScreenBase
 	/// One-shot request to show the result without the background.
 	/// </summary>
 	public static bool _pIsRequestHideBackground { get; set; }
+
+	public UILabel _resultLabel;
+	public GameObject _backgroundRoot;
+
+	protected override void OnShowScreen()
+	{
+		base.OnShowScreen();
+
+		_resultLabel.text = LocalisationFacade.Instance.GetString(WAS_SUCCESS ? "PurchaseResult.Success" : "PurchaseResult.Failure");
+		_backgroundRoot.SetActive(!_pIsRequestHideBackground);
+		_pIsRequestHideBackground = false;
+	}
+
+	public void OnOkPressed()
+	{
+		PlaySoundGUINext();
+		Navigate("Dismiss");
+	}
 }

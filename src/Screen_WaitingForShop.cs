@@ -276,6 +276,7 @@ public class Screen_WaitingForShop : ProjectScreenBase
 
     void makePurchase()
     {
+        Unibiller.initiatePurchase(PREFIX_CURRENCY_ID + (PURCHASE_INDEX + 1));
     }
 
     void creditCurrency(string purchaseId)

@@ -44,9 +44,12 @@ public class TapjoyManager : MonoBehaviour
 		}
 	}
 
+	/// <summary>
+	/// Opens Tapjoy's offerwall; Tapjoy pays what its offers earn.
+	/// </summary>
 	public void showOfferwall()
 	{
-		throw new NotImplementedException();
+		Tapjoy.TapjoyConnection.ShowOffers();
 	}
 
 	/// <summary>

@@ -240,9 +240,13 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		}
 	}
 
+	/// <summary>
+	/// After any purchase: the shop has credited what it sold and saved it here, so the player's
+	/// save goes to the game server too.
+	/// </summary>
 	public void OnSuccessfulPurchase(string productId)
 	{
-		throw new NotImplementedException();
+		SavePlayerDataOnline();
 	}
 
 	// --- Saving ---

@@ -26,10 +26,7 @@ namespace GameDefines
 		/// <summary>
 		/// Moolah in each shop bundle, ascending; product "MOOLAH" + (i + 1) awards SHOPMOOLAH[i].
 		/// </summary>
-		public static int[] SHOPMOOLAH
-		{
-			get { throw new NotImplementedException(); }
-		}
+		public static readonly int[] SHOPMOOLAH = { 10, 50, 100 };
 
 		// --- Equipped boosts (NUM_BOOST_TYPES = empty slot) ---
 

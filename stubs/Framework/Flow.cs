@@ -22,7 +22,7 @@ public interface ILocationHandler
 /// A link is a full location name, "&lt;&lt;" (go back), or {"to": name, ...} where the other members are
 /// data for the location handlers ("movie" etc.). Locations may hold handler data too ("movie",
 /// "missionIntro", "mower"). Following a link remembers the location left for GoBack, unless the
-/// location reached has "clearHistory". The flow starts once start-up (InitialisationFacade) is done.
+/// link has "remember": false or the location reached has "clearHistory". The flow starts once start-up (InitialisationFacade) is done.
 /// </summary>
 public class FlowFacade : MonoBehaviour
 {
@@ -97,7 +97,8 @@ public class FlowFacade : MonoBehaviour
 		string target = link.IsString ? (string)link : (string)link.TryGet("to", JsonType.String);
 		if (target == BACK_LINK) { GoBack(); return; }
 		if (target == null || !_locations.ContainsKey(target)) { Debug.LogError("[FlowFacade] Link '" + linkName + "' from " + _currentLocation + " leads to unknown location '" + target + "'"); return; }
-		ChangeLocation(target, linkName, link, true);
+		JsonData remember = link.TryGet("remember", JsonType.Boolean);
+		ChangeLocation(target, linkName, link, remember == null || (bool)remember);
 	}
 
 	/// <summary>Returns to the location left last.</summary>

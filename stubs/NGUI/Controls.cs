@@ -9,6 +9,9 @@ public class UIButton : MonoBehaviour
 	Color? _defaultColor;
 	bool _inputOn = true;
 
+	/// <summary>The handlers that a press calls, as the scene wires them.</summary>
+	public EventDelegate[] onClick = new EventDelegate[0];
+
 	/// <summary>False when disabled or when its input (NGUI: the collider) is off.</summary>
 	public bool isEnabled { get { return enabled && _inputOn; } set { _inputOn = value; } }
 

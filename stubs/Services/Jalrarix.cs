@@ -1,5 +1,5 @@
 // Stand-in for the Jalrarix store library and its Unibiller adapter: the store's answer to a purchase, and the
-// test-side store (TestStore) through which only a test's own call adds products or answers a purchase.
+// test-side store (TestStore) through which only a test's own call answers a purchase other than unpaid.
 namespace Jalrarix
 {
 	public enum StoreAnswer { PAID, FAILED, CANCELLED }
@@ -9,16 +9,16 @@ namespace JalrarixUnibillerAdapter
 {
 	public static class TestStore
 	{
-		/// <summary>Puts a product in Unibiller's catalogue (this makes UnibillInitialiser._pCanPurchase true).</summary>
-		public static void AddItem(string id, string description, string localizedPriceString, bool availableToPurchase)
-		{
-			Unibiller.AddItem(new PurchasableItem(id, description, localizedPriceString, availableToPurchase));
-		}
+		static Jalrarix.StoreAnswer _nextAnswer = Jalrarix.StoreAnswer.FAILED;
 
-		/// <summary>Answers a purchase of a catalogue product: PAID raises onPurchaseCompleteEvent, the others failed/cancelled.</summary>
-		public static void Answer(string id, Jalrarix.StoreAnswer answer)
+		/// <summary>The store's answer to the next purchase only; the ones after it are unpaid again.</summary>
+		public static void AnswerNextPurchase(Jalrarix.StoreAnswer answer) { _nextAnswer = answer; }
+
+		internal static Jalrarix.StoreAnswer TakeAnswer()
 		{
-			Unibiller.Answer(id, answer);
+			Jalrarix.StoreAnswer answer = _nextAnswer;
+			_nextAnswer = Jalrarix.StoreAnswer.FAILED;
+			return answer;
 		}
 	}
 }

@@ -1,4 +1,4 @@
-// Stand-in for the Tapjoy SDK (namespace Tapjoy): always connected, with a direct-play video ready; a video plays for VIDEO_LENGTH seconds of unscaled time and completes, unless a viewer closes it first.
+// Stand-in for the Tapjoy SDK (namespace Tapjoy): always connected, with a direct-play video ready; its offerwall opens and pays nothing by itself; a video plays for VIDEO_LENGTH seconds of unscaled time and completes, unless a viewer closes it first.
 using UnityEngine;
 
 namespace Tapjoy
@@ -17,6 +17,8 @@ namespace Tapjoy
 		public static bool IsVideoCompleted { get { return !_closed; } }
 
 		public static void ShowDirectPlayVideo() { _closed = false; _clock.Start(); }
+
+		public static void ShowOffers() { Debug.Log("[Tapjoy] Offerwall open"); }
 
 		/// <summary>A viewer closes the playing video: it ends not completed.</summary>
 		public static void CloseVideo()

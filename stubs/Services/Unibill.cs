@@ -1,7 +1,9 @@
-// Stand-in for the Unibill billing plugin: Unibiller (catalogue and purchase events), PurchasableItem, PurchaseEvent, UnibillInitialiser.
-// No store is reached: the catalogue is empty and no purchase is answered unless a test calls JalrarixUnibillerAdapter.TestStore.
+// Stand-in for the Unibill billing plugin: Unibiller (the store's catalogue, purchases and their events), PurchasableItem, PurchaseEvent, UnibillInitialiser.
+// No store is reached: the catalogue holds the moolah bundles, and every purchase is answered unpaid (failed), unless a test's own call to
+// JalrarixUnibillerAdapter.TestStore gives the answer to the next one.
 using System;
 using System.Collections.Generic;
+using UnityEngine;
 
 public class PurchasableItem
 {
@@ -32,7 +34,12 @@ public static class Unibiller
 	public static event Action<PurchasableItem> onPurchaseFailed;
 	public static event Action<PurchasableItem> onPurchaseCancelled;
 
-	private static readonly Dictionary<string, PurchasableItem> _items = new Dictionary<string, PurchasableItem>();
+	private static readonly Dictionary<string, PurchasableItem> _items = new Dictionary<string, PurchasableItem>
+	{
+		{ "MOOLAH1", new PurchasableItem("MOOLAH1", "10 Moolah", "£0.99", true) },
+		{ "MOOLAH2", new PurchasableItem("MOOLAH2", "50 Moolah", "£3.99", true) },
+		{ "MOOLAH3", new PurchasableItem("MOOLAH3", "100 Moolah", "£6.99", true) },
+	};
 
 	/// <summary>The store's item for this id, or null when the catalogue does not hold it.</summary>
 	public static PurchasableItem GetPurchasableItemById(string id)
@@ -41,18 +48,16 @@ public static class Unibiller
 		return (id != null && _items.TryGetValue(id, out item)) ? item : null;
 	}
 
-	internal static bool _pHasItems { get { return _items.Count > 0; } }
-
-	internal static void AddItem(PurchasableItem item) { _items[item.Id] = item; }
-
-	/// <summary>Raises the store's answer for a purchase of this id: complete when paid, else failed or cancelled.</summary>
-	internal static void Answer(string id, Jalrarix.StoreAnswer answer)
+	/// <summary>Buys the product: the store answers at once, with the answer a test gave, else unpaid.</summary>
+	public static void initiatePurchase(string id)
 	{
 		PurchasableItem item = GetPurchasableItemById(id);
 		if (item == null)
 		{
 			throw new InvalidOperationException("Unibiller: no item '" + id + "' in the catalogue");
 		}
+		Jalrarix.StoreAnswer answer = JalrarixUnibillerAdapter.TestStore.TakeAnswer();
+		Debug.Log("[Unibill] Purchase " + id + ": " + answer);
 		switch (answer)
 		{
 			case Jalrarix.StoreAnswer.PAID:
@@ -70,6 +75,6 @@ public static class Unibiller
 
 public static class UnibillInitialiser
 {
-	/// <summary>True once the store has answered with a catalogue (never, unless a test adds items).</summary>
-	public static bool _pCanPurchase { get { return Unibiller._pHasItems; } }
+	/// <summary>The store has answered with its catalogue.</summary>
+	public static bool _pCanPurchase { get { return true; } }
 }
