@@ -211,8 +211,12 @@ public class GardenTests
 
 			CollectableItem pickup = dropped().First(c => c._pPickupType == GameDefines.EPickupType.GAME_CURRENCY);
 			_scene.Run("drive 0 0 1");
-			Place(pickup.transform.position, 0f);
-			_scene.Run("wait 1.5");
+			// The mower follows the pickup, which the vortex may swing round it before it is collected.
+			for (int i = 0; i < 30 && !pickup._pIsCollected && pickup.gameObject.activeSelf; i++)
+			{
+				Place(pickup.transform.position, 0f);
+				_scene.Run("wait 0.1");
+			}
 			Assert.True(pickup._pIsCollected || !pickup.gameObject.activeSelf);
 		}
 		finally
