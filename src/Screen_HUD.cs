@@ -162,6 +162,17 @@ public class Screen_HUD : ProjectScreenBase
 			_boostButtons[i]._pType = equippedBoosts[i];
 			_boostButtons[i].OnShowScreen();
 		}
+
+		// The tutorial's in-game steps for the stage the player has reached.
+		int tutorialLevel = playerProgressionFacade.Instance._pTutorialLevel;
+		if (tutorialLevel == 0)
+		{
+			TutorialManager.Instance.startTutorial("Tutorial1");
+		}
+		else if (tutorialLevel == 1)
+		{
+			TutorialManager.Instance.startTutorial("Tutorial2_inGame");
+		}
 	}
 
 	/// <summary>

@@ -48,6 +48,11 @@ public class Screen_InGameShop : ProjectScreenBase
 			_shopPanels[i].SetShopData(Screen_WaitingForShop.PREFIX_CURRENCY_ID + (i + 1));
 		}
 		showFreeBtn();
+
+		if (playerProgressionFacade.Instance._pTutorialLevel == 2 && TutorialManager.Instance._tut3ShopDone == 0)
+		{
+			TutorialManager.Instance.startTutorial("Tutorial3_shopScreen");
+		}
 	}
 
 	public void OnBuy1Pressed() { Buy(0); }
@@ -56,6 +61,12 @@ public class Screen_InGameShop : ProjectScreenBase
 
 	public void OnFreePressed()
 	{
+		// In the tutorial's shop step the free button also turns the story's page.
+		if (playerProgressionFacade.Instance._pTutorialLevel == 2)
+		{
+			Screen_DialogueOverlay._pInstance.OnNextPressed();
+		}
+
 		PlaySoundGUINext();
 		Navigate("FreeMoolah");
 	}

@@ -64,6 +64,22 @@ public class Screen_Map : ProjectScreenBase
 		SelectMission(selected, false);
 		ScrollToButton(selected);
 
+		// In the tutorial its map steps choose the mission and lock the map.
+		int tutorialLevel = playerProgressionFacade.Instance._pTutorialLevel;
+		if (tutorialLevel == 1)
+		{
+			TutorialManager.Instance.tutorial2MapScreen_Start();
+		}
+		else if (tutorialLevel == 2)
+		{
+			TutorialManager.Instance.tutorial3MapScreen_Start();
+		}
+		else if (tutorialLevel == 3)
+		{
+			int scrollToButtonIndex;
+			TutorialManager.Instance.tutorial3MapScreen3_Start(out scrollToButtonIndex);
+		}
+
 		if (DatabaseManager.Instance != null && DatabaseManager.Instance._pIsLoggedInAndReady)
 		{
 			DatabaseManager.Instance.makeFriendsProgressRequest(OnFriendsProgress, null);

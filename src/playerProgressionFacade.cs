@@ -140,7 +140,8 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 	/// <summary>
 	/// One frame in, once every screen has registered (registering resets the boost screen's slots):
 	/// ManagerBoost gets the saved boost levels (0 for one never bought) and saves each unlock from
-	/// then on, the boost screen gets its saved slots, and the slots the player's level gives are opened.
+	/// then on, the boost screen gets its saved slots, the slots the player's level gives are opened,
+	/// and the tutorial loads its saved progress.
 	/// </summary>
 	private IEnumerator Start()
 	{
@@ -151,6 +152,7 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		boosts._pOnBoostUnlocked += boostType => setBoostInventory((int)boostType, boosts.GetBoostUpgradeLevel(boostType));
 		Screen_BoostSelect.Instance.loadBoostsSlots();
 		OpenBoostSlotsForLevel();
+		TutorialManager.Instance.loadTutorialProgress();
 	}
 
 	// --- Level and XP ---
@@ -319,6 +321,13 @@ public class playerProgressionFacade : MonoBehaviour, IPlayerLevelSource
 		{
 			getSavedMissionSessionStats(missionIndex + 1, true)._unlocked = true;
 			SaveMissionStats(missionIndex + 1);
+			// Winning the mission that the tutorial stage teaches moves the tutorial on (stages 0 to
+			// 2 are missions 0 to 2; the tutorial itself ends stage 3 on the map).
+			if (_tutorialLevel == missionIndex && _tutorialLevel < 3)
+			{
+				_tutorialLevel++;
+				TutorialManager.Instance.saveTutorialProgress(false);
+			}
 		}
 
 		SaveAllMissionDataOnline(null);

@@ -73,11 +73,13 @@ public class ScreenBase : MonoBehaviour
 		flow.FollowLink(linkName);
 	}
 
-	/// <summary>Input stays off while any context still asks for it to be off.</summary>
+	/// <summary>Input stays off while any context still asks for it to be off. The context is put on
+	/// each of its ScreenButtons too, so a button that the same context enables again can be pressed.</summary>
 	public void RequestDisableInput(bool disable, object context)
 	{
 		if (disable) _disableInputContexts.Add(context ?? this);
 		else _disableInputContexts.Remove(context ?? this);
+		foreach (ScreenButton button in GetComponentsInChildren<ScreenButton>(true)) button.RequestDisableInput(disable, context ?? this);
 	}
 
 	/// <summary>Switches every ScreenObjectTransitionWidget under root to the named widget set.</summary>
