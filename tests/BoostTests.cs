@@ -40,7 +40,9 @@ public class BoostTests
 		_scene.Run("tap Screen_Brief.OnPressedPlay");
 		_scene.Run("wait 1");
 		_scene.Run("tap Screen_GameLoading.OnPressedPlay");
-		_scene.Run("wait 8");
+		_scene.Run("wait 1");
+		_scene.PageStory();
+		_scene.Run("wait 7");
 		Assert.Equal("FrontEndFlow.InGame.Play", Location);
 	}
 

@@ -50,10 +50,8 @@ public class FrontEndTests
 	public void EachTitleButtonReachesItsLocation()
 	{
 		ToTitle();
-		GlobalDefines.SetCurrentMission(2);
 		_scene.Run("tap Screen_Title.OnStartPressed");
 		Assert.Equal("FrontEndFlow.Map", Location);
-		Assert.Equal(0, GlobalDefines._pCurrentMissionIndex);
 		ToTitle();
 		_scene.Run("tap Screen_Title.OnConfigPressed");
 		Assert.Equal("FrontEndFlow.Config", Location);

@@ -21,10 +21,12 @@ public class GardenTests
 	void Play()
 	{
 		_scene.ToMap();
-		foreach (string command in new[] { "tap MissionButton1.OnSelect", "tap Screen_Map.OnNextPressed", "wait 1", "tap Screen_Brief.OnPressedPlay", "wait 1", "tap Screen_GameLoading.OnPressedPlay", "wait 8" })
+		foreach (string command in new[] { "tap MissionButton1.OnSelect", "tap Screen_Map.OnNextPressed", "wait 1", "tap Screen_Brief.OnPressedPlay", "wait 1", "tap Screen_GameLoading.OnPressedPlay", "wait 1" })
 		{
 			_scene.Run(command);
 		}
+		_scene.PageStory();
+		_scene.Run("wait 7");
 		Assert.Equal("FrontEndFlow.InGame.Play", Location);
 	}
 

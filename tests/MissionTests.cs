@@ -78,7 +78,9 @@ public class MissionTests
 	public void PausingStopsTheSessionClockAndResumingRestartsItAfterTheCountdown()
 	{
 		PlayFirstMission();
-		_scene.Run("wait 6");
+		_scene.Run("wait 1");
+		_scene.PageStory();
+		_scene.Run("wait 5");
 		Assert.True(Session._pIsPlaying);
 
 		_scene.Run("tap Screen_HUD.OnPausePressed");
@@ -100,7 +102,9 @@ public class MissionTests
 	public void PlayedToItsTimeLimitTheMissionEndsShowsItsResultsAndAWinUnlocksTheNext()
 	{
 		PlayFirstMission();
-		_scene.Run("wait 30");
+		_scene.Run("wait 1");
+		_scene.PageStory();
+		_scene.Run("wait 29");
 		Assert.Equal("FrontEndFlow.InGame.Results", Location);
 		Assert.True(Session._pIsFinished && Session._pHasWon);
 		string results = _scene.Run("show");
@@ -116,11 +120,17 @@ public class MissionTests
 	}
 
 	[Fact]
-	public void TheIntroStatesFollowTheFlowToPlay()
+	public void TheIntroStoryPagesToItsEndAndTheIntroStatesFollowTheFlowToPlay()
 	{
 		string intro = PlayFirstMission() + _scene.Run("wait 1");
 		Assert.Contains("Loading -> FrontEndFlow.InGame.IntroCamera by 'Continue'", intro);
-		Assert.Contains("IntroStory -> FrontEndFlow.InGame.Countdown by 'Continue'", intro);
+		Assert.Equal("FrontEndFlow.InGame.IntroStory", Location);
+		string page = _scene.Run("show");
+		Assert.Contains("_leftNameLabel: Gramps", page);
+		Assert.Contains("_leftDialogueLabel: Welcome to the garden!", page);
+		_scene.Run("tap Screen_DialogueOverlay.OnNextPressed");
+		Assert.Contains("_leftDialogueLabel: Steer the mower", _scene.Run("show"));
+		Assert.Contains("IntroStory -> FrontEndFlow.InGame.Countdown by 'Continue'", _scene.PageStory());
 		Assert.Equal("FrontEndFlow.InGame.Countdown", Location);
 		Assert.True(Screen_HUD.Instance._pIsCountingDown);
 		Assert.False(Session._pIsPlaying);

@@ -41,7 +41,9 @@ public class OnlineTests
 		_scene.Run("tap Screen_Brief.OnPressedPlay");
 		_scene.Run("wait 1");
 		_scene.Run("tap Screen_GameLoading.OnPressedPlay");
-		_scene.Run("wait 8");
+		_scene.Run("wait 1");
+		_scene.PageStory();
+		_scene.Run("wait 7");
 		foreach (string drive in new[] { "0.5 1 2.13", "1 0 1", "0.5 1 1.47", "1 0 2", "0.5 -1 1.47", "1 0 2", "0.5 1 1.47", "1 0 2.5" }) _scene.Run("drive " + drive);
 		_scene.Run("wait 12");
 		Assert.Equal("FrontEndFlow.InGame.Results", Location);

@@ -13,6 +13,8 @@ public class SceneFixture
 
 	public SceneFixture()
 	{
+		// A player who has been through the tutorial, which locks much of the game; TutorialTests starts one anew.
+		PlayerPrefsFacade.SetInt(GameDefines.GlobalDefines._prePend + TutorialManager.TUTORIAL_LEVEL, 4);
 		Host = new GameHost(Output);
 		Host.BuildScene();
 		Host.RunFrames(1f);
@@ -47,6 +49,14 @@ public class SceneFixture
 		}
 		Run("wait 0.5");
 		Assert.Equal("FrontEndFlow.Title", Facades<FlowFacade>.Instance.CurrentLocation);
+	}
+
+	/// <summary>Turns the pages of the story that the dialogue overlay shows, as the player taps next, until it has ended; returns what that printed.</summary>
+	public string PageStory()
+	{
+		string printed = "";
+		for (int i = 0; i < 20 && !Screen_DialogueOverlay._pInstance._pDialogueFinished; i++) printed += Run("tap Screen_DialogueOverlay.OnNextPressed");
+		return printed;
 	}
 
 	/// <summary>Runs one command and returns what it printed.</summary>
