@@ -173,6 +173,10 @@ public class Screen_HUD : ProjectScreenBase
 		{
 			TutorialManager.Instance.startTutorial("Tutorial2_inGame");
 		}
+		else if (tutorialLevel == 2)
+		{
+			TutorialManager.Instance.startTutorial("Tutorial3_inGameStart");
+		}
 	}
 
 	/// <summary>

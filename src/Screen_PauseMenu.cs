@@ -1,4 +1,5 @@
 using UnityEngine;
+using GameDefines;
 
 /// <summary>
 /// The in-game pause menu (continue, exit, goals, restart, audio, game changers), with the
@@ -13,6 +14,10 @@ public class Screen_PauseMenu : ProjectScreenBase
 	public ScreenButton _audioButton;
 	public GameObject _tutorialChangerPointer;
 	public GameObject _tutorialContinuePointer;
+	/// <summary>
+	/// The game changers on offer in the pause menu; only the tutorial shows them.
+	/// </summary>
+	public GameObject _changerPanel;
 
 	private static Screen_PauseMenu _instance;
 	public static Screen_PauseMenu Instance { get { return _instance; } }
@@ -23,10 +28,22 @@ public class Screen_PauseMenu : ProjectScreenBase
 	public bool _pTutorialChangersShow { get; set; }
 	public bool _pTutorialChangerEnable { get; set; }
 
+	/// <summary>
+	/// Set once the tutorial's game changer has been offered: the next continue starts its last
+	/// in-game story, whose end resumes play.
+	/// </summary>
+	private bool _isTutorialChangerDone;
+
 	protected override void OnRegisterScreen()
 	{
 		base.OnRegisterScreen();
 		_instance = this;
+	}
+
+	protected override void Update()
+	{
+		base.Update();
+		_changerPanel.SetActive(_pTutorialChangersShow);
 	}
 
 	/// <summary>
@@ -35,7 +52,39 @@ public class Screen_PauseMenu : ProjectScreenBase
 	public void OnContinuePressed()
 	{
 		PlaySoundGUINext();
+		if (_isTutorialChangerDone)
+		{
+			_isTutorialChangerDone = false;
+			hideTutorialContinuePointer();
+			TutorialManager.Instance.startTutorial("Tutorial3_inGame1");
+			return;
+		}
 		Navigate("Continue");
+	}
+
+	public void OnGrassGameChangerPressed() { OfferGameChanger(EGameChangerType.GRASS); }
+	public void OnScoreGameChangerPressed() { OfferGameChanger(EGameChangerType.SCORE); }
+	public void OnTimeGameChangerPressed() { OfferGameChanger(EGameChangerType.TIME); }
+
+	/// <summary>
+	/// The tutorial's game changer step: the pop-up offers it, and its answer moves the tutorial on.
+	/// </summary>
+	private void OfferGameChanger(EGameChangerType type)
+	{
+		if (!_pTutorialChangersShow || !_pTutorialChangerEnable)
+		{
+			return;
+		}
+
+		PlaySoundGUINext();
+		hideTutorialChangerPointer();
+		TutorialManager.Instance.startTutorial("Tutorial3_changer");
+		GameChangers.ApplyGameChanger(type, GameChangers.EPopupAction.SETUP_SHOW, delegate(bool wasAttempted, bool wasSuccessful)
+		{
+			_pTutorialChangersShow = false;
+			_isTutorialChangerDone = true;
+			TutorialManager.Instance.startTutorial("Tutorial3_pauseScreen1");
+		}, "Pause Menu");
 	}
 
 	/// <summary>
