@@ -43,7 +43,7 @@ public class TutorialTests
 			_scene.Run("wait 1");
 			string story = _scene.Run("show");
 			Assert.Contains("sprite TutorialGrassPointer: tutorialArrow", story);
-			Assert.False(Screen_HUD.Instance._pauseButton._pIsInputEnabled);
+			Assert.Contains("refused: PauseButton is off", _scene.Run("tap Screen_HUD.OnPausePressed"));
 			_scene.Run("tap Screen_DialogueOverlay.OnNextPressed");
 			_scene.Run("wait 0.1");
 			Assert.Contains("sprite TutorialSteeringPointer: tutorialArrow", _scene.Run("show"));
