@@ -1,6 +1,9 @@
-// Stand-in for the studio's downloadable-content facade (DLCFacade, AssetType): no content server is reachable,
-// so every download answers failed.
+// Stand-in for the studio's downloadable-content facade (DLCFacade, AssetType) and its content server: the server's
+// content is the data file Services/DLCContent.json beside the program ({"videos": {"name": {"duration": seconds}}});
+// a video listed there downloads as a blank movie of that length (the engine stand-in plays nothing), any other fails.
 using System;
+using System.IO;
+using LitJson;
 using UnityEngine;
 
 public enum AssetType
@@ -15,14 +18,20 @@ public class DLCFacade : MonoBehaviour
 		Facades<DLCFacade>.Register(this);
 	}
 
-	/// <summary>Downloads an asset by name; here onFail gets the request (its fileName is the asset name) before this returns.</summary>
+	/// <summary>Downloads an asset by name; onSuccess (with the video as the request's movie texture) or onFail gets the
+	/// request (its fileName is the asset name) before this returns.</summary>
 	public void downloadAsset(string assetName, AssetType type, Action<DownloadRequest> onSuccess, Action<DownloadRequest> onFail)
 	{
 		DownloadRequest request = new DownloadRequest();
 		request.fileName = assetName;
-		if (onFail != null)
+		JsonData content = JsonMapper.ToObject(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "Services", "DLCContent.json")));
+		JsonData video = content["videos"].TryGet(assetName);
+		if (video == null)
 		{
-			onFail(request);
+			if (onFail != null) onFail(request);
+			return;
 		}
+		request._pMovieTexture = new MovieTexture(float.Parse(video["duration"].ToString(), System.Globalization.CultureInfo.InvariantCulture), null);
+		if (onSuccess != null) onSuccess(request);
 	}
 }
