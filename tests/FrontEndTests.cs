@@ -180,6 +180,38 @@ public class FrontEndTests
 	}
 
 	[Fact]
+	public void TheVideoLocationsMoviePlaysForItsLengthAndCompletesToTheTitleAndATapEndsItEarly()
+	{
+		ToTitle();
+		_scene.Run("link Video");
+		_scene.Run("wait 0.5");
+		Assert.Contains("texture _fullScreenTex", _scene.Run("show"));
+		_scene.Run("wait 4");
+		Assert.Equal("FrontEndFlow.Video", Location);
+		_scene.Run("wait 1");
+		Assert.Equal("FrontEndFlow.Title", Location);
+
+		_scene.Run("link Video");
+		_scene.Run("wait 1");
+		_scene.Run("tap Screen_FullScreenMovie.OnPressed");
+		_scene.Run("wait 0.1");
+		Assert.Equal("FrontEndFlow.Title", Location);
+	}
+
+	[Fact]
+	public void TheTitlesColourCopiersCopyTheirButtonsChangedColour()
+	{
+		ToTitle();
+		UISprite button = Named("StartButton").GetComponent<UISprite>();
+		button.color = new Color(1f, 0.5f, 0f, 1f);
+		string shown = _scene.Run("wait 0.1") + _scene.Run("show");
+		button.color = Color.white;
+		Assert.Contains("colour StartButton/StartShadow: (1, 0.5, 0, 1)", shown);
+		Assert.Contains("colour StartButton/StartLabel: (1, 0.5, 0, 1)", shown);
+		Assert.Contains("colour StartButton/StartIcon: (1, 0.5, 0, 1)", shown);
+	}
+
+	[Fact]
 	public void TheEmptyPopUpsShowAndDismissByTheirFlowLinks()
 	{
 		ToTitle();
