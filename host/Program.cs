@@ -5,8 +5,13 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		// "returning": the device's saved data says the player has been through the tutorial.
+		if (Array.IndexOf(args, "returning") >= 0)
+		{
+			PlayerPrefsFacade.SetInt(GameDefines.GlobalDefines._prePend + TutorialManager.TUTORIAL_LEVEL, 4);
+		}
 		GameHost host = new GameHost(Console.Out);
-		host.BuildScene();
+		host.BuildScene(Array.IndexOf(args, "webdemo") >= 0);
 		host.RunFrames(1f);
 		string line;
 		while ((line = Console.ReadLine()) != null)

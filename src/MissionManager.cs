@@ -61,7 +61,12 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 	System.Collections.IEnumerator Start()
 	{
 		Screen_GameOver._pInstance.OnLevelStart();
+		Screen_GameOverWebDemo._pInstance.OnLevelStart();
 		ManagerPoints._pInstance.OnLevelStart();
+		if (FindObjectOfType(typeof(WebDemo)) != null)
+		{
+			WebDemo.OnInitMission();
+		}
 
 		if (GlobalDefines._pCurrentMission == null)
 		{
@@ -129,19 +134,23 @@ public class MissionManager : MonoBehaviour, ILocationHandler
 	}
 
 	/// <summary>
-	/// Hands the results to the results screen, cleans up the goals and goes on to the outro.
+	/// Hands the results to the results screens (the game's and the web demo's), cleans up the goals
+	/// and goes on to the outro.
 	/// </summary>
 	private void OnSessionFinished()
 	{
 		ManagerPoints._pInstance.OnLevelFinish();
 
 		Screen_GameOver.Reset();
+		Screen_GameOverWebDemo.Reset();
 		foreach (MissionGoal goal in _currentSession._pMissionDef._pGoalList)
 		{
 			MissionGoal reportedGoal = goal;
 			Screen_GameOver.AddGoalReport(ref reportedGoal);
+			Screen_GameOverWebDemo.AddGoalReport(ref reportedGoal);
 		}
 		Screen_GameOver.Subtitle = _currentSession._pMissionDef._pMissionName;
+		Screen_GameOverWebDemo.Subtitle = _currentSession._pMissionDef._pMissionName;
 
 		_currentSession.CleanUp();
 		Facades<FlowFacade>.Instance.FollowLink("Complete");

@@ -31,6 +31,9 @@ public class FlowFacade : MonoBehaviour
 
 	private static readonly List<ILocationHandler> _handlers = new List<ILocationHandler>();
 
+	/// <summary>The flow's data file; a build with another flow (the web demo) names its own in the scene.</summary>
+	[SerializeField] private string _flowName = FLOW_RESOURCE;
+
 	private readonly Dictionary<string, JsonData> _locations = new Dictionary<string, JsonData>();
 	private readonly List<string> _history = new List<string>();
 	private string _startLocation;
@@ -52,9 +55,9 @@ public class FlowFacade : MonoBehaviour
 	private void Awake()
 	{
 		Facades<FlowFacade>.Register(this);
-		TextAsset asset = Resources.Load(FLOW_RESOURCE) as TextAsset;
+		TextAsset asset = Resources.Load(_flowName) as TextAsset;
 		JsonData root = asset != null ? asset.text.LoadJson() : null;
-		if (root == null) { Debug.LogError("[FlowFacade] No flow data '" + FLOW_RESOURCE + "'"); return; }
+		if (root == null) { Debug.LogError("[FlowFacade] No flow data '" + _flowName + "'"); return; }
 		JsonData start = root.TryGet("start", JsonType.String);
 		_startLocation = start != null ? (string)start : null;
 		AddLocations(null, root.TryGet("locations"));

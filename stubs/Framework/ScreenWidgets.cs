@@ -47,7 +47,8 @@ public class ScreenButton : MonoBehaviour
 /// Tweens a widget between its tween-in start state (rest position + _startOffset, rest scale *
 /// _startScale, alpha _startAlpha) and its rest state, captured in Awake, over TWEEN_TIME seconds of
 /// real time. _pTweenType: TWEENING_IN or TWEENING_OUT while a tween runs, IDLE when none does (so
-/// IDLE follows a finished TweenIn as well as a finished TweenOut; TWEENED_IN is never reported).
+/// IDLE follows a finished TweenIn as well as a finished TweenOut; TWEENED_IN is the same settled
+/// state under the name that the web demo's results wait for).
 /// _pConsideredTweenedIn is the logical state: set by TweenIn, cleared by TweenOut, or set directly.
 /// </summary>
 public class ScreenObjectTransitionWidget : MonoBehaviour
@@ -56,7 +57,7 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 	{
 		IDLE,
 		TWEENING_IN,
-		TWEENED_IN,
+		TWEENED_IN = IDLE,
 		TWEENING_OUT,
 	}
 

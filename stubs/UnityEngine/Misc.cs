@@ -106,7 +106,7 @@ namespace UnityEngine
 		/// <summary>Host-visible record of the last OpenURL / ExternalEval calls (nothing is opened or run).</summary>
 		public static string lastOpenedURL, lastExternalEval;
 		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
-		public static void ExternalEval(string script) { lastExternalEval = script; }
+		public static void ExternalEval(string script) { lastExternalEval = script; Debug.Log("ExternalEval: " + script); }
 	}
 
 	public static class Screen
