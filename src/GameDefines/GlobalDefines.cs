@@ -20,7 +20,7 @@ namespace GameDefines
 		/// <summary>
 		/// Prefix of every PlayerPrefs key the game writes.
 		/// </summary>
-		public static string _prePend { get; private set; } = string.Empty;
+		public static string _prePend { get; } = string.Empty;
 
 		/// <summary>
 		/// Moolah in each shop bundle, ascending; product "MOOLAH" + (i + 1) awards SHOPMOOLAH[i].
@@ -66,7 +66,7 @@ namespace GameDefines
 		/// <summary>
 		/// Set when the zone data failed to load; null when it loaded.
 		/// </summary>
-		public static string _pZoneDataError { get; private set; }
+		public static string _pZoneDataError { get; }
 
 		public static string _pBriefGameName { get; private set; }
 		public static string _pBriefGoalDest { get; private set; }
@@ -74,7 +74,7 @@ namespace GameDefines
 		/// <summary>
 		/// World position that score pop-ups fly to (the HUD score).
 		/// </summary>
-		public static Vector3 _pPositionHudScoreWorld { get; set; }
+		public static Vector3 _pPositionHudScoreWorld { get; }
 
 		// --- Zones and missions ---
 

@@ -5,18 +5,16 @@ using UnityEngine;
 
 namespace Core.Audio
 {
-	/// <summary>The mix channels of the framework's audio core (the game imports the namespace and uses nothing from it).</summary>
-	public enum EAudioChannel { SFX, MUSIC }
+	/// <summary>The game imports this namespace but uses nothing from it; a namespace needs a type to exist.</summary>
+	internal static class NamespaceMarker { }
 }
 
-/// <summary>Global sound state: mute and music pitch.</summary>
+/// <summary>Global sound state: the music pitch; nothing mutes the sound.</summary>
 public static class SoundManager
 {
-	static bool _isMuted;
-
 	public static float _pMusicPitch { get; private set; } = 1f;
 
-	public static bool IsMuted() { return _isMuted; }
+	public static bool IsMuted() { return false; }
 
 	public static void SetPitchMusic(float pitch) { _pMusicPitch = pitch; }
 }

@@ -4,19 +4,15 @@ using UnityEngine;
 
 public static class DebugDraw
 {
-	public enum EDrawLineFunc { Gizmos, Debug }
+	public enum EDrawLineFunc { Gizmos }
 
-	/// <summary>Where lines go: Unity's Gizmos (editor gizmo pass) or Debug.DrawLine.</summary>
+	/// <summary>Where lines go: the game only picks Unity's Gizmos (editor gizmo pass).</summary>
 	public static EDrawLineFunc DrawLineFunc { get; set; }
 
 	public static void DrawLine(Vector3 a, Vector3 b, Color colour)
 	{
-		if (DrawLineFunc == EDrawLineFunc.Gizmos) {
-			Gizmos.color = colour;
-			Gizmos.DrawLine(a, b);
-		} else {
-			Debug.DrawLine(a, b, colour);
-		}
+		Gizmos.color = colour;
+		Gizmos.DrawLine(a, b);
 	}
 
 	static Vector3 X(Func<Vector3, Vector3> xform, Vector3 p) { return xform != null ? xform(p) : p; }

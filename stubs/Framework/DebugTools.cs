@@ -33,18 +33,14 @@ public static class PersonalLogs
 public class ExternalMessageHandler
 {
 	public static ExternalMessageHandler Instance { get; } = new ExternalMessageHandler();
-	public bool _pIsOnline { get; set; } = true;
+	public bool _pIsOnline { get; } = true;
 }
 
-/// <summary>The device back button works while no context has disabled it.</summary>
+/// <summary>The device back button, which the host has none of: requests to disable and enable it change nothing.</summary>
 public static class BackButtonHandler
 {
-	static readonly HashSet<object> _disablers = new HashSet<object>();
-
-	public static bool _pIsEnabled { get { return _disablers.Count == 0; } }
-
-	public static void DisableBackButton(object context) { _disablers.Add(context); }
-	public static void EnableBackButton(object context) { _disablers.Remove(context); }
+	public static void DisableBackButton(object context) { }
+	public static void EnableBackButton(object context) { }
 }
 
 /// <summary>Build variables stamped into the app; this build defines none, so every lookup gives its default.</summary>

@@ -16,7 +16,6 @@ namespace MirevexEngine.ObjectSpawner
 
 	public interface ISpawnPoints
 	{
-		int _pSpawnPointCount { get; }
 		Vector3 GetSpawnPoint(int index);
 	}
 }

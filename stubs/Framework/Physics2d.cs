@@ -236,9 +236,8 @@ namespace MirevexPhysics
 		{
 			/// <summary>Unit normal pointing from the other collider towards the receiving one.</summary>
 			public Vector2 _normal;
-			public float _penetration;
 			readonly Vector2 _position;
-			public Result(Vector2 normal, float penetration, Vector2 position) { _normal = normal; _penetration = penetration; _position = position; }
+			public Result(Vector2 normal, Vector2 position) { _normal = normal; _position = position; }
 			public Vector2 _pAveragePosition { get { return _position; } }
 		}
 
@@ -416,8 +415,8 @@ namespace MirevexPhysics
 					if (a._world != this || b._world != this || !IsPairable(a, b) || !a._bounds.Overlaps(b._bounds)) continue;
 					Vector2 n, p; float depth;
 					if (!Collision2d.Test(a, b, out n, out depth, out p)) continue;
-					bool acceptA = a.Owner.OnCollisionDetected(b, new Collision2d.Result(n, depth, p));
-					bool acceptB = b.Owner.OnCollisionDetected(a, new Collision2d.Result(-n, depth, p));
+					bool acceptA = a.Owner.OnCollisionDetected(b, new Collision2d.Result(n, p));
+					bool acceptB = b.Owner.OnCollisionDetected(a, new Collision2d.Result(-n, p));
 					if (!acceptA || !acceptB || a._world != this || b._world != this) continue;
 					Contact2d contact;
 					if (_contacts.TryGetValue((a, b), out contact)) {

@@ -240,7 +240,7 @@ namespace MirevexPhysics
 			}
 		}
 
-		struct Wall { public Vector3 Point, Normal; public float Depth; }
+		struct Wall { public Vector3 Normal; public float Depth; }
 
 		readonly List<Wall> _walls = new List<Wall>();
 		Vector3 _groundNormal = Vector3.up;
@@ -307,7 +307,7 @@ namespace MirevexPhysics
 		public void ResetWalls() { _walls.Clear(); }
 
 		/// <summary>A wall through point facing along normal (towards the particle); depth is how far to push out.</summary>
-		public void AddWall(Vector3 point, Vector3 normal, float depth) { _walls.Add(new Wall { Point = point, Normal = normal.normalized, Depth = depth }); }
+		public void AddWall(Vector3 point, Vector3 normal, float depth) { _walls.Add(new Wall { Normal = normal.normalized, Depth = depth }); }
 
 		public void DoWallCollision(WallCollisionParams param, float dt)
 		{

@@ -74,7 +74,6 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 	private TweenType _tweenType = TweenType.IDLE;
 	private float _progress;
 	private bool _consideredTweenedIn;
-	private string _widgetSet = "Default";
 
 	public TweenType _pTweenType { get { return _tweenType; } }
 	public bool _pConsideredTweenedIn { get { return _consideredTweenedIn; } }
@@ -91,12 +90,10 @@ public class ScreenObjectTransitionWidget : MonoBehaviour
 		if (rect != null) _restAlpha = rect.alpha;
 	}
 
-	/// <summary>Records the widget set (named tween style) to use; always succeeds.</summary>
+	/// <summary>Takes any named widget set (tween style); the stand-in tweens every set alike.</summary>
 	public bool TryChangeSet(string setName)
 	{
-		if (string.IsNullOrEmpty(setName)) return false;
-		_widgetSet = setName;
-		return true;
+		return !string.IsNullOrEmpty(setName);
 	}
 
 	public void TweenIn()

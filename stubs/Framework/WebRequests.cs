@@ -10,14 +10,12 @@ public class FormDataEntry
 {
 	public string key;
 	public string value;
-	/// <summary>Whether the value is sent encrypted (the stand-in sends everything plainly).</summary>
-	public bool encrypt;
 
+	/// <summary>The stand-in sends every value plainly, encrypt or not.</summary>
 	public FormDataEntry(string key, string value, bool encrypt)
 	{
 		this.key = key;
 		this.value = value;
-		this.encrypt = encrypt;
 	}
 }
 

@@ -5,8 +5,6 @@ using UnityEngine;
 /// <summary>Button; its normal sprite and default colour go to the sprite and widget on its own object, as NGUI's tween target.</summary>
 public class UIButton : MonoBehaviour
 {
-	string _normalSprite;
-	Color? _defaultColor;
 	bool _inputOn = true;
 
 	/// <summary>The handlers that a press calls, as the scene wires them.</summary>
@@ -17,14 +15,12 @@ public class UIButton : MonoBehaviour
 
 	public string normalSprite
 	{
-		get { if (_normalSprite == null) { UISprite s = GetComponent<UISprite>(); if (s != null) _normalSprite = s.spriteName; } return _normalSprite; }
-		set { _normalSprite = value; UISprite s = GetComponent<UISprite>(); if (s != null && !string.IsNullOrEmpty(value)) s.spriteName = value; }
+		set { UISprite s = GetComponent<UISprite>(); if (s != null && !string.IsNullOrEmpty(value)) s.spriteName = value; }
 	}
 
 	public Color defaultColor
 	{
-		get { if (_defaultColor == null) { UIWidget w = GetComponent<UIWidget>(); _defaultColor = w != null ? w.color : Color.white; } return _defaultColor.Value; }
-		set { _defaultColor = value; UIWidget w = GetComponent<UIWidget>(); if (w != null && _inputOn) w.color = value; }
+		set { UIWidget w = GetComponent<UIWidget>(); if (w != null && _inputOn) w.color = value; }
 	}
 }
 

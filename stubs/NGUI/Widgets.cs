@@ -22,7 +22,7 @@ public class UIWidget : UIRect
 	public override float alpha { get { return _color.a; } set { _color.a = value; } }
 	/// <summary>Size in pixels; NGUI keeps it at least 2.</summary>
 	public int width { get { return _width; } set { _width = Math.Max(2, value); } }
-	public int height { get { return _height; } set { _height = Math.Max(2, value); } }
+	public int height { get { return _height; } }
 	/// <summary>Asks for a rebuild of the geometry; nothing is drawn here, so there is nothing to rebuild.</summary>
 	public virtual void MarkAsChanged() { }
 }
@@ -30,7 +30,7 @@ public class UIWidget : UIRect
 /// <summary>Widget drawn from an image: flip and fill.</summary>
 public abstract class UIBasicSprite : UIWidget
 {
-	public enum Flip { Nothing, Horizontally, Vertically, Both }
+	public enum Flip { Nothing, Horizontally }
 
 	float _fill = 1f;
 	public Flip flip = Flip.Nothing;

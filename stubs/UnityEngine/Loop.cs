@@ -1,4 +1,4 @@
-// Stand-in for Unity's engine: MonoBehaviour, the player loop (EngineLoop), coroutines and Time.
+// Stand-in for Unity's engine: MonoBehaviour, the player loop (EngineLoop), coroutine messages and Time.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -18,7 +18,7 @@ namespace UnityEngine
 		}
 		internal void OnBecameInactive()
 		{
-			EngineLoop.StopCoroutines(this, null);
+			EngineLoop.StopCoroutines(this);
 			if (_onEnableCalled) { _onEnableCalled = false; EngineLoop.Call(this, "OnDisable"); }
 		}
 		internal override void OnEnabledChanged()
@@ -27,20 +27,12 @@ namespace UnityEngine
 			if (_enabled) OnBecameActive();
 			else if (_onEnableCalled) { _onEnableCalled = false; EngineLoop.Call(this, "OnDisable"); }
 		}
-
-		public Coroutine StartCoroutine(IEnumerator routine) { return EngineLoop.StartCoroutine(this, routine, null); }
 	}
 
-	public class YieldInstruction { }
-	public sealed class WaitForEndOfFrame : YieldInstruction { }
-	public sealed class WaitForFixedUpdate : YieldInstruction { }
-	public sealed class WaitForSeconds : YieldInstruction { internal float _seconds; public WaitForSeconds(float seconds) { _seconds = seconds; } }
-
-	public sealed class Coroutine : YieldInstruction
+	/// <summary>A message running as a coroutine; each yield waits a frame.</summary>
+	public sealed class Coroutine
 	{
-		internal MonoBehaviour _owner; internal IEnumerator _routine; internal string _method;
-		internal bool _stopped, _done; internal object _wait; internal float _resumeAt; internal int _frame;
-		internal bool Finished { get { return _done || _stopped; } }
+		internal MonoBehaviour _owner; internal IEnumerator _routine; internal int _frame;
 	}
 
 	public static class Time
@@ -49,7 +41,7 @@ namespace UnityEngine
 		internal static float _deltaTime, _time, _fixedTime, _unscaledDeltaTime, _realtime;
 		public static float deltaTime { get { return _inFixed ? fixedDeltaTime : _deltaTime; } }
 		public static float time { get { return _inFixed ? _fixedTime : _time; } }
-		public static float fixedDeltaTime { get; set; } = 0.02f;
+		public static float fixedDeltaTime { get; } = 0.02f;
 		public static float timeScale { get; set; } = 1f;
 		public static float unscaledDeltaTime { get { return _unscaledDeltaTime; } }
 		/// <summary>Unscaled time since the start; advanced by the frames the host runs (so runs are repeatable).</summary>
@@ -81,7 +73,7 @@ namespace UnityEngine
 			foreach (var t in go.transform._children) MarkAsset(t.gameObject);
 		}
 
-		/// <summary>Runs one frame of dt seconds: Starts, FixedUpdates (0.02 s steps), Updates, coroutines, LateUpdates, end of frame, then destroys.</summary>
+		/// <summary>Runs one frame of dt seconds: Starts, FixedUpdates (0.02 s steps), Updates, coroutines, LateUpdates, then destroys.</summary>
 		public static void RunFrame(float dt)
 		{
 			Input.NewFrame();
@@ -97,15 +89,14 @@ namespace UnityEngine
 				_fixedAccum -= Time.fixedDeltaTime;
 				Time._fixedTime += Time.fixedDeltaTime;
 				Time._inFixed = true;
-				try { ForEachStarted("FixedUpdate"); RunCoroutines(2); }
+				try { ForEachStarted("FixedUpdate"); }
 				finally { Time._inFixed = false; }
 			}
 			RunStarts();
 			ForEachStarted("Update");
-			RunCoroutines(0);
+			RunCoroutines();
 			RunStarts();
 			ForEachStarted("LateUpdate");
-			RunCoroutines(1);
 			RunDestroys();
 		}
 
@@ -147,56 +138,43 @@ namespace UnityEngine
 			try
 			{
 				var r = m.Invoke(m.IsStatic ? null : target, null);
-				if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e, message);
+				if (r is IEnumerator e && target is MonoBehaviour mb) StartCoroutine(mb, e);
 			}
 			catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e, target); }
 		}
 
 		// --- coroutines ---
-		internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine, string method)
+		static void StartCoroutine(MonoBehaviour owner, IEnumerator routine)
 		{
-			if (routine == null) return null;
 			if (owner._go == null || !owner._go.activeInHierarchy)
 			{
 				Debug.LogError("Coroutine couldn't be started because the the game object '" + owner.name + "' is inactive!");
-				return null;
+				return;
 			}
-			var c = new Coroutine { _owner = owner, _routine = routine, _method = method };
+			var c = new Coroutine { _owner = owner, _routine = routine };
 			_coroutines.Add(c);
 			Step(c);
-			return c;
 		}
 		static void Step(Coroutine c)
 		{
 			bool more;
 			try { more = c._routine.MoveNext(); }
 			catch (Exception e) { Debug.LogException(e, c._owner); more = false; }
-			if (!more) { c._done = true; _coroutines.Remove(c); return; }
-			var w = c._routine.Current;
+			if (!more) { _coroutines.Remove(c); return; }
 			c._frame = Time.frameCount;
-			if (w is WaitForSeconds ws) c._resumeAt = Time.time + ws._seconds;
-			else if (w is IEnumerator inner) w = StartCoroutine(c._owner, inner, null);
-			c._wait = w;
 		}
-		// phase 0: after Update, 1: end of frame, 2: after a fixed step.
-		static void RunCoroutines(int phase)
+		// after Update: a routine resumes on the frame after its yield.
+		static void RunCoroutines()
 		{
 			foreach (var c in _coroutines.ToArray())
 			{
-				if (c.Finished || c._owner._destroyed || c._owner._go == null || !c._owner._go.activeInHierarchy) { c._stopped |= !c._done; _coroutines.Remove(c); continue; }
-				var w = c._wait; bool ready;
-				if (w is WaitForEndOfFrame) ready = phase == 1;
-				else if (w is WaitForFixedUpdate) ready = phase == 2;
-				else if (phase != 0) ready = false;
-				else if (w is WaitForSeconds) ready = Time.time >= c._resumeAt;
-				else if (w is Coroutine cw) ready = cw.Finished;
-				else ready = Time.frameCount > c._frame;
-				if (ready) Step(c);
+				if (c._owner._destroyed || c._owner._go == null || !c._owner._go.activeInHierarchy) { _coroutines.Remove(c); continue; }
+				if (Time.frameCount > c._frame) Step(c);
 			}
 		}
-		internal static void StopCoroutines(MonoBehaviour owner, Func<Coroutine, bool> match)
+		internal static void StopCoroutines(MonoBehaviour owner)
 		{
-			foreach (var c in _coroutines.ToArray()) if (c._owner == (object)owner && (match == null || match(c))) { c._stopped = true; _coroutines.Remove(c); }
+			_coroutines.RemoveAll(c => c._owner == (object)owner);
 		}
 
 		// --- destruction (deferred to the end of the frame, as Unity does) ---
@@ -226,7 +204,7 @@ namespace UnityEngine
 				if (c is MonoBehaviour mb)
 				{
 					if (mb._onEnableCalled) { mb._onEnableCalled = false; Call(mb, "OnDisable"); }
-					StopCoroutines(mb, null);
+					StopCoroutines(mb);
 					if (mb._awoken) Call(mb, "OnDestroy");
 				}
 				c._destroyed = true;
@@ -244,7 +222,7 @@ namespace UnityEngine
 			foreach (var c in go._components.ToArray())
 				if (c is MonoBehaviour mb)
 				{
-					StopCoroutines(mb, null);
+					StopCoroutines(mb);
 					if (mb._awoken && !go._isAsset) Call(mb, "OnDestroy");
 				}
 			foreach (var c in go._components) c._destroyed = true;

@@ -17,10 +17,9 @@ namespace UnityEngine
 	public sealed class AudioClip : Object
 	{
 		public int samples { get; private set; }
-		public int channels { get; private set; } = 1;
 		public int frequency { get; private set; } = 44100;
 		public float length { get { return frequency > 0 ? (float)samples / frequency : 0f; } }
-		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name, samples = lengthSamples, channels = channels, frequency = frequency }; }
+		public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) { return new AudioClip { name = name, samples = lengthSamples, frequency = frequency }; }
 	}
 
 	public class AudioSource : Behaviour
@@ -39,12 +38,11 @@ namespace UnityEngine
 	public sealed class MovieTexture : Texture
 	{
 		PlayClock _clock;
-		public MovieTexture() { }
-		/// <summary>Stand-in constructor for the host: a blank movie of the given length, with its sound track.</summary>
+		/// <summary>Stand-in constructor for the DLC stand-in: a blank movie of the given length, with its sound track.</summary>
 		public MovieTexture(float duration, AudioClip audioClip) { this.duration = duration; this.audioClip = audioClip; }
 		public AudioClip audioClip { get; private set; }
 		public float duration { get; private set; }
-		public bool loop { get; set; }
+		public bool loop { get; }
 		public bool isReadyToPlay { get { return true; } }
 		public bool isPlaying { get { return _clock.Running(duration, loop); } }
 		public void Play() { if (!isPlaying) _clock.Start(); }
@@ -64,12 +62,12 @@ namespace UnityEngine
 		public void Emit(int count) { particleCount += Math.Max(0, count); }
 	}
 
-	public enum WrapMode { Once = 1, Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
+	public enum WrapMode { Loop = 2, PingPong = 4, Default = 0, ClampForever = 8 }
 
 	public sealed class AnimationClip : Object
 	{
 		public float length { get; set; } = 1f;
-		public WrapMode wrapMode { get; set; }
+		public WrapMode wrapMode { get; }
 	}
 
 	public class Animation : Behaviour
@@ -78,7 +76,7 @@ namespace UnityEngine
 		[SerializeField] AnimationClip[] _animations = new AnimationClip[0];
 		PlayClock _clock; AnimationClip _playing;
 		public AnimationClip clip { get; set; }
-		public WrapMode wrapMode { get; set; }
+		public WrapMode wrapMode { get; }
 		bool Loops(AnimationClip c) { var w = c.wrapMode != WrapMode.Default ? c.wrapMode : wrapMode; return w == WrapMode.Loop || w == WrapMode.PingPong || w == WrapMode.ClampForever; }
 		public bool isPlaying { get { return _playing != null && _clock.Running(_playing.length, Loops(_playing)); } }
 		public bool Play() { return Start(clip); }

@@ -24,9 +24,7 @@ namespace UnityEngine
 		/// <summary>Host API: the lines drawn in the last whole frame (a line lasts one frame; durations are not kept).</summary>
 		public static IList<(Vector3 start, Vector3 end, Color color)> _pLastFrameLines { get; private set; } = new List<(Vector3, Vector3, Color)>();
 		internal static void NewFrame() { _pLastFrameLines = _lines; _lines = new List<(Vector3, Vector3, Color)>(); }
-		public static void DrawLine(Vector3 start, Vector3 end) { DrawLine(start, end, Color.white); }
 		public static void DrawLine(Vector3 start, Vector3 end, Color color) { _lines.Add((start, end, color)); }
-		public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { DrawLine(start, end, color); }
 	}
 
 	/// <summary>Input that the host sets (axes and buttons); everything else is quiet.</summary>
@@ -43,7 +41,6 @@ namespace UnityEngine
 			_prev.Clear(); _prev.UnionWith(_held);
 		}
 		public static float GetAxis(string axisName) { return _axes.TryGetValue(axisName, out var v) ? v : 0f; }
-		public static bool GetButton(string buttonName) { return _prev.Contains(buttonName); }
 		public static bool GetButtonDown(string buttonName) { return _down.Contains(buttonName); }
 	}
 
@@ -68,7 +65,6 @@ namespace UnityEngine
 			_assets[path] = prefab;
 		}
 		public static Object Load(string path) { return Load(path, typeof(Object)); }
-		public static T Load<T>(string path) where T : Object { return (T)Load(path, typeof(T)); }
 		public static Object Load(string path, Type systemTypeInstance)
 		{
 			if (_assets.TryGetValue(path, out var a) && a && systemTypeInstance.IsInstanceOfType(a)) return a;
@@ -92,36 +88,28 @@ namespace UnityEngine
 		public static void SetString(string key, string value) { _prefs[key] = value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
 		public static int GetInt(string key, int defaultValue) { return _prefs.TryGetValue(key, out var v) && v is int i ? i : defaultValue; }
-		public static float GetFloat(string key) { return GetFloat(key, 0f); }
-		public static float GetFloat(string key, float defaultValue) { return _prefs.TryGetValue(key, out var v) && v is float f ? f : defaultValue; }
 		public static string GetString(string key) { return GetString(key, ""); }
 		public static string GetString(string key, string defaultValue) { return _prefs.TryGetValue(key, out var v) && v is string s ? s : defaultValue; }
-		public static void Save() { }
 	}
 
 	public static class Application
 	{
 		public static bool isEditor { get { return false; } }
 		public static bool isPlaying { get { return true; } }
-		/// <summary>Host-visible record of the last OpenURL / ExternalEval calls (nothing is opened or run).</summary>
-		public static string lastOpenedURL, lastExternalEval;
-		public static void OpenURL(string url) { lastOpenedURL = url; Debug.Log("OpenURL: " + url); }
-		public static void ExternalEval(string script) { lastExternalEval = script; Debug.Log("ExternalEval: " + script); }
+		/// <summary>OpenURL and ExternalEval log what they were given (nothing is opened or run).</summary>
+		public static void OpenURL(string url) { Debug.Log("OpenURL: " + url); }
+		public static void ExternalEval(string script) { Debug.Log("ExternalEval: " + script); }
 	}
 
 	public static class Screen
 	{
-		public static int width { get; set; } = 1280;
-		public static int height { get; set; } = 720;
+		public static int width { get; } = 1280;
+		public static int height { get; } = 720;
 	}
 
 	public struct LayerMask
 	{
 		static readonly List<string> _names = new List<string> { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "" };
-		int _mask;
-		public int value { get { return _mask; } set { _mask = value; } }
-		public static implicit operator int(LayerMask m) { return m._mask; }
-		public static implicit operator LayerMask(int i) { return new LayerMask { _mask = i }; }
 		/// <summary>Built-in layers are fixed; any other name gets the next free user layer (8..31) the first time it is asked for.</summary>
 		public static int NameToLayer(string layerName)
 		{

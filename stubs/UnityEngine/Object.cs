@@ -33,7 +33,6 @@ namespace UnityEngine
 		}
 
 		public static Object FindObjectOfType(Type type) { return FindObjectsOfType(type).FirstOrDefault(); }
-		public static T FindObjectOfType<T>() where T : Object { return (T)FindObjectOfType(typeof(T)); }
 		public static Object[] FindObjectsOfType(Type type)
 		{
 			var r = new List<Object>();
@@ -162,7 +161,6 @@ namespace UnityEngine
 
 	public class ScriptableObject : Object
 	{
-		internal bool _awoken;
 		public ScriptableObject() { }
 		public static T CreateInstance<T>() where T : ScriptableObject { return (T)CreateInstance(typeof(T)); }
 		public static ScriptableObject CreateInstance(Type type)
@@ -174,7 +172,7 @@ namespace UnityEngine
 		internal override void OnInstantiated()
 		{
 			_destroyed = false; EngineLoop._scriptables.Add(this);
-			_awoken = true; EngineLoop.Call(this, "Awake"); EngineLoop.Call(this, "OnEnable");
+			EngineLoop.Call(this, "Awake"); EngineLoop.Call(this, "OnEnable");
 		}
 	}
 

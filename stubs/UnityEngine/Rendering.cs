@@ -32,7 +32,7 @@ namespace UnityEngine
 		public Material sharedMaterial { get { return _shared.Length > 0 ? _shared[0] : null; } set { _shared = new[] { value }; _instanced = false; } }
 		public Material[] sharedMaterials { get { return (Material[])_shared.Clone(); } set { _shared = (Material[])value.Clone(); _instanced = false; } }
 		/// <summary>As in Unity, the first access copies the shared materials into this renderer's own instances.</summary>
-		public Material material { get { MakeInstances(); return sharedMaterial; } set { sharedMaterial = value; _instanced = true; } }
+		public Material material { get { MakeInstances(); return sharedMaterial; } }
 		void MakeInstances()
 		{
 			if (_instanced) return; _instanced = true;
@@ -67,7 +67,6 @@ namespace UnityEngine
 		}
 		internal Mesh Copy(string newName) { return new Mesh { name = newName, _vertices = _vertices, _normals = _normals, _tangents = _tangents, _uv = _uv, _colors = _colors, _triangles = _triangles, bounds = bounds }; }
 		/// <summary>Joins the meshes into this one, each moved by its matrix (one sub-mesh either way).</summary>
-		public void CombineMeshes(CombineInstance[] combine) { CombineMeshes(combine, true, true); }
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes) { CombineMeshes(combine, mergeSubMeshes, true); }
 		public void CombineMeshes(CombineInstance[] combine, bool mergeSubMeshes, bool useMatrices)
 		{
@@ -105,8 +104,8 @@ namespace UnityEngine
 		}
 	}
 
-	public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, Default = 7 }
-	public enum RenderTextureReadWrite { Default = 0, Linear = 1, sRGB = 2 }
+	public enum RenderTextureFormat { Default = 7 }
+	public enum RenderTextureReadWrite { Default = 0 }
 
 	public class Texture : Object
 	{
@@ -121,7 +120,6 @@ namespace UnityEngine
 		public Color GetPixel(int x, int y) { if (_pixels.Length == 0) return Color.clear; x = Mathf.Clamp(x, 0, width - 1); y = Mathf.Clamp(y, 0, height - 1); return _pixels[y * width + x]; }
 		public void SetPixels(Color[] colors) { _pixels = (Color[])colors.Clone(); }
 		public Color GetPixelBilinear(float u, float v) { return GetPixel(Mathf.FloorToInt(u * width), Mathf.FloorToInt(v * height)); }
-		public void Apply() { }
 	}
 
 	public class RenderTexture : Texture
@@ -130,16 +128,15 @@ namespace UnityEngine
 		public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) { base.width = width; base.height = height; }
 		public void MarkRestoreExpected() { }
 		public bool Create() { return true; }
-		public void Release() { }
 	}
 
 	public class Camera : Behaviour
 	{
-		public float fieldOfView { get; set; } = 60f;
+		public float fieldOfView { get; } = 60f;
 		public bool orthographic { get; set; }
-		public float orthographicSize { get; set; } = 5f;
+		public float orthographicSize { get; } = 5f;
 		public RenderTexture targetTexture { get; set; }
-		public Rect rect { get; set; } = new Rect(0, 0, 1, 1);
+		public Rect rect { get; } = new Rect(0, 0, 1, 1);
 		public int pixelWidth { get { return targetTexture != null ? targetTexture.width : (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return targetTexture != null ? targetTexture.height : (int)(Screen.height * rect.height); } }
 		public Rect pixelRect { get { return new Rect(rect.x * Screen.width, rect.y * Screen.height, pixelWidth, pixelHeight); } }
@@ -174,7 +171,6 @@ namespace UnityEngine
 		public static void Begin(int mode) { }
 		public static void End() { }
 		public static void Vertex3(float x, float y, float z) { }
-		public static void Vertex(Vector3 v) { }
 	}
 
 	public static class Graphics
