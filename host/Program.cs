@@ -1,4 +1,4 @@
-// The console start: builds the scene, runs frames until the flow has settled, then reads commands from standard input.
+// The console start: builds the scene, runs one second of frames, then reads commands from standard input.
 using System;
 
 public static class Program
