@@ -5,6 +5,8 @@ public static class Program
 {
 	public static int Main(string[] args)
 	{
+		// The device's saved data, kept from the last start in the folder that this one is run from.
+		UnityEngine.PlayerPrefs.KeepIn("PlayerPrefs.json");
 		// "returning": the device's saved data says the player has been through the tutorial.
 		if (Array.IndexOf(args, "returning") >= 0)
 		{
@@ -18,6 +20,8 @@ public static class Program
 		{
 			if (!host.Execute(line)) break;
 		}
+		// Unity writes PlayerPrefs when the game quits.
+		UnityEngine.PlayerPrefs.Save();
 		return 0;
 	}
 }

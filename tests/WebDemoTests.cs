@@ -1,6 +1,3 @@
-using System;
-using System.Diagnostics;
-using System.IO;
 using Xunit;
 
 /// <summary>The web demo's build, started as README starts it (the host with the argument webdemo), in a process of its own.</summary>
@@ -8,20 +5,7 @@ public class WebDemoTests
 {
 	static string RunWebDemo(params string[] commands)
 	{
-		ProcessStartInfo start = new ProcessStartInfo("dotnet", "\"" + Path.Combine(AppContext.BaseDirectory, "Host.dll") + "\" webdemo")
-		{
-			RedirectStandardInput = true,
-			RedirectStandardOutput = true,
-			UseShellExecute = false,
-		};
-		using (Process host = Process.Start(start))
-		{
-			foreach (string command in commands) host.StandardInput.WriteLine(command);
-			host.StandardInput.Close();
-			string output = host.StandardOutput.ReadToEnd();
-			host.WaitForExit();
-			return output;
-		}
+		return HostProcess.Run(HostProcess.NewFolder(), "webdemo", commands);
 	}
 
 	[Fact]

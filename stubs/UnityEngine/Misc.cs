@@ -84,6 +84,16 @@ namespace UnityEngine
 	public static class PlayerPrefs
 	{
 		static readonly Dictionary<string, object> _prefs = new Dictionary<string, object>();
+		static string _file;
+		/// <summary>Stand-in only: the device keeps PlayerPrefs between launches, here in the file that the start names. Its values are read now; Save writes them back.</summary>
+		public static void KeepIn(string file)
+		{
+			_file = file;
+			if (!File.Exists(file)) return;
+			LitJson.JsonData saved = LitJson.JsonMapper.ToObject(File.ReadAllText(file));
+			foreach (string key in saved.Keys) _prefs[key] = saved[key].IsInt ? (int)saved[key] : (object)(string)saved[key];
+		}
+		public static void Save() { if (_file != null) File.WriteAllText(_file, LitJson.JsonMapper.ToJson(_prefs)); }
 		public static void SetInt(string key, int value) { _prefs[key] = value; }
 		public static void SetString(string key, string value) { _prefs[key] = value; }
 		public static int GetInt(string key) { return GetInt(key, 0); }
