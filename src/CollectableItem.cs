@@ -412,7 +412,7 @@ public class CollectableItem : MonoBehaviour, MirevexEngine.ObjectSpawner.ISpawn
 			return;
 		mowerOffsetNormalized /= _inVortexRadius;
 		
-		Vector3 mowerOffsetRight = new Vector3(-mowerOffsetNormalized.y, 0.0f, mowerOffsetNormalized.x);
+		Vector3 mowerOffsetRight = new Vector3(mowerOffsetNormalized.z, 0.0f, -mowerOffsetNormalized.x);
 
 		Vector3 velocity = new Vector3(_horizontalBody._pVelocity.x, _verticalBody._pVelocity, _horizontalBody._pVelocity.y);
 		_inVortexSpeedRadial = Vector3.Dot(velocity, mowerOffsetNormalized);
@@ -441,7 +441,7 @@ public class CollectableItem : MonoBehaviour, MirevexEngine.ObjectSpawner.ISpawn
 		if (mowerRadius == 0.0f)
 			return;
 		mowerOffset /= mowerRadius;
-		Vector3 mowerOffsetRight = new Vector3(-mowerOffset.y, 0.0f, mowerOffset.x);
+		Vector3 mowerOffsetRight = new Vector3(mowerOffset.z, 0.0f, -mowerOffset.x);
 		
 		mowerOffset *= _inVortexSpeedRadial;
 		mowerOffsetRight *= _inVortexSpeedTangent;

@@ -40,9 +40,10 @@ public class GardenCollider : MonoBehaviour, IGardenCollisionOwner, MirevexPhysi
     private MirevexPhysics.Collider2d _collider = null;
     private Transform2d _transform2d;
 
-    // Capture-and-restore of active state
+    // Capture-and-restore of active and enabled state
     private bool _isRestoreStateValid = false;
     private bool _restoreActive;
+    private bool _restoreEnabled;
 
 //--------------------------------------
 // PUBLIC PROPERTIES
@@ -273,6 +274,7 @@ public class GardenCollider : MonoBehaviour, IGardenCollisionOwner, MirevexPhysi
         // This records activeSelf rather than activeInHierarchy, so restoring does not reactivate
         // a parent that was inactive.
         _restoreActive = gameObject.activeSelf;
+        _restoreEnabled = enabled;
         _isRestoreStateValid = true;
     }
 
@@ -280,6 +282,7 @@ public class GardenCollider : MonoBehaviour, IGardenCollisionOwner, MirevexPhysi
         // Does nothing until SetRestoreState has been called at least once.
         if (_isRestoreStateValid) {
             gameObject.SetActive(_restoreActive);
+            enabled = _restoreEnabled;
         }
     }
 

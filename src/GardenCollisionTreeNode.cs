@@ -61,6 +61,17 @@ public class GardenCollisionTreeNode : ScriptableObject
         _cachedGardenInfo = null;
     }
 
+    void OnDestroy()
+    {
+        // A node takes its subtree with it, so a rebuild leaves no orphaned ScriptableObjects.
+        if (_behind != null) {
+            DestroyImmediate(_behind);
+        }
+        if (_infront != null) {
+            DestroyImmediate(_infront);
+        }
+    }
+
 ////////////////////////////////////////////////////////////////////////
 // Developer Interface
 //

@@ -457,7 +457,7 @@ public class GardenItem : ActorBaseProject, MirevexEngine.ObjectSpawner.ISpawnOb
 					ProcessDamageLevel(level);
 				}
 			}
-			else if (delta > 0.0f) {
+			else if ((oldHealth < level._health) && (level._health <= newHealth)) {
 				//	health over 1 indicates growth; if it's reached or exceeded, run the effects
 				//	note: this doesn't continue to trigger if health continues to grow
 				ProcessDamageLevel(level);
@@ -829,7 +829,13 @@ public class GardenItem : ActorBaseProject, MirevexEngine.ObjectSpawner.ISpawnOb
 	{
 		if (_colliders != null) {
 			foreach (GardenCollider collider in _colliders) {
-				collider.gameObject.SetActive(false);
+				// A collider on the item's own object is switched off alone, so the item stays active.
+				if (collider.gameObject == gameObject) {
+					collider.enabled = false;
+				}
+				else {
+					collider.gameObject.SetActive(false);
+				}
 			}
 		}
 		if (_dynamics != null) {

@@ -115,6 +115,7 @@ public class GrassManager : MonoBehaviour {
 		for(int i=0; i<_numMaterials; i++)
 		{
 			sceneGrassMaterials[i].material.SetTexture("_Mask", _originalTextureReferences[i]);		
+			Destroy(_renderTextures[i]);
 		}
 	}
 

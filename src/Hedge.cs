@@ -352,6 +352,9 @@ public class Hedge : MonoBehaviour, GardenCollider.IOwner
 		curTotalIndex += 1;
 			
         mesh.CombineMeshes(combine, true);
+		// The stretched copy is only needed for combining, and the last generated mesh is replaced.
+		DestroyImmediate(meshScaled);
+		DestroyImmediate(_mf.sharedMesh);
 		mesh.name = "Generated Hedge";
         _mf.mesh = mesh;
 
@@ -530,6 +533,8 @@ public class Hedge : MonoBehaviour, GardenCollider.IOwner
 		transform.position = _originalPosition;
 		hedgeLength = _originalLength;
 		_currentCombinedLength = hedgeLength;
+		leftEndBusted = false;
+		rightEndBusted = false;
 		Generate();
 	}
 	
@@ -645,6 +650,9 @@ public class Hedge : MonoBehaviour, GardenCollider.IOwner
 		float combinedLength = 0;
 		GetCombinedHedgeLength(ref combinedLength);
 		_currentCombinedLength = combinedLength;
+
+		// A hedge with no garden item has no health to follow its length.
+		if ( _gardenItem == null ) return;
 
 		// Health follows the share of the hedge still standing
 		float lengthRatio = _currentCombinedLength / _originalLength;

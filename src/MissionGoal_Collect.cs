@@ -168,8 +168,8 @@ public class MissionGoal_Collect : MissionGoal
             {
                 if (_targetItems[k] == null)
                 {
-                    // Stops at the first null entry, so items after it are not reset.
-                    return;
+                    // A null entry is skipped, so the items after it are still reset.
+                    continue;
                 }
 
                 _targetItems[k].Reset();
@@ -612,7 +612,7 @@ public class MissionGoal_Collect : MissionGoal
 
                 this.FindObjects(
                     this._targetItems,
-                    this._targetItemsId,
+                    id,
                     item => (_pMissionDef == null || _pMissionDef.IsLocalAreaObject(item.gameObject))
                 );
             }

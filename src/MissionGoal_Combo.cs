@@ -40,11 +40,13 @@ public class MissionGoal_Combo : MissionGoal
     public override EMissionGoal _pType { get { return EMissionGoal.Combo; } }
 
     /// <summary>
-    /// _isTrackingCombo and _isComboRateDirty are not reset here, so a combo left open from an
-    /// earlier run carries over.
+    /// _isTrackingCombo and _isComboRateDirty are reset here too, so a combo left open from an
+    /// earlier run does not carry over.
     /// </summary>
     protected override void OnPrepareGoal()
     {
+        _isTrackingCombo = false;
+        _isComboRateDirty = false;
         _comboBest = 0;
         _comboRate = 0f;
         _comboRateCount = 0f;
@@ -308,12 +310,13 @@ public class MissionGoal_Combo : MissionGoal
 
     void UpdateComboRate(int comboCount, float comboTime)
     {
-        if (comboCount < COMBO_COUNT_MIN)
+        // comboTime could be zero if the combo finished without any update tick in between; such a
+        // combo gives no rate.
+        if (comboCount < COMBO_COUNT_MIN || comboTime <= 0f)
         {
             return;
         }
 
-        // comboTime could be zero if the combo finished without any update tick in between.
         float comboRate = comboCount / comboTime;
 
         // Incremental mean.

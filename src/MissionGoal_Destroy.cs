@@ -123,11 +123,10 @@ public class MissionGoal_Destroy : MissionGoal
         {
             for (int i = 0; i < _targetItems.Count; ++i)
             {
-                // Stops at the first null entry, so items after it are not reset, unlike the skip
-                // used when preparing.
+                // A null entry is skipped, as when preparing, so the items after it are still reset.
                 if (_targetItems[i] == null)
                 {
-                    return;
+                    continue;
                 }
                 _targetItems[i].Reset();
             }

@@ -1325,10 +1325,11 @@ public class MowerFacade : InitialisationObject,
 		ConfigureMowerForPlayerLevel(_pPlayerLevel);
 
 		// Listeners fire once and are cleared. A subscriber wanting every creation must subscribe
-		// again each time.
+		// again each time; the list is cleared before they run, so such a subscription is kept.
 		if(_onMowerCreated != null) {
-			_onMowerCreated();
+			Action onMowerCreated = _onMowerCreated;
 			_onMowerCreated = null;
+			onMowerCreated();
 		}
 
 		if(Facades<ParticlesFacade>.Instance != null) {

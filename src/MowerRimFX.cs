@@ -32,4 +32,11 @@ public class MowerRimFX : MonoBehaviour
 			}
 		}
 	}
+
+	private void OnDestroy()
+	{
+		// The material copy that reading renderer.material made is this component's own.
+		if ( _renderer != null )
+			Destroy(_renderer.material);
+	}
 }

@@ -78,7 +78,7 @@ public class MowerTailItem : MonoBehaviour
 		MeshFilter mshFilter = GetComponentInChildren<MeshFilter>();
 		if( mshFilter != null )
 		{
-			Mesh mesh = ( ( mshFilter.mesh != null ) ? ( mshFilter.mesh ) : ( mshFilter.sharedMesh ) );
+			Mesh mesh = mshFilter.sharedMesh;
 			if( mesh != null )
 			{
 				// Bounds are scaled by the world scale of the mesh holder so item sizes are in
@@ -327,7 +327,7 @@ public class MowerTailItem : MonoBehaviour
 		
 		// Bottom face of the item's node-space box; the ground counts as touched once the floor
 		// height is at or above it, so ceilingB is the penetration depth.
-		float bottomB = ( _transformNs.position.y - _boundsNs.extents.y );
+		float bottomB = ( _boundsNs.center.y - _boundsNs.extents.y );
 		float ceilingB = ( groundHeight - bottomB );// * (+1) ; i.e. 1 * (-1) = -1 bounce, 1 * 0 = 0 force, 1 * 1 = +1 force
 		
 		if( ceilingB >= 0 )

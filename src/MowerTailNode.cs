@@ -485,7 +485,9 @@ public abstract class MowerTailNode : MonoBehaviour, IMowerTailNodeAnchor, Colli
 			// doesn't make sense to constrain up/down motion)
 			float groundVelMag = _rp.GroundVelocity.magnitude;
 			if(groundVelMag < _upConstraintSpeed)
-				force = MathHelper.Lerp(0.0f, 0.0f, _upConstraintSpeed, force, groundVelMag);
+				force = MathHelper.Lerp(0.0f, force, _upConstraintSpeed, 0.0f, groundVelMag);
+			else
+				force = 0.0f;
 
 			// apply up constraint force
 			_rp.ApplyForce(force * anchorUp, dt);

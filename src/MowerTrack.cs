@@ -30,6 +30,11 @@ public class MowerTrack : MonoBehaviour {
         camera.targetTexture = _renderTexture;
         floorRenderer.material.SetTexture("_PathMask", _renderTexture);
     }
+
+    void OnDestroy ()
+    {
+        Destroy(_renderTexture);
+    }
 	
 	void OnPostRender () 
     {
@@ -63,8 +68,8 @@ public class MowerTrack : MonoBehaviour {
                 GL.Vertex3(1.0f - q4.x, q4.y, 0.1f);
                 GL.Vertex3(1.0f - _lastQ2.x, _lastQ2.y, 0.1f);
                 GL.End();
-                _lastQ1 = q1;
-                _lastQ2 = q2;
+                _lastQ1 = q3;
+                _lastQ2 = q4;
             }
             GL.PopMatrix();
             _firstFrame = false;

@@ -46,6 +46,10 @@ public class PlayerLevelsDataManager : InitialisationObject, ConfigData.ITarget
 		switch( path._pFullPath )
 		{
 			case "levels":
+				if( _levelData != null )
+				{
+					foreach( PlayerLevelData levelData in _levelData ) Destroy( levelData );
+				}
 				_levelData = new PlayerLevelData[length];
 				for( int i = 0; i < length; i++ )
 				{

@@ -121,6 +121,10 @@ public class GardenTests
 		_scene.Run("drive 1 0 1.5");
 		Assert.Single(EngineLoop.AllGameObjects, g => g.name == "GeneratedHedge" && g.activeInHierarchy);
 		Assert.InRange(hedge._pHealth, 0.01f, 0.99f * hedge._pHealthMax);
+		Assert.True(hedge.GetComponent<Hedge>().rightEndBusted);
+
+		ManagedInitTarget.FindAndInitialize(EManagedInitType.RESET, Find("Garden"), true, true, null);
+		Assert.False(hedge.GetComponent<Hedge>().rightEndBusted);
 	}
 
 	[Fact]
@@ -227,6 +231,68 @@ public class GardenTests
 		}
 		Assert.True(awarded >= 1);
 		Assert.Equal(cowbells + awarded, playerProgressionFacade.Instance._pPlayerCowBells);
+	}
+
+	[Fact]
+	public void APickupLeavingTheVortexGoesOnTheWayItWasOrbiting()
+	{
+		Play();
+		Transform cowbell = Find("Cowbell1").transform;
+		Place(cowbell.position + new Vector3(0f, 0f, -1.3f), 0f);
+		_scene.Run("wait 0.45");
+		Vector3 last = cowbell.position;
+		_scene.Run("wait 0.05");
+		Vector3 orbiting = cowbell.position - last;
+		last = cowbell.position;
+		_scene.Run("tap Screen_HUD.OnPausePressed");
+		_scene.Run("wait 0.1");
+		Assert.True(Vector3.Dot(orbiting.normalized, (cowbell.position - last).normalized) > 0.5f);
+		_scene.Run("wait 1");
+		_scene.Run("tap Screen_PauseMenu.OnExitPressed");
+	}
+
+	/// <summary>The height of the tail's first node, from the line that `world` draws from it to the mower.</summary>
+	float FirstTailNodeHeight()
+	{
+		string line = _scene.Run("world").Split('\n').First(l => l.StartsWith("line (") && l.Contains(", 0.80, "));
+		return float.Parse(line.Split(',')[1], System.Globalization.CultureInfo.InvariantCulture);
+	}
+
+	[Fact]
+	public void TheTailIsHeldUpToTheMowerAtRestAndLeftToTheGroundAtSpeed()
+	{
+		Play();
+		Assert.True(FirstTailNodeHeight() > 0.55f);
+		_scene.Run("drive 1 0 2");
+		Assert.True(FirstTailNodeHeight() < 0.55f);
+	}
+
+	[Fact]
+	public void AListenerThatSubscribesAgainFromItsCallbackHearsTheNextMowerToo()
+	{
+		int heard = 0;
+		Action listener = null;
+		listener = () => { if (++heard < 2) Mower._pOnMowerCreated += listener; };
+		Mower._pOnMowerCreated += listener;
+		Play();
+		Play();
+		Assert.Equal(2, heard);
+	}
+
+	[Fact]
+	public void ACollectGoalFindsTheItemsOfEachGroupThatItNames()
+	{
+		LitJson.JsonData goals = GameDefines.GlobalDefines.GetZoneData(GameDefines.GlobalDefines._pCurrentZoneIndex)._missionJson[0]["goals"];
+		goals.Add(LitJson.JsonMapper.ToObject("{\"Collect\":{\"goalId\":9,\"targetItems\":\"Cowbells,Gnomes\",\"collectionTarget\":10}}"));
+		try
+		{
+			Play();
+			Assert.True(MissionManager._pInstance._pCurrentSession._pMissionDef.FindGoal(9)._pIsAchievable);
+		}
+		finally
+		{
+			((System.Collections.IList)goals).RemoveAt(goals.Count - 1);
+		}
 	}
 
 	[Fact]
