@@ -113,6 +113,40 @@ public class GardenTests
 	}
 
 	[Fact]
+	public void ADeadItemWithItsColliderOnItsOwnObjectIsKnockedAwayToo()
+	{
+		Play();
+		GameObject bucket = new GameObject("Bucket");
+		bucket.transform.parent = Find("Garden").transform;
+		bucket.transform.position = new Vector3(-8f, 0f, -4f);
+		GameObject body = new GameObject("BucketBody");
+		body.transform.parent = bucket.transform;
+		body.transform.localPosition = new Vector3(0f, 0.3f, 0f);
+		body.transform.localScale = new Vector3(0.6f, 0.6f, 0.6f);
+		GardenCollider3d ground = body.AddComponent<GardenCollider3d>();
+		ground._shape = MirevexPhysics.ColliderShape.Sphere;
+		bucket.AddComponent<GardenItemDynamics>()._groundCollider = ground;
+		GardenItem item = bucket.AddComponent<GardenItem>();
+		item._damageReceiveType = GardenItem.EDamageReceiveType.Touch;
+		item._strength = 1f;
+		item._damageLevels = new GardenItem.DamageLevel[0];
+		GardenCollider collider = bucket.AddComponent<GardenCollider>();
+		collider._pOwnerObject = bucket;
+		collider._isCircular = true;
+		ManagedInitTarget.FindAndInitialize(EManagedInitType.FULL, bucket, true, true, null);
+
+		Mower._pMowerPosition = new Vector3(-8f, 0f, -7f);
+		_scene.Run("drive 1 0 1.5");
+		Assert.True(item._pHealth <= 0f);
+		Assert.True(bucket.activeSelf);
+		Assert.True((bucket.transform.position - new Vector3(-8f, 0f, -4f)).magnitude > 0.5f);
+		Assert.False(collider.enabled);
+
+		ManagedInitTarget.FindAndInitialize(EManagedInitType.RESET, Find("Garden"), true, true, null);
+		Assert.True(collider.enabled);
+	}
+
+	[Fact]
 	public void TheBladeThroughAHedgesMiddleLeavesTwoPiecesAndLowersItsHealth()
 	{
 		Play();
@@ -125,6 +159,38 @@ public class GardenTests
 
 		ManagedInitTarget.FindAndInitialize(EManagedInitType.RESET, Find("Garden"), true, true, null);
 		Assert.False(hedge.GetComponent<Hedge>().rightEndBusted);
+	}
+
+	[Fact]
+	public void AHedgeWithoutAGardenItemIsCutToo()
+	{
+		Play();
+		GameObject bare = new GameObject("BareHedge");
+		bare.transform.parent = Find("Garden").transform;
+		bare.transform.position = new Vector3(-8f, 0f, -4f);
+		bare.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
+		bare.AddComponent<MeshFilter>();
+		bare.AddComponent<MeshRenderer>();
+		Hedge hedge = bare.AddComponent<Hedge>();
+		hedge.hedgeLength = 6f;
+		hedge.centerMeshRef = new Mesh();
+		hedge.endcapLeftRef = hedge.endcapRightRef = hedge.endcapLeftBustedRef = hedge.endcapRightBustedRef = new Mesh();
+		ManagedInitTarget.FindAndInitialize(EManagedInitType.FULL, bare, true, true, null);
+		hedge.Generate();
+		List<string> log = new List<string>();
+		Action<string> handler = Debug.LogHandler;
+		Debug.LogHandler = log.Add;
+		try
+		{
+			Mower._pMowerPosition = new Vector3(-8f, 0f, -7f);
+			_scene.Run("drive 1 0 1.5");
+		}
+		finally
+		{
+			Debug.LogHandler = handler;
+		}
+		Assert.DoesNotContain(log, line => line.Contains("Exception"));
+		Assert.True(hedge.rightEndBusted);
 	}
 
 	[Fact]
