@@ -112,13 +112,21 @@ public class GardenTests
 		Assert.True(flowers._pHealth <= 0f);
 	}
 
+	/// <summary>Into play, with a new object on the garden at (-8, 0, -4), three metres ahead of the mower placed at (-8, 0, -7).</summary>
+	GameObject PlayWithNewObject(string name)
+	{
+		Play();
+		GameObject added = new GameObject(name);
+		added.transform.parent = Find("Garden").transform;
+		added.transform.position = new Vector3(-8f, 0f, -4f);
+		Mower._pMowerPosition = new Vector3(-8f, 0f, -7f);
+		return added;
+	}
+
 	[Fact]
 	public void ADeadItemWithItsColliderOnItsOwnObjectIsKnockedAwayToo()
 	{
-		Play();
-		GameObject bucket = new GameObject("Bucket");
-		bucket.transform.parent = Find("Garden").transform;
-		bucket.transform.position = new Vector3(-8f, 0f, -4f);
+		GameObject bucket = PlayWithNewObject("Bucket");
 		GameObject body = new GameObject("BucketBody");
 		body.transform.parent = bucket.transform;
 		body.transform.localPosition = new Vector3(0f, 0.3f, 0f);
@@ -135,7 +143,6 @@ public class GardenTests
 		collider._isCircular = true;
 		ManagedInitTarget.FindAndInitialize(EManagedInitType.FULL, bucket, true, true, null);
 
-		Mower._pMowerPosition = new Vector3(-8f, 0f, -7f);
 		_scene.Run("drive 1 0 1.5");
 		Assert.True(item._pHealth <= 0f);
 		Assert.True(bucket.activeSelf);
@@ -164,10 +171,7 @@ public class GardenTests
 	[Fact]
 	public void AHedgeWithoutAGardenItemIsCutToo()
 	{
-		Play();
-		GameObject bare = new GameObject("BareHedge");
-		bare.transform.parent = Find("Garden").transform;
-		bare.transform.position = new Vector3(-8f, 0f, -4f);
+		GameObject bare = PlayWithNewObject("BareHedge");
 		bare.transform.rotation = Quaternion.Euler(0f, 90f, 0f);
 		bare.AddComponent<MeshFilter>();
 		bare.AddComponent<MeshRenderer>();
@@ -182,7 +186,6 @@ public class GardenTests
 		Debug.LogHandler = log.Add;
 		try
 		{
-			Mower._pMowerPosition = new Vector3(-8f, 0f, -7f);
 			_scene.Run("drive 1 0 1.5");
 		}
 		finally
