@@ -205,10 +205,11 @@ public class FullScreenMovieFacade : InitialisationObject, ConfigData.ITarget, I
 			flowData.ReadJson(flow);
 		}
 
+		// Only one pending movie is kept; a second location change before the screens settle
+		// replaces the first, or drops it when the new location has no movie.
+		_onScreensStoppedTweening = null;
 		if ((flowData._movieName != null) && (flowData._movieName.Length > 0))
 		{
-			// Only one pending movie is kept; a second location change before the screens settle
-			// replaces the first.
 			_onScreensStoppedTweening = () =>
 			{
 				_delayedActions.AddAction(() =>

@@ -199,6 +199,16 @@ public class FrontEndTests
 	}
 
 	[Fact]
+	public void LeavingTheVideoLocationBeforeItsScreensSettleDropsItsMovie()
+	{
+		ToTitle();
+		_scene.Run("link Video");
+		_scene.Run("link <<");
+		Assert.DoesNotContain("No link 'Complete'", _scene.Run("wait 6"));
+		Assert.Equal("FrontEndFlow.Title", Location);
+	}
+
+	[Fact]
 	public void TheTitlesColourCopiersCopyTheirButtonsChangedColour()
 	{
 		ToTitle();
