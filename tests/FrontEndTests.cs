@@ -180,6 +180,19 @@ public class FrontEndTests
 	}
 
 	[Fact]
+	public void TheCreditsShownAgainStartOverAndComplete()
+	{
+		ToTitle();
+		_scene.Run("link Credits");
+		_scene.Run("wait 7");
+		_scene.Run("link Credits");
+		_scene.Run("wait 1");
+		Assert.Contains("texture CreditsLogoStudio: alpha 1", _scene.Run("show"));
+		_scene.Run("wait 6");
+		Assert.Equal("FrontEndFlow.Title", Location);
+	}
+
+	[Fact]
 	public void TheVideoLocationsMoviePlaysForItsLengthAndCompletesToTheTitleAndATapEndsItEarly()
 	{
 		ToTitle();
