@@ -263,6 +263,7 @@ public class Screen_BoostSelect : ProjectScreenBase
 		else
 		{
 			Facades<FlowFacade>.Instance.FollowLink("ShowPurchaseCTA_OnExit");
+			_hasShownPurchaseFullGamePopup = true;
 		}
 	}
 	
