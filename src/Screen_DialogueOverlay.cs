@@ -289,6 +289,7 @@ public class Screen_DialogueOverlay : ProjectScreenBase
 	void OnDialogueComplete ()
 	{
 		_currentChain = null;
+        _dialogueFinished = true;
         SetElementsEnabled(false);
 
         _leftImageLabel.enabled = false;
@@ -311,16 +312,17 @@ public class Screen_DialogueOverlay : ProjectScreenBase
         // Dialogue Completed, call on complete if avalible
         if (_onStoryComplete != null)
         {
-            // Cleared after calling, so each callback runs for at most one story.
-            _onStoryComplete();
+            // Cleared before calling, so each callback runs for at most one story and one that it
+            // sets for a story it begins is kept.
+            System.Action onStoryComplete = _onStoryComplete;
             _onStoryComplete = null;
+            onStoryComplete();
         }
 
 		if(_navigateOnComplete != null)
 		{
 			Navigate(_navigateOnComplete, false);
 		}
-        _dialogueFinished = true;
 	}
 
 	public void HideElements()
