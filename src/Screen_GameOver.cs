@@ -1189,6 +1189,13 @@ public class Screen_GameOver : ProjectScreenBase, IPlayerLevelSource {
 
 	private void StartStateGoal(int goalIndex, DISPLAY_STATE nextState)
 	{
+		// A mission that shows fewer goals than there are slots passes over the empty ones.
+		if (!_sortedData.ContainsKey(goalIndex))
+		{
+			this.ChangeState(nextState);
+			return;
+		}
+
 		bool result = (_sortedData[goalIndex]._isAchieved == true);
 		
 		_currentSubState = DISPLAY_SUBSTATE.SUBSTATE_SCORE;

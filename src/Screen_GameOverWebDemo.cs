@@ -800,6 +800,13 @@ public class Screen_GameOverWebDemo : ProjectScreenBase
 	//--------------------------------------------------------------
 	void StartStateGoal( int goalIndex, DISPLAY_STATE nextState )
 	{
+		// A mission that shows fewer goals than there are slots passes over the empty ones.
+		if( !_sortedData.ContainsKey( goalIndex ) )
+		{
+			ChangeState( nextState );
+			return;
+		}
+
 		// Slots are indexed by their sorted position, not by the original report order.
 		bool isAchieved = _sortedData[ goalIndex ]._isAchieved;
 
