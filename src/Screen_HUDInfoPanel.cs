@@ -22,9 +22,12 @@ public class Screen_HUDInfoPanel : MonoBehaviour
 
     private float _currentValue = 0f;
 
+    // Set while the off tween runs: the panel is still active but counts as disabled.
+    private bool _isTweeningOff = false;
+
     public bool _pIsEnabled
     {
-        get { return gameObject.activeSelf; }
+        get { return gameObject.activeSelf && !_isTweeningOff; }
         set
         {
             // Skipping when nothing changes keeps the on/off tweens from retriggering.
@@ -64,6 +67,7 @@ public class Screen_HUDInfoPanel : MonoBehaviour
 
     private void EnableInfoPanel()
     {
+        _isTweeningOff = false;
         gameObject.SetActive(true);
 
         if (_tweenGroupOn >= 0)
@@ -78,6 +82,7 @@ public class Screen_HUDInfoPanel : MonoBehaviour
         {
             // The panel stays active until the off tween finishes so the transition can be seen;
             // with no off group it hides at once.
+            _isTweeningOff = true;
             Screen_HUD.TriggerTween(_tweenRoot, _tweenGroupOff, OnTweenOffFinished);
         }
         else
@@ -88,7 +93,12 @@ public class Screen_HUDInfoPanel : MonoBehaviour
 
     private void OnTweenOffFinished()
     {
-        gameObject.SetActive(false);
+        // A panel enabled again while tweening off stays shown.
+        if (_isTweeningOff)
+        {
+            _isTweeningOff = false;
+            gameObject.SetActive(false);
+        }
     }
 
 
