@@ -92,11 +92,9 @@ public class LeaderboardRow : MonoBehaviour
             _numberLabel.gameObject.SetActive(false);
             return false;
         }
-        // An unparsable position leaves temp at -1 and fails, but a literal "-1" position fails
-        // the same way.
-        int temp = -1;
-        int.TryParse(_variables[POSITION_KEY], NumberStyles.Integer, CultureInfo.InvariantCulture, out temp);
-        if (temp == -1) {
+        // An unparsable position fails, and a literal "-1" position fails the same way.
+        int temp;
+        if (!int.TryParse(_variables[POSITION_KEY], NumberStyles.Integer, CultureInfo.InvariantCulture, out temp) || temp == -1) {
             return false;
         }
         _position = temp;
