@@ -525,7 +525,7 @@ public class Screen_Brief : ProjectScreenBase
 	public void ShowFacebookProfile(string facebookId)
 	{
 		// Ignore request if no id
-		if (facebookId == null) { return; }
+		if (string.IsNullOrEmpty(facebookId)) { return; }
 
 		// Fetch their profile picture
 		bool isNpcId = GameDefines.GlobalDefines.IsNpcFacebookId(facebookId);
