@@ -464,8 +464,8 @@ public class Screen_GameOver : ProjectScreenBase, IPlayerLevelSource {
 				_dragRef.transform.localPosition = pos;
 
 				Vector3 sbPos = _scrollBar.transform.localPosition;
-				sbPos.y = MathHelper.Lerp(0, _sbMin, _maxScrollY, _sbMax, pos.y);
-				_scrollBar.transform.localPosition = -sbPos;
+				sbPos.y = -MathHelper.Lerp(0, _sbMin, _maxScrollY, _sbMax, pos.y);
+				_scrollBar.transform.localPosition = sbPos;
 			}	
 		}
 
@@ -1838,8 +1838,8 @@ public class Screen_GameOver : ProjectScreenBase, IPlayerLevelSource {
 		_dragRef.transform.localPosition = pos;
 		
 		Vector3 sbPos = _scrollBar.transform.localPosition;
-		sbPos.y = MathHelper.Lerp(0, _sbMin, _maxScrollY, _sbMax, pos.y);
-		_scrollBar.transform.localPosition = -sbPos;
+		sbPos.y = -MathHelper.Lerp(0, _sbMin, _maxScrollY, _sbMax, pos.y);
+		_scrollBar.transform.localPosition = sbPos;
 	}
 
 	private void ShowCompleteButtons()
