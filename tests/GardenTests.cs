@@ -154,6 +154,32 @@ public class GardenTests
 	}
 
 	[Fact]
+	public void ATailItemWhoseMeshStandsOnItsPivotRestsOnTheTailsFloor()
+	{
+		GameObject crate = PlayWithNewObject("Crate");
+		crate.AddComponent<MeshFilter>().sharedMesh = new Mesh { bounds = new Bounds(new Vector3(0f, 0.5f, 0f), Vector3.one) };
+		crate.AddComponent<MeshRenderer>();
+		GardenItem item = crate.AddComponent<GardenItem>();
+		item._damageReceiveType = GardenItem.EDamageReceiveType.Collision;
+		item._strength = 0.1f;
+		item._damageLevels = new GardenItem.DamageLevel[0];
+		MowerTailItem tailItem = crate.AddComponent<MowerTailItem>();
+		tailItem._size = 2f;
+		tailItem._mass = 5f;
+		GameObject collider = new GameObject("CrateCollider");
+		collider.transform.parent = crate.transform;
+		collider.transform.localPosition = Vector3.zero;
+		collider.AddComponent<GardenCollider>()._pOwnerObject = crate;
+		ManagedInitTarget.FindAndInitialize(EManagedInitType.FULL, crate, true, true, null);
+
+		_scene.Run("drive 1 0 1");
+		_scene.Run("drive 0 0 2");
+		Assert.True(tailItem._pIsCollected);
+		float floor = crate.transform.parent.GetComponent<MowerTailNode>().NodeBounds.min.y;
+		Assert.InRange(crate.transform.localPosition.y - floor, -0.1f, 0.1f);
+	}
+
+	[Fact]
 	public void TheBladeThroughAHedgesMiddleLeavesTwoPiecesAndLowersItsHealth()
 	{
 		Play();
