@@ -391,6 +391,24 @@ public class GardenTests
 	}
 
 	[Fact]
+	public void TheResultsOfAMissionThatShowsFewerThanFourGoalsComeToTheirButtons()
+	{
+		LitJson.JsonData health = GameDefines.GlobalDefines.GetZoneData(GameDefines.GlobalDefines._pCurrentZoneIndex)._missionJson[0]["goals"][3]["Health"];
+		health["showResult"] = false;
+		try
+		{
+			Play();
+			string results = _scene.Run("wait 40");
+			Assert.Equal("FrontEndFlow.InGame.Results", Location);
+			Assert.Contains("ShowCompleteButtons", results);
+		}
+		finally
+		{
+			health["showResult"] = true;
+		}
+	}
+
+	[Fact]
 	public void ADeadItemDrivenIntoGoesIntoTheTailAndAHardWallHitEjectsIt()
 	{
 		Play();
