@@ -115,9 +115,9 @@ public class CollectableItem : MonoBehaviour, MirevexEngine.ObjectSpawner.ISpawn
 	{
 		get
 		{
-			float sqrMag = _horizontalBody._pVelocity.magnitude;
+			float speed = _horizontalBody._pVelocity.magnitude;
 			
-			return (sqrMag > 0.1f);
+			return (speed > 0.1f);
 		}
 	}
 
