@@ -495,37 +495,37 @@ public class GardenAreaMap : MonoBehaviour
     static void SetCellHeight(Cell cell, int quadIndex, float height)
     {
         // clamp to between -1.0(1.0) and convert to a byte (via sbyte)
-        sbyte _height;
+        sbyte storedHeight;
         if (height < -1.0f)
         {
-            _height = -100;
+            storedHeight = -100;
         }
         else if (height > 1.0f)
         {
-            _height = 100;
+            storedHeight = 100;
         }
         else
         {
-            _height = (sbyte)(100 * height);
+            storedHeight = (sbyte)(100 * height);
         }
 
         switch (quadIndex)
         {
             case 0:
-                cell._height0 = (byte)_height;
+                cell._height0 = (byte)storedHeight;
                 break;
             case 1:
-                cell._height1 = (byte)_height;
+                cell._height1 = (byte)storedHeight;
                 break;
             case 2:
-                cell._height2 = (byte)_height;
+                cell._height2 = (byte)storedHeight;
                 break;
             case 3:
-                cell._height3 = (byte)_height;
+                cell._height3 = (byte)storedHeight;
                 break;
             default:
                 // An out-of-range quarter index writes all four heights.
-                cell._height0 = cell._height1 = cell._height2 = cell._height3 = (byte)_height;
+                cell._height0 = cell._height1 = cell._height2 = cell._height3 = (byte)storedHeight;
                 break;
         }
     }
