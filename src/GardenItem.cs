@@ -539,7 +539,7 @@ public class GardenItem : ActorBaseProject, MirevexEngine.ObjectSpawner.ISpawnOb
 		case DamageLevel.EffectType.Points:
 			// Records the threshold of the level that fired. AwardDamagePoints turns this into a
 			// partial payout.
-			_currDamagePointsHealth = (float?)(level._health);
+			_currDamagePointsHealth = level._health;
 			break;
 
 		case DamageLevel.EffectType.SpawnObject:
