@@ -815,7 +815,7 @@ public class GardenItemDynamics : MonoBehaviour, Collider2d.IOwner
 			_groundContactPoints[0].y = _groundContactPoints[1].y = _groundContactPoints[2].y = _groundContactPoints[3].y = _groundHeight;
 			_groundContactPos = _groundContactPoints[0];
 			
-			float friction = (_groundMaterial != null) ? _groundMaterial.Friction : 1f;
+			float friction = (_groundMaterial != null) ? _groundMaterial.Friction : DEFAULT_FRICTION;
 			RigidBody3d.DoCollisionResponse2(_body, GardenInfo.Instance.GroundBody3d, Vector3.up,
 				_groundContactPoints, numberUsed, penetration, _bounce, friction);
 			
