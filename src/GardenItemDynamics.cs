@@ -518,7 +518,7 @@ public class GardenItemDynamics : MonoBehaviour, Collider2d.IOwner
 	{
 		if(_body != null && GardenInfo.Exists)
 		{
-			_transform2d.Position = (Vector2)GardenInfo.Instance.SceneToCollisionPoint(_body.Position);
+			_transform2d.Position = GardenInfo.Instance.SceneToCollisionPoint(_body.Position);
 			// Wall collision is rotation-free, so the 2d rotation is always zero.
 			_transform2d.Rotation = 0f;
 			
@@ -533,7 +533,7 @@ public class GardenItemDynamics : MonoBehaviour, Collider2d.IOwner
 	{
 		if(_body != null && GardenInfo.Exists)
 		{
-			_velocity2d = (Vector2)GardenInfo.Instance.SceneToCollisionDirection(_body.Velocity);
+			_velocity2d = GardenInfo.Instance.SceneToCollisionDirection(_body.Velocity);
 		}
 	}
 	
