@@ -156,8 +156,7 @@ public class GardenMaterialManager : MonoBehaviour, ConfigData.ITarget
         if (_configFiles == null) return;
         if (_configFiles._pDefaultConfigData == null) return;
 
-        JsonData headerData = _configFiles._pDefaultConfigData;
-        ConfigData.ReadConfig(this, headerData);
+        ConfigData.ReadConfig(this, _configFiles._pDefaultConfigData);
         // Config replaces the arrays, so the dictionaries must be rebuilt after reading.
         BuildDictionaries();
     }
