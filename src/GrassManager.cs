@@ -179,7 +179,7 @@ public class GrassManager : MonoBehaviour {
 			// Per-step mow amount, e.g. 3.0 * 0.02 s = 0.06.
 			float delta = MOW_RATE * dt;
 
-			Vector4 playerPos = new Vector4((float)mowerPos.x, (float)mowerPos.y, mowerRadius, delta);
+			Vector4 playerPos = new Vector4(mowerPos.x, mowerPos.y, mowerRadius, delta);
 
             sceneGrassMaterials[idx]._pGrassData._pPlayerPos = MowerPositionInScene;
 			grassRenderTextureMaterial.SetVector("_PlayerPos", playerPos);
