@@ -10,8 +10,7 @@ using System.Collections.Generic;
 public class Hedge : MonoBehaviour, GardenCollider.IOwner
 {	
 	/// <summary>
-	/// Length of hedge that is worth one whole point unit. InitializeGardenItem writes the same
-	/// value as a bare 4 rather than using this constant.
+	/// Length of hedge that is worth one whole point unit.
 	/// </summary>
 	private const float UNIT_LENGTH = 4f;
 	private const int UNIT_POINTS = 1;
@@ -692,7 +691,7 @@ public class Hedge : MonoBehaviour, GardenCollider.IOwner
 		_gardenItem._pHealthMax = _originalLength;
 
 		// Calculate the points
-		float exactBonuses = _originalLength / 4; // 1 per 4 meters
+		float exactBonuses = _originalLength / UNIT_LENGTH; // 1 per 4 meters
 		int wholeBonuses = (int)exactBonuses;
 		float fracBonuses = exactBonuses - wholeBonuses;
 		// Round
