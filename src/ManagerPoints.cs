@@ -167,7 +167,7 @@ public class ManagerPoints : MonoBehaviour
         if (GameChangers._pGameChangerScore)
         {
             // Score game changer adds 25%: a 100-point goal gives 125.
-            pointsAmount += (pointsAmount * 0.25f);
+            pointsAmount += (pointsAmount * GameChangers.BONUS);
         }
 
         _totalGoalScore += pointsAmount;
@@ -179,7 +179,7 @@ public class ManagerPoints : MonoBehaviour
         float pointsAmount = (float)points;
         if (GameChangers._pGameChangerScore)
         {
-            pointsAmount += (pointsAmount * 0.25f);
+            pointsAmount += (pointsAmount * GameChangers.BONUS);
         }
 
         // Replaces rather than adds, so only the latest trophy counts toward the mission total.
@@ -279,7 +279,7 @@ public class ManagerPoints : MonoBehaviour
             float pendingScore = (_currentComboScore * _scoreComboMultiplier);
             if (GameChangers._pGameChangerScore)
             {
-                pendingScore += (pendingScore * 0.25f);
+                pendingScore += (pendingScore * GameChangers.BONUS);
             }
 
             _totalComboScore += pendingScore;
