@@ -372,19 +372,19 @@ public abstract class MissionGoal : ScriptableObject , ITarget {
             // An empty or null text cancels the request, so the method reports that nothing was
             // shown and no wait is started.
             if(messageText != null && messageText.Length > 0) {
-                Screen_HUD.EMessageType messageType2;
+                Screen_HUD.EMessageType hudMessageType;
                 if(messageType == EMessageType.WARNING) {
                     // Warnings from goals required for win use the WARNING1 style, and optional
                     // goals use WARNING2.
                     if (_pIsRequiredForWin) {
-                        messageType2 = Screen_HUD.EMessageType.WARNING1;
+                        hudMessageType = Screen_HUD.EMessageType.WARNING1;
                     } else {
-                        messageType2 = Screen_HUD.EMessageType.WARNING2;
+                        hudMessageType = Screen_HUD.EMessageType.WARNING2;
                     }
                 } else {
-                    messageType2 = Screen_HUD.EMessageType.SUPPORT;
+                    hudMessageType = Screen_HUD.EMessageType.SUPPORT;
                 }
-                ShowMessageSafe(messageText, messageType, messageType2);
+                ShowMessageSafe(messageText, messageType, hudMessageType);
             } else {
                 messageType = EMessageType.NO_MESSAGE;
             }
