@@ -359,12 +359,10 @@ public abstract class MissionGoal : ScriptableObject , ITarget {
             string messageText = string.Empty;
             if(messageType == EMessageType.WARNING && _customMessageWarning != null && _customMessageWarning.Length > 0) {
                 string localisedText = LocalisationFacade.Instance.GetString(_customMessageWarning);
-                string text = (localisedText == null) ? _customMessageWarning : localisedText;
-                messageText = text;
+                messageText = (localisedText == null) ? _customMessageWarning : localisedText;
             } else if(messageType == EMessageType.SUPPORT && _customMessageSupport != null && _customMessageSupport.Length > 0) {
                 string localisedText = LocalisationFacade.Instance.GetString(_customMessageSupport);
-                string text = (localisedText == null) ? _customMessageSupport : localisedText;
-                messageText = text;
+                messageText = (localisedText == null) ? _customMessageSupport : localisedText;
             } else {
                 OnGetMessageText(messageType, out messageText);
             }
