@@ -82,8 +82,7 @@ public class MissionGoal_Boost : MissionGoal
 
     protected override void OnGetTitleText(out string text)
     {
-        string typeName = LocalisationFacade.Instance.GetString("Goals.DefaultBoostTitle");
-        text = typeName;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultBoostTitle");
     }
 
     protected override void OnGetBriefText(out string text)
