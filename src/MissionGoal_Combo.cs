@@ -85,8 +85,7 @@ public class MissionGoal_Combo : MissionGoal
 
     protected override void OnGetTitleText(out string text)
     {
-        string comboText = LocalisationFacade.Instance.GetString("Goals.DefaultComboTitle");
-        text = comboText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultComboTitle");
     }
 
     protected override void OnGetBriefText(out string text)
@@ -146,8 +145,7 @@ public class MissionGoal_Combo : MissionGoal
 
     protected override void OnGetMessageText(MissionGoal.EMessageType type, out string text)
     {
-        string comboText = LocalisationFacade.Instance.GetString("Goals.DefaultComboMessage");
-        text = comboText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultComboMessage");
     }
 
     protected override bool OnCheckWarning()
