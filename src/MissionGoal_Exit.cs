@@ -80,16 +80,14 @@ public class MissionGoal_Exit : MissionGoal
     OnGetTitleText(
         out string text)
     {
-        string titleText = LocalisationFacade.Instance.GetString("Goals.DefaultExitTitle");
-        text = titleText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultExitTitle");
     }
 
     protected override void
     OnGetBriefText(
         out string text)
     {
-        string briefText = LocalisationFacade.Instance.GetString("Goals.DefaultExitBrief");
-        text = briefText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultExitBrief");
     }
 
     protected override void
@@ -99,13 +97,11 @@ public class MissionGoal_Exit : MissionGoal
         // goal is achieved so show success text
         if (_pIsAchieved)
         {
-            string resultText = LocalisationFacade.Instance.GetString("Goals.DefaultExitAchieved");
-            text = resultText;
+            text = LocalisationFacade.Instance.GetString("Goals.DefaultExitAchieved");
         }
         else
         {
-            string resultText = LocalisationFacade.Instance.GetString("Goals.DefaultExitFailed");
-            text = resultText;
+            text = LocalisationFacade.Instance.GetString("Goals.DefaultExitFailed");
         }
     }
 
@@ -138,8 +134,7 @@ public class MissionGoal_Exit : MissionGoal
     {
         if (type == EMessageType.WARNING)
         {
-            string messageText = LocalisationFacade.Instance.GetString("Goals.DefaultExitMessage");
-            text = messageText;
+            text = LocalisationFacade.Instance.GetString("Goals.DefaultExitMessage");
         }
         else
         {
