@@ -55,8 +55,7 @@ public class MissionGoal_Health : MissionGoal
     OnGetTitleText(
         out string text)
     {
-        string titleText = LocalisationFacade.Instance.GetString("Goals.DefaultHealthTitle");
-        text = titleText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultHealthTitle");
     }
 
     protected override void
@@ -99,8 +98,7 @@ public class MissionGoal_Health : MissionGoal
             // none
             else
             {
-                string resultText = LocalisationFacade.Instance.GetString("Goals.DefaultHealthFullFail");
-                text = resultText;
+                text = LocalisationFacade.Instance.GetString("Goals.DefaultHealthFullFail");
             }
         }
     }
