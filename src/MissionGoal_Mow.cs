@@ -70,16 +70,14 @@ public class MissionGoal_Mow : MissionGoal
     OnGetTitleText(
         out string text)
     {
-        string titleText = LocalisationFacade.Instance.GetString("Goals.DefaultMowTitle");
-        text = titleText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultMowTitle");
     }
 
     protected override void
     OnGetBriefText(
         out string text)
     {
-        string briefText = LocalisationFacade.Instance.GetString("Goals.DefaultMowBrief");
-        text = briefText;
+        text = LocalisationFacade.Instance.GetString("Goals.DefaultMowBrief");
     }
 
     protected override void
@@ -89,8 +87,7 @@ public class MissionGoal_Mow : MissionGoal
         // goal is achieved so show success text
         if (_pIsAchieved)
         {
-            string resultText = LocalisationFacade.Instance.GetString("Goals.DefaultMowAchieved");
-            text = resultText;
+            text = LocalisationFacade.Instance.GetString("Goals.DefaultMowAchieved");
         }
         else
         {
@@ -104,8 +101,7 @@ public class MissionGoal_Mow : MissionGoal
             // none
             else
             {
-                string resultText = LocalisationFacade.Instance.GetString("Goals.DefaultMowFailed");
-                text = resultText;
+                text = LocalisationFacade.Instance.GetString("Goals.DefaultMowFailed");
             }
         }
     }
@@ -126,8 +122,7 @@ public class MissionGoal_Mow : MissionGoal
     {
         if (_pIsAchieved)
         {
-            string shareMessage = LocalisationFacade.Instance.GetString("Share.Message.MowGoal");
-            text = shareMessage;
+            text = LocalisationFacade.Instance.GetString("Share.Message.MowGoal");
         }
         else
         {
@@ -144,13 +139,11 @@ public class MissionGoal_Mow : MissionGoal
         if (type == EMessageType.WARNING &&
             _collectionRate > 0f)
         {
-            string messageText = LocalisationFacade.Instance.GetString("Goals.DefaultMowSlowMessage");
-            text = messageText;
+            text = LocalisationFacade.Instance.GetString("Goals.DefaultMowSlowMessage");
         }
         else
         {
-            string messageText = LocalisationFacade.Instance.GetString("Goals.DefaultMowStopMessage");
-            text = messageText;
+            text = LocalisationFacade.Instance.GetString("Goals.DefaultMowStopMessage");
         }
     }
 
