@@ -265,9 +265,9 @@ public class MissionGoal_Destroy : MissionGoal
                 // Both values are non-positive while damage is being dealt, so the quotient is the
                 // seconds needed at the current rate.
                 float healthRemaining = _targetHealth - _currHealth;
-                float healthPostDrain = healthRemaining / _destructionRate;
+                float destroyTime = healthRemaining / _destructionRate;
                 float timeRemainingUntilFail = _pTimeRemaining;
-                if (healthPostDrain > timeRemainingUntilFail)
+                if (destroyTime > timeRemainingUntilFail)
                 {
                     warningResult = true;
                 }
