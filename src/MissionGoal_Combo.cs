@@ -93,8 +93,8 @@ public class MissionGoal_Combo : MissionGoal
 
         string comboText = LocalisationFacade.Instance.GetString("Goals.DefaultComboBrief");
         // replacing key in text
-        string targetNumberToWords = _comboTarget.ToString();
-        comboText = comboText.Replace("[TARGET]", targetNumberToWords);
+        string targetString = _comboTarget.ToString();
+        comboText = comboText.Replace("[TARGET]", targetString);
         text = comboText;
     }
 
