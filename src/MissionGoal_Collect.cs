@@ -252,7 +252,7 @@ public class MissionGoal_Collect : MissionGoal
     {
         bool result;
 
-        CollectableItem _item = null;
+        CollectableItem item = null;
 
         // If we're collecting using order, we should always navigate to the current
         // item (i.e. the one at the current index).
@@ -260,17 +260,17 @@ public class MissionGoal_Collect : MissionGoal
             && _targetItems != null
             && _targetIndex >= 0 && _targetIndex < _targetItems.Count)
         {
-            _item = _targetItems[_targetIndex];
+            item = _targetItems[_targetIndex];
         }
         else
         {
             // We've got no item yet, or the item needs collecting.
-            _item = this.FindClosestObject(_targetItems, mowerPos, o => !o._pIsCollected);
+            item = this.FindClosestObject(_targetItems, mowerPos, o => !o._pIsCollected);
         }
 
-        if (_item != null)
+        if (item != null)
         {
-            navPos = _item.transform.position;
+            navPos = item.transform.position;
             result = true;
         }
         else
