@@ -162,8 +162,7 @@ public class MissionIntroManager : MonoBehaviour, ILocationHandler
         // Without a camera or the camera facade the state is skipped straight away.
         if (_pMissionDef._pHasIntroCamera && SplineCameraFacade.Instance != null)
         {
-            string slideId = _pMissionDef._pIntroCameraId;
-			SplineCameraFacade.Instance.SetCurrentSpline(slideId);
+			SplineCameraFacade.Instance.SetCurrentSpline(_pMissionDef._pIntroCameraId);
 			SplineCameraFacade.Instance.PlayIntroCam();
         }
         else
@@ -179,7 +178,6 @@ public class MissionIntroManager : MonoBehaviour, ILocationHandler
 
         if (_pMissionDef._pHasIntroCamera)
         {
-            string slideId = _pMissionDef._pIntroCameraId;
             if (SplineCameraFacade.Instance != null && SplineCameraFacade.Instance.IsFinished())
             {
                 SplineCameraFacade.Instance.StopIntroCam();
