@@ -88,15 +88,12 @@ public class MowerTrack : MonoBehaviour {
 
         float mag2 = ab.sqrMagnitude;
         float dot = ap.x * ab.x + ap.z * ab.z;
-        float t = dot / mag2;
 
-        return t;
+        return dot / mag2;
     } 
 
 	public Vector2 GetUVPosition (Vector3 position) 
     {
-        Vector2 uv =  new Vector2(GetTPos(topLeft.position, topRight.position, position), GetTPos(topLeft.position, bottomLeft.position, position));
-
-        return uv;
+        return new Vector2(GetTPos(topLeft.position, topRight.position, position), GetTPos(topLeft.position, bottomLeft.position, position));
 	}
 }
