@@ -265,17 +265,17 @@ public class MowerSounds : MonoBehaviour
 	private float _pMaxSpeed
 	{
 		// 0.44704 converts mph to m/s, so 40 mph is about 17.9 m/s.
-		get { return _maxSpeedMph*0.44704f; }
+		get { return _maxSpeedMph*MowerConstants.MPH_TO_METERS_PER_SEC; }
 	}
 	
 	private float _pMinTyreVolumeSpeed
 	{
-		get { return _minTyreVolumeSpeedMph*0.44704f; }
+		get { return _minTyreVolumeSpeedMph*MowerConstants.MPH_TO_METERS_PER_SEC; }
 	}
 	
 	private float _pMaxTyreVolumeSpeed
 	{
-		get { return _maxTyreVolumeSpeedMph*0.44704f; }
+		get { return _maxTyreVolumeSpeedMph*MowerConstants.MPH_TO_METERS_PER_SEC; }
 	}
 
 	
