@@ -94,10 +94,10 @@ public class MowerTailItemContainer : MowerTailNode
 		_maxSize = _tail._nodeSize;
 		_itemGravity = ( -9.8f * Vector3.up );// fixed: we need this gravity to compute a down-hill stabalization acceleration effect that makes items unit-velocity relative to the ground
 		// 1 mph is 0.44704 m/s.
-		_zeroGravityNodeSpeed = ( _tail._zeroGravityNodeSpeedMph * 0.44704f );// convert mph to mps units
+		_zeroGravityNodeSpeed = ( _tail._zeroGravityNodeSpeedMph * MowerConstants.MPH_TO_METERS_PER_SEC );// convert mph to mps units
 		_maxItemWobbleAngle = ( _tail._wobbleAngleDegrees * Mathf.Deg2Rad );
 		_maxItemWobbleSpeed = ( 1.0f / _tail._wobblePeriod );
-		_maxItemWobbleNodeSpeed = ( _tail._maxWobbleNodeSpeedMph * 0.44704f );
+		_maxItemWobbleNodeSpeed = ( _tail._maxWobbleNodeSpeedMph * MowerConstants.MPH_TO_METERS_PER_SEC );
 	}
 	#endregion
 
