@@ -236,7 +236,7 @@ public abstract class MowerTailNode : MonoBehaviour, IMowerTailNodeAnchor, Colli
 		_upConstraintSpring = _tail._nodeUpConstraintSpring;
 		_upConstraintDamping = _tail._nodeUpConstraintDamping;
 		// Converts miles per hour to metres per second. For example, 10 mph gives 4.4704 m/s.
-		_upConstraintSpeed = _tail._nodeUpConstraintSpeedMph * 0.44704f;
+		_upConstraintSpeed = _tail._nodeUpConstraintSpeedMph * MowerConstants.MPH_TO_METERS_PER_SEC;
 
 		_bodyGravity = _tail.Gravity;
 
