@@ -511,11 +511,11 @@ public abstract class MowerTailNode : MonoBehaviour, IMowerTailNodeAnchor, Colli
 	{
 		if(_collider != null)
 		{
-			Vector2 size = new Vector2(_nodeBounds.center.x, _nodeBounds.center.z);
-			Vector2 offset = new Vector2(_collisionRadius, _collisionRadius);
+			Vector2 offset = new Vector2(_nodeBounds.center.x, _nodeBounds.center.z);
+			Vector2 size = new Vector2(_collisionRadius, _collisionRadius);
 			// The vector taken from the bounds centre is passed as the first argument and the
 			// radius pair as the second.
-			_collider.Initialise(ColliderShape.Sphere, size, offset, false);
+			_collider.Initialise(ColliderShape.Sphere, offset, size, false);
 		}
 
 		OnRefreshCollider();
