@@ -85,8 +85,7 @@ public class consumableInventory{
 		for(int i = 0; i < MAX_SLOTS; i++){
 			if(jData.TryGet(CONSUMABLE_STATE+i) != null)
 			{
-				bool temp = (bool)jData.TryGet(CONSUMABLE_STATE+i);
-				_slots[i] = temp;
+				_slots[i] = (bool)jData.TryGet(CONSUMABLE_STATE+i);
 			}
 		}
 	}
@@ -99,8 +98,7 @@ public class consumableInventory{
 		for(int i = 0; i < MAX_SLOTS; i++){
 			if(jData.TryGet(CONSUMABLE_STATE+i) != null)
 			{
-				bool temp = (bool)jData.TryGet(CONSUMABLE_STATE+i);
-				_slots[i] = temp;
+				_slots[i] = (bool)jData.TryGet(CONSUMABLE_STATE+i);
 			}
 		}
 	}
