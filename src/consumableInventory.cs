@@ -93,7 +93,7 @@ public class consumableInventory{
 	private void parseSerialisedConsumableInventory(string consumableData){
 		var reader = new JsonReader(consumableData); 
 		
-		JsonData jData = ( JsonData )LitJson.JsonMapper.ToObject( reader );
+		JsonData jData = LitJson.JsonMapper.ToObject( reader );
 		
 		for(int i = 0; i < MAX_SLOTS; i++){
 			if(jData.TryGet(CONSUMABLE_STATE+i) != null)
