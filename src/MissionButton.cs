@@ -75,14 +75,14 @@ public class MissionButton : MonoBehaviour
     public void OnShow(int progressionIndex)
     {
         GameDefines.ZoneMissionPair zoneMission = GameDefines.GlobalDefines.GetZoneAndMissionAtProgressionOrderIndex(progressionIndex);
-        int zoneToBeReplaced = zoneMission.zoneIndex;
+        int zoneIndex = zoneMission.zoneIndex;
 
         int mission = zoneMission.missionId;
 
         _missionIndex = progressionIndex;
         playerProgressionFacade.MissionStats stats;
 
-        ZoneData zone = GlobalDefines.GetZoneData(zoneToBeReplaced);
+        ZoneData zone = GlobalDefines.GetZoneData(zoneIndex);
 
         if (zone == null)
         {
