@@ -110,21 +110,21 @@ public class NGUIScreenSelector : MonoBehaviour
             return null;
         }
 
-        int a = 0;
+        int groupIndex = 0;
         int offset = 0;
         do
         {
-            int b = _groups[a]._screens == null ? 0 : _groups[a]._screens.Count;
+            int screenCount = _groups[groupIndex]._screens == null ? 0 : _groups[groupIndex]._screens.Count;
             // E.g. groups of 3 and 2 screens: index 4 maps to group 1, item 1. Null lists count as
             // zero screens.
-            if (index < offset + b)
+            if (index < offset + screenCount)
             {
-                return _groups[a]._screens[index-offset];
+                return _groups[groupIndex]._screens[index-offset];
             }
-            offset += b;
-            a++;
+            offset += screenCount;
+            groupIndex++;
         }
-        while (a < _groups.Count);
+        while (groupIndex < _groups.Count);
 
         return null;
     }
