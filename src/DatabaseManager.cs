@@ -99,27 +99,27 @@ public class DatabaseManager : MonoBehaviour
 			_name = DatabaseManager.findIdIn( response, NAME_KEY );
             _facebookID = DatabaseManager.findIdIn(response, FACEBOOK_KEY);
             
-            string tids = DatabaseManager.findIdIn(response, LEVEL_KEY);
-            if (tids != null)
-                _level = int.Parse(tids);
+            string valueText = DatabaseManager.findIdIn(response, LEVEL_KEY);
+            if (valueText != null)
+                _level = int.Parse(valueText);
 
-            tids = DatabaseManager.findIdIn(response, XP_KEY);
-            if (tids != null)
-                _xp = int.Parse(tids);
+            valueText = DatabaseManager.findIdIn(response, XP_KEY);
+            if (valueText != null)
+                _xp = int.Parse(valueText);
             
-            tids = DatabaseManager.findIdIn(response, COWBELLS_KEY);
-            if (tids != null)
-                _cowbells = int.Parse(tids);
+            valueText = DatabaseManager.findIdIn(response, COWBELLS_KEY);
+            if (valueText != null)
+                _cowbells = int.Parse(valueText);
 
-            tids = DatabaseManager.findIdIn(response, PREMIUM_KEY);
-            if (tids != null)
-                _premium = int.Parse(tids);
+            valueText = DatabaseManager.findIdIn(response, PREMIUM_KEY);
+            if (valueText != null)
+                _premium = int.Parse(valueText);
             
             _data = DatabaseManager.findIdIn(response, DATA_KEY);
 
-            tids = DatabaseManager.findIdIn(response, NEW_USER_KEY);
-            if (tids != null)
-                _newUser = (tids == "true");
+            valueText = DatabaseManager.findIdIn(response, NEW_USER_KEY);
+            if (valueText != null)
+                _newUser = (valueText == "true");
 		}
 	}
 
