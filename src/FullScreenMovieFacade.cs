@@ -824,8 +824,7 @@ public class FullScreenMovieFacade : InitialisationObject, ConfigData.ITarget, I
 	{
 		// _didMuteAudio is set only when this code muted the game itself, so RestoreAudio never
 		// unmutes a mute the player chose.
-		bool value = GameDefines.GlobalDefines.IS_MUTE;
-		if (!value)
+		if (!GameDefines.GlobalDefines.IS_MUTE)
 		{
 			GameDefines.GlobalDefines.IS_MUTE = true;
 			_didMuteAudio = GameDefines.GlobalDefines.IS_MUTE;
