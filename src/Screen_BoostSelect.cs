@@ -798,15 +798,13 @@ public class Screen_BoostSelect : ProjectScreenBase
 			var locked = jData.TryGet(SLOT_LOCK + i);
 			if (locked != null)
 			{
-				bool boolData = (bool)locked;
-				_boostSlots[i]._unlocked = boolData;
+				_boostSlots[i]._unlocked = (bool)locked;
 			}
 			
 			var moolah = jData.TryGet(SLOT_MOOLAH + i);
 			if (moolah != null)
 			{
-				bool boolData = (bool)moolah;
-				_boostSlots[i]._usedMoolah = boolData;
+				_boostSlots[i]._usedMoolah = (bool)moolah;
 			}
 		}
 	}
