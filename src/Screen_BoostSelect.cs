@@ -1467,7 +1467,7 @@ public class Screen_BoostSelect : ProjectScreenBase
 		int boostType = (int)bt;
 		
 		int requiredLevel = mb.GetLevelRequired(bt);
-		float unlockCostCowBell = mb.GetBoostCostUnlockPremiumCurrency(bt);
+		float unlockCostMoolah = mb.GetBoostCostUnlockPremiumCurrency(bt);
 		float upgradeCostCowBell = mb.GetBoostCostUpgradeGameCurrency(bt);
 		
 		if (mb.IsBoostUnlocked(bt))
@@ -1483,7 +1483,7 @@ public class Screen_BoostSelect : ProjectScreenBase
 		{
 			disableSlot(_slotRefs[boostType]);
 			
-			setBoostUnlockable(_slotRefs[boostType], requiredLevel, unlockCostCowBell);
+			setBoostUnlockable(_slotRefs[boostType], requiredLevel, unlockCostMoolah);
 		}
 	}
 	
