@@ -116,8 +116,7 @@ public class Screen_CowBellPopUp : ScreenBase
 		string cowBellString = cowbellsNeeded.ToString();
 
 		// Example: 5 needed gives "You need 5 more Cow Bells".
-		string tmp1 = NEEDCOWBELLS.Replace(REPLACEKEY, cowBellString);
-		_panelMessage.text = tmp1;
+		_panelMessage.text = NEEDCOWBELLS.Replace(REPLACEKEY, cowBellString);
 		Facades<ScreenFacade>.Instance.ManualShowScreen( this );
 	}
 
