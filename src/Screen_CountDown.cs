@@ -62,8 +62,6 @@ public class Screen_CountDown : ScreenBase
 
 		SFXTriggerManager.Instance.Fire2d("Hud_BeepLow");
 
-		int goalCount = GameDefines.GlobalDefines._pCurrentMission._pGoalList.Count;
-
 		_countDown = NUM_DIGITS;
 
 		_digitTimer = 0.0f;
