@@ -109,13 +109,13 @@ public class Screen_DialogueOverlay : ProjectScreenBase
 			// Progress runs 0 to 1 as the timer counts down, e.g. 0.5s left of a 2s transition
 			// gives 0.75 before easing. A zero transition time makes the division NaN or infinite,
 			// which Clamp01 folds to 0 or 1.
-			float i = 1 - Mathf.Clamp01(this._transitionTimer / this._currentEntry._inTransitionTime);
-			i = Easing.Ease(Easing.EaseType.QuartIn, i, 1, 0, 1);
+			float progress = 1 - Mathf.Clamp01(this._transitionTimer / this._currentEntry._inTransitionTime);
+			progress = Easing.Ease(Easing.EaseType.QuartIn, progress, 1, 0, 1);
 
 			// Moving in lerps from the off-screen position to the resting one, so
 			// _outXPos/_outYPos must be set before this state starts.
-			movePanelHorizontally(Mathf.Lerp(_outXPos, _inXPos, i));
-			movePanelVertically(Mathf.Lerp(_outYPos, _inYPos, i));
+			movePanelHorizontally(Mathf.Lerp(_outXPos, _inXPos, progress));
+			movePanelVertically(Mathf.Lerp(_outYPos, _inYPos, progress));
 
             
             if ( this._transitionTimer <= 0 )
@@ -129,11 +129,11 @@ public class Screen_DialogueOverlay : ProjectScreenBase
 
 			// Same progress maths as moving in, but against the entry's out time with QuartOut
 			// easing.
-			float i = 1 - Mathf.Clamp01(this._transitionTimer / this._currentEntry._outTransitionTime);
-			i = Easing.Ease(Easing.EaseType.QuartOut, i, 1, 0, 1);
+			float progress = 1 - Mathf.Clamp01(this._transitionTimer / this._currentEntry._outTransitionTime);
+			progress = Easing.Ease(Easing.EaseType.QuartOut, progress, 1, 0, 1);
 
-			movePanelHorizontally(Mathf.Lerp(_inXPos, _outXPos, i));
-			movePanelVertically(Mathf.Lerp(_inYPos, _outYPos, i));
+			movePanelHorizontally(Mathf.Lerp(_inXPos, _outXPos, progress));
+			movePanelVertically(Mathf.Lerp(_inYPos, _outYPos, progress));
 
             if ( this._transitionTimer <= 0 )
             {
