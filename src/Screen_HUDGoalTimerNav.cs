@@ -275,11 +275,11 @@ public class Screen_HUDGoalTimerNav : MonoBehaviour
 
 		// Format the time properly.
 		// Will be ticking while just paused, which is a bit confusing.
-		int seconds = (int)(_targetGoal._pGoalTimer / 60);
+		int minutes = (int)(_targetGoal._pGoalTimer / 60);
 		// Splits the goal timer into two fields by 60, e.g. 125.7 gives "02:05".
-		int millis  = (int)(_targetGoal._pGoalTimer % 60);
+		int seconds = (int)(_targetGoal._pGoalTimer % 60);
 
-		_timer.text = seconds.ToString("D2") + ":" + millis.ToString("D2");
+		_timer.text = minutes.ToString("D2") + ":" + seconds.ToString("D2");
 	}
 	
 	
