@@ -203,9 +203,8 @@ public class Screen_HUDInfoPanel : MonoBehaviour
             _fillBarWidth = 1;
         }
 
-        float imp = _pNormValue;
         // The fill is not clamped, unlike the text, so values outside 0..1 reach fillAmount as
         // they are.
-        _fillBar.fillAmount = imp;
+        _fillBar.fillAmount = _pNormValue;
     }
 }
