@@ -657,11 +657,11 @@ public class TutorialManager : InitialisationObject
         // and 120 bells grants nothing.
         if (_tutState == 1)
         {
-            int galvanise = _ppf._pPlayerCowBells;
-            if(galvanise < 100)
+            int cowBells = _ppf._pPlayerCowBells;
+            if(cowBells < 100)
             {
-                galvanise = 100 - galvanise;
-                _ppf.awardCurrency(galvanise, Currencies.COW_BELLS);
+                cowBells = 100 - cowBells;
+                _ppf.awardCurrency(cowBells, Currencies.COW_BELLS);
                 Screen_ResourceBar.Instance.Refresh();
             }
             _sdo.setPanelYpos(50);
