@@ -568,42 +568,42 @@ public class Screen_GameOverWebDemo : ProjectScreenBase
 			if (goal._pType == EMissionGoal.Boost)
 			{
 				MissionGoal_Boost boost = (MissionGoal_Boost)goal;
-				string atlasName = null;
+				string boostIcon = null;
 				switch (boost._pBoostType)
 				{
 					case GameDefines.EBoostType.BAR_HEALTH:
-						atlasName = "boostIcons_Health";
+						boostIcon = "boostIcons_Health";
 						break;
 					case GameDefines.EBoostType.DAMAGE:
-						atlasName = "boostIcons_DamageBlast";
+						boostIcon = "boostIcons_DamageBlast";
 						break;
 					case GameDefines.EBoostType.MAGNET:
-						atlasName = "boostIcons_Magnet";
+						boostIcon = "boostIcons_Magnet";
 						break;
 					case GameDefines.EBoostType.RADIUS:
-						atlasName = "boostIcons_MowingBoost";
+						boostIcon = "boostIcons_MowingBoost";
 						break;
 					case GameDefines.EBoostType.REVERSE_TIME:
-						atlasName = "boostIcons_TimeLapse";
+						boostIcon = "boostIcons_TimeLapse";
 						break;
 					case GameDefines.EBoostType.SHIELD_MOWER:
-						atlasName = "boostIcons_Shield";
+						boostIcon = "boostIcons_Shield";
 						break;
 					case GameDefines.EBoostType.SPEED:
-						atlasName = "boostIcons_Speed";
+						boostIcon = "boostIcons_Speed";
 						break;
 					case GameDefines.EBoostType.TAIL:
-						atlasName = "boostIcons_TailBoost";
+						boostIcon = "boostIcons_TailBoost";
 						break;
 					case GameDefines.EBoostType.TIGHT_TURN:
-						atlasName = "boostIcons_Maneuver";
+						boostIcon = "boostIcons_Maneuver";
 						break;
 					case GameDefines.EBoostType.POWER_PLAY:
-						atlasName = "BoostPanelIcon";
+						boostIcon = "BoostPanelIcon";
 						break;
 				}
 				
-				data._itemIcon = atlasName;
+				data._itemIcon = boostIcon;
 			}
 			else if (goal._pType == EMissionGoal.Points)
 			{
