@@ -252,12 +252,12 @@ public class WebDemo : InitialisationObject
 			{
 				url = LocalisationFacade.Instance.GetString("PurchaseGame.AppleUrl");
 				// The macro stays in the URL when the boot parameter is missing or empty.
-				if (!string.IsNullOrEmpty(url) && url.Contains("[APPSTOREREGION]"))
+				if (!string.IsNullOrEmpty(url) && url.Contains(APPSTORE_REGION_LOCALISATION_MACRO))
 				{
-					string bootParam = Extensions.GetBootParam("APPSTOREREGION");
+					string bootParam = Extensions.GetBootParam(APPSTORE_REGION_BOOT_PARAM);
 					if (!string.IsNullOrEmpty(bootParam))
 					{
-						url = url.Replace("[APPSTOREREGION]", bootParam);
+						url = url.Replace(APPSTORE_REGION_LOCALISATION_MACRO, bootParam);
 					}
 				}
 			}
@@ -350,7 +350,7 @@ public class WebDemo : InitialisationObject
 
 	private static void ReadSavedScores()
 	{
-		int count = PlayerPrefsFacade.GetInt("sc");
+		int count = PlayerPrefsFacade.GetInt(SAVE_KEY_SCORE_COUNT);
 		if (count < 0)
 		{
 			Debug.LogError("[WebDemoInitialiser] Read negative score count: " + count);
@@ -360,13 +360,13 @@ public class WebDemo : InitialisationObject
 		for (int i = 0; i < count; i++)
 		{
 			// Slots with a bad score or name are skipped, so fewer than count entries may load.
-			int score = PlayerPrefsFacade.GetInt("sv" + i);
+			int score = PlayerPrefsFacade.GetInt(SAVE_KEY_SCORE_VALUE + i);
 			if (score <= 0)
 			{
 				Debug.LogError("[WebDemoInitialiser] Read invalid score: " + score + ", i=" + i);
 				continue;
 			}
-			string name = PlayerPrefsFacade.GetString("sn" + i);
+			string name = PlayerPrefsFacade.GetString(SAVE_KEY_SCORE_NAME + i);
 			if (string.IsNullOrEmpty(name))
 			{
 				Debug.LogError("[WebDemoInitialiser] Read invalid name: " + name + ", i=" + i);
@@ -390,13 +390,13 @@ public class WebDemo : InitialisationObject
 		}
 		int count = _savedScores.Count;
 		// Slots past count left over from earlier writes are ignored, because reads stop at count.
-		PlayerPrefsFacade.SetInt("sc", count);
+		PlayerPrefsFacade.SetInt(SAVE_KEY_SCORE_COUNT, count);
 		for (int i = 0; i < count; i++)
 		{
 			if (_savedScores[i] != null && _savedScores[i]._score > 0 && !string.IsNullOrEmpty(_savedScores[i]._name))
 			{
-				PlayerPrefsFacade.SetInt("sv" + i, _savedScores[i]._score);
-				PlayerPrefsFacade.SetString("sn" + i, _savedScores[i]._name);
+				PlayerPrefsFacade.SetInt(SAVE_KEY_SCORE_VALUE + i, _savedScores[i]._score);
+				PlayerPrefsFacade.SetString(SAVE_KEY_SCORE_NAME + i, _savedScores[i]._name);
 			}
 		}
 	}
