@@ -76,22 +76,22 @@ public class WebDemo : InitialisationObject
 	/// With no live instance these fall back to neutral values; NUM_BOOST_TYPES matches no boost
 	/// type.
 	/// </summary>
-	private static int _pInitCowbellCount => (!(_instance != null)) ? 0 : _instance._initCowbellCount;
+	private static int _pInitCowbellCount => (_instance == null) ? 0 : _instance._initCowbellCount;
 
-	private static int _pMaxSavedScores => (!(_instance != null)) ? 0 : _instance._maxSavedScores;
+	private static int _pMaxSavedScores => (_instance == null) ? 0 : _instance._maxSavedScores;
 
-	private static List<ScoreEntry> _pNpcScores => (!(_instance != null)) ? null : _instance._npcScores;
+	private static List<ScoreEntry> _pNpcScores => (_instance == null) ? null : _instance._npcScores;
 
 	/// <summary>
 	/// A name entered through SaveScore this session takes precedence over the localised default.
 	/// </summary>
 	public static string _pDefaultPlayerName => (!string.IsNullOrEmpty(_lastPlayerName)) ? _lastPlayerName : _defaultPlayerName;
 
-	private static string _pPlayerFbid => (!(_instance != null)) ? null : _instance._playerFbid;
+	private static string _pPlayerFbid => (_instance == null) ? null : _instance._playerFbid;
 
-	private static GameDefines.EBoostType _pBoostType => (!(_instance != null)) ? GameDefines.EBoostType.NUM_BOOST_TYPES : _instance._boostType;
+	private static GameDefines.EBoostType _pBoostType => (_instance == null) ? GameDefines.EBoostType.NUM_BOOST_TYPES : _instance._boostType;
 
-	private static int _pBoostLevel => (!(_instance != null)) ? 1 : _instance._boostLevel;
+	private static int _pBoostLevel => (_instance == null) ? 1 : _instance._boostLevel;
 
 	public static int _pPlayerCowBells
 	{
