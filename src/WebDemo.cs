@@ -157,12 +157,12 @@ public class WebDemo : InitialisationObject
 	{
 		if (score <= 0)
 		{
-			Debug.LogError("[WebDemoInitialiser] invalid score: " + score);
+			Debug.LogError(LOG_TAG + "invalid score: " + score);
 			return;
 		}
 		if (string.IsNullOrEmpty(name))
 		{
-			Debug.LogError("[WebDemoInitialiser] invalid name: " + name);
+			Debug.LogError(LOG_TAG + "invalid name: " + name);
 			return;
 		}
 		if (_savedScores == null)
@@ -353,7 +353,7 @@ public class WebDemo : InitialisationObject
 		int count = PlayerPrefsFacade.GetInt(SAVE_KEY_SCORE_COUNT);
 		if (count < 0)
 		{
-			Debug.LogError("[WebDemoInitialiser] Read negative score count: " + count);
+			Debug.LogError(LOG_TAG + "Read negative score count: " + count);
 			count = 0;
 		}
 		_savedScores = new List<ScoreEntry>(count);
@@ -363,13 +363,13 @@ public class WebDemo : InitialisationObject
 			int score = PlayerPrefsFacade.GetInt(SAVE_KEY_SCORE_VALUE + i);
 			if (score <= 0)
 			{
-				Debug.LogError("[WebDemoInitialiser] Read invalid score: " + score + ", i=" + i);
+				Debug.LogError(LOG_TAG + "Read invalid score: " + score + ", i=" + i);
 				continue;
 			}
 			string name = PlayerPrefsFacade.GetString(SAVE_KEY_SCORE_NAME + i);
 			if (string.IsNullOrEmpty(name))
 			{
-				Debug.LogError("[WebDemoInitialiser] Read invalid name: " + name + ", i=" + i);
+				Debug.LogError(LOG_TAG + "Read invalid name: " + name + ", i=" + i);
 			}
 			else
 			{
