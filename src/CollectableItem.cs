@@ -397,7 +397,7 @@ public class CollectableItem : MonoBehaviour, MirevexEngine.ObjectSpawner.ISpawn
 		
 		if (_isIgnoreVortex)
 		{
-			Debug.LogWarning("[CollectableItem] Ignoring vortex!", gameObject);
+			Debug.LogWarning(LOG_TAG + "Ignoring vortex!", gameObject);
 			return;
 		}
 		
